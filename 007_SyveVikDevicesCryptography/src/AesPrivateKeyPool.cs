@@ -1,0 +1,32 @@
+using Microsoft.Extensions.ObjectPool;
+using Microsoft.Extensions.Options;
+
+namespace SyveVik.Devices.Cryptography
+{
+    /// <summary>
+    /// Rents and returns AesPrivateKey holders through an ObjectPool driven by the given policy.
+    /// </summary>
+    public class AesPrivateKeyPool
+    {
+        /// <summary>
+        /// Uses the shared ArrayPool and a limit of 16 available keys.
+        /// </summary>
+        public static readonly AesPrivateKeyPool Default = new AesPrivateKeyPool(
+            new DefaultObjectPoolProvider(),
+            new AesPrivateKeyPooledObjectPolicy(Options.Create(new AesPrivateKeyPoolOptions())));
+
+        private readonly ObjectPool<AesPrivateKey> _pool;
+
+        public AesPrivateKeyPool(ObjectPoolProvider provider, IPooledObjectPolicy<AesPrivateKey> policy)
+        {
+            _pool = provider.Create(policy);
+        }
+
+        public AesPrivateKey Rent() => _pool.Get();
+        /// <summary>
+        /// Returning goes through the key's own dispose callback, the same path as disposing it
+        /// directly.
+        /// </summary>
+        public void Return(AesPrivateKey key) => key.Dispose();
+    }
+}

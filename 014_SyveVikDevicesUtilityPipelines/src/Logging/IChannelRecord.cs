@@ -1,0 +1,19 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO.Pipelines;
+
+namespace SyveVik.Devices.Utility.Pipelines.Logging
+{
+    /// <summary>
+    /// Snapshot of one logged channel. Its bytes are readable from ChannelData, and its index
+    /// triples are queued in order.
+    /// </summary>
+    public interface IChannelRecord
+    {
+        string                               ChannelName         { get; }
+        IDictionary<string, string>          Metadata            { get; }
+        PipeReader                           ChannelData         { get; }
+        long                                 Length              { get; }
+        Queue<(long sIndex, long fIndex, long rIndex)> StreamIndices { get; }
+    }
+}
