@@ -88,7 +88,7 @@ namespace Pelvario.DeviceInstaller.Services.NFC
             var offset = 0;
 
             var data = new byte[4 + json.Length];
-            data.Write(json.Length, ref offset, littleEndian: true);
+            data.Write(json.Length, ref offset, isLittleEndian: true);
             data.Write(json, ref offset);
 
             return WriteData(this._nfcDevice, MessageTransmitAddress, data);

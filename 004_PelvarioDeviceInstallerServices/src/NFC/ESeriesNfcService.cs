@@ -1,4 +1,3 @@
-using Pelvario.DeviceInstaller.Core.Extensions;
 using Pelvario.DeviceInstaller.Core.Models;
 using Pelvario.DeviceInstaller.Core.NFC;
 using Pelvario.DeviceInstaller.Core.NFC.Exceptions;

@@ -1,4 +1,3 @@
-using Pelvario.DeviceInstaller.Services.AppSettingsConfig;
 using SyveVik.Devices.ESeries.Abstractions.IO.Requests.Encoding;
 using SyveVik.Devices.ESeries.Abstractions.IO.Requests.Encoding.Models;
 using SyveVik.Devices.ESeries.Abstractions.IO.Responses.Decoding;
@@ -117,12 +116,17 @@ namespace Pelvario.DeviceInstaller.Services.NFC
         #endregion
 
         /// <summary>
-        /// Accepts any value without checks. It only affects readers and writers created
-        /// afterwards; existing ones keep the framing they were built with.
+        /// Sets the messaging version of the unit about to be connected, e.g.
+        /// SetVersion(UnitInfo.Models.GetMessagingVersion(model)), before its IESeriesNfcDevice is
+        /// made. It only affects readers and writers created afterwards; existing ones keep the
+        /// framing they were built with. The routed-message factory is switched with it (2 = V2,
+        /// anything else V1, as the writer and reader fall back), so jobs build messages of the
+        /// version the writer expects.
         /// </summary>
         public static void SetVersion(int version)
         {
             Version = version;
+            ESeriesRoutedMessageFactory.SetVersion(version == 2 ? 2 : 1);
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
-using Pelvario.DeviceInstaller.Core.NFC.Messages.Apdu;
+using static Pelvario.DeviceInstaller.Core.NFC.Messages.Apdu;
 
 namespace Pelvario.DeviceInstaller.Services.NFC
 {

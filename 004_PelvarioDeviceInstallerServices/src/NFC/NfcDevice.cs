@@ -1,5 +1,5 @@
 using System.Threading;
-using Pelvario.DeviceInstaller.Core.NFC.Messages.Apdu;
+using static Pelvario.DeviceInstaller.Core.NFC.Messages.Apdu;
 
 
 
