@@ -54,9 +54,9 @@ namespace Pelvario.DeviceInstaller.UI.Services
                 var serializedMessages = JsonConvert.SerializeObject(_messageLogs);
                 request.LatestDiagnostic = new Diagnostic()
                 {
-                    ActivationCode = _installerCode,
+                    ActivationCode = _activationCode,
                     Date = DateTime.UtcNow,
-                    InstallerCode = _activationCode,
+                    InstallerCode = _installerCode,
                     Passed = diagnosticsPassed,
                     Message = serializedMessages
                 };

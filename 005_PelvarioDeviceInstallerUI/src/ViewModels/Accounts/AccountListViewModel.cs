@@ -33,7 +33,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Accounts
         /// <summary>
         /// Busy while the repository resource is loading.
         /// </summary>
-        public bool IsBusy => _accounts.ResourceState == ResourceState.InProgress;
+        public bool IsBusy => _accounts.ResourceState == ResourceState.Loading;
 
         /// <summary>
         /// Recomputed on every read and null while the wrapper holds no data. Filtering and sorting
@@ -78,8 +78,8 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Accounts
 
             _accounts = new ResourceWrapper<IEnumerable<Core.Entities.Account>>(
                 _accountsRepo.GetAccounts(),
-                onResourceDataChanged: () => OnPropertyChanged(nameof(Accounts)),
-                onResourceStateChanged: () => OnPropertyChanged(nameof(IsBusy))
+                dataChanged: () => OnPropertyChanged(nameof(Accounts)),
+                stateChanged: () => OnPropertyChanged(nameof(IsBusy))
             );
 
             Refresh = commandFactory.Create(OnRefresh);

@@ -30,13 +30,14 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
         private readonly IMapper _mapper;
         internal TaskCompletionSource<string> _imageUrlTcs;
         private readonly SemaphoreSlim _saveOcrResultSemaphore;
+        private CaptureAssetIdResult _captureAssetIdResult;
 
         public CaptureAssetIdViewModel(
             string serialNumber,
             string model,
             IDevicesRepository devicesRepo,
             IPreferences preferences,
-            Services.ILocalizationService localizationService,
+            Pelvario.DeviceInstaller.Services.ILocalizationService localizationService,
             IOcrApiClient ocrApiClient,
             IMapper mapper,
             IAssetIdParser assetIdParser,
@@ -78,6 +79,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
         public Commands.ICommand ProcessPreview { get; }
         public Commands.ICommand ProcessCapturedImage { get; }
         public Commands.ICommand ConfirmAssetName { get; }
+        public IAsyncCommand<CaptureAssetIdResult> UploadPhoto { get; }
 
         private void OnProcessPreview(TextResult result)
         {

@@ -85,6 +85,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
          _assetIdParser = assetIdParser;
          _assetsApiClient = assetsApiClient;
          AccountId = preferences.SelectedAccountId;
+         Workspace = preferences.Workspace;
 
 
          // The callback re-raises PropertyChanged for Device whenever the wrapped resource
@@ -94,8 +95,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             () => { OnPropertyChanged(nameof(Device)); }
          );
          AssetName = new ImmediatelyValidatedInput<string>(Device.AssetName, () => { Save.UpdateCanExecute(); }, GetValidators().ToArray());
-
-         Workspace = preferences.Workspace;
 
          Save = commandFactory.Create(OnSave);
          Discard = commandFactory.Create(OnDiscard);

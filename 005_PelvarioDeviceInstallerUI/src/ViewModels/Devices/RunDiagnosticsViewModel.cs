@@ -214,8 +214,11 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                     case RunDiagnosticsDeviceWorkflowStep.DiagnosticsCheckCompleteWithError:
                         await DiagnosticsCompleted(false);
                         break;
-                    // Every state without its own case, including PotentialIssueFound and
-                    // ReplaceDevice, is turned into StartDiagnosticCheck at once.
+                    // The page navigates away on ReplaceDevice, so that state is kept.
+                    case RunDiagnosticsDeviceWorkflowStep.ReplaceDevice:
+                        break;
+                    // Every other state without its own case, including PotentialIssueFound, is
+                    // turned into StartDiagnosticCheck at once.
                     default:
                         State = RunDiagnosticsDeviceWorkflowStep.StartDiagnosticCheck;
                         break;
@@ -283,7 +286,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             popup.Body = localizationService.FormatString("RunDiagnostics_Error_Body", _serialNumber);
             popup.ConfirmButton = localizationService.GetString("RunDiagnostics_SelectNewDevice_Button");
             popup.CancelButton = localizationService.GetString("RunDiagnostics_No_Button");
-            // ReplaceDevice has no case in the state handler, so it lands on StartDiagnosticCheck.
+            // The page takes the user on to replacing the device.
             popup.ConfirmCommand = new Command(() => State = RunDiagnosticsDeviceWorkflowStep.ReplaceDevice);
             // Leads the state handler to DiagnosticsCompleted(false).
             popup.CancelCommand = new Command(() => State = RunDiagnosticsDeviceWorkflowStep.DiagnosticsCheckCompleteWithError);
@@ -842,15 +845,15 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
 
                 switch (result.Status)
                 {
-                    case GNSSTestStatus.Successful:
+                    case GNSSTestStatus.Success:
                         _diagnosticsLogger.Log(
                             $"Able to obtain a GNSS fix. Coordinates are Latitude: {result.Latitude}, Longitude: {result.Longitude}");
                 return true;
                     // A timeout fails the step with no reset or retry.
-                    case GNSSTestStatus.TimedOut:
+                    case GNSSTestStatus.Timeout:
                         _diagnosticsLogger.Log("GNSS fix request timed out");
                         return false;
-                    case GNSSTestStatus.Error:
+                    case GNSSTestStatus.Failure:
                     // An error status, or any status not listed, gets one reset and a retry,
                     // unless a reset already happened in this view model.
                     default:

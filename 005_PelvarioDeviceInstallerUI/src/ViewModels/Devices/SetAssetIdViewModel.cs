@@ -22,6 +22,7 @@ using Rg.Plugins.Popup.Contracts;
 // ReSharper disable ArrangeAccessorOwnerBody
 using Serilog;
 using Xamarin.Forms;
+using Device = Pelvario.DeviceInstaller.Core.Entities.Device;
 
 namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
 {
@@ -90,7 +91,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             Workspace = preferences.Workspace;
 
             _device = new ResourceWrapper<Device>(_devicesRepo.GetDevice(AccountId, Workspace, SerialNumber),
-                onResourceDataChanged: () => OnPropertyChanged(nameof(Device)));
+                dataChanged: () => OnPropertyChanged(nameof(Device)));
 
             _assetsApiClient = assetsApiClient;
             // The callback reads Save only when it runs. Save is assigned below, so the callback
@@ -155,11 +156,11 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                         {
                             // Only BogieIQ models pass the device serial to the uninstall call;
                             // other models pass null.
-                            await _assetsApiClient.UninstallAssetAsync(AccountId, Workspace, AssetId: Device.AssetId, DeviceSerial: SerialNumber);
+                            await _assetsApiClient.UninstallAssetAsync(AccountId, Workspace, id: Device.AssetId, serialNumber: SerialNumber);
                         }
                         else
                         {
-                            await _assetsApiClient.UninstallAssetAsync(AccountId, Workspace, AssetId: Device.AssetId, DeviceSerial: null);
+                            await _assetsApiClient.UninstallAssetAsync(AccountId, Workspace, id: Device.AssetId, serialNumber: null);
                         }
 
                         // The local record is cleared only after the server uninstall succeeds. If

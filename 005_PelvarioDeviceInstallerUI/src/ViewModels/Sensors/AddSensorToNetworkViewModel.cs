@@ -897,7 +897,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
                 {
                     // The upload is not awaited. The workflow completes without waiting for it,
                     // and its outcome is not observed here.
-                    _ = _devicesRepo.AddSensorReadings(new Dictionary<string, List<SensorReading>>() { { SensorSerialNumber, sensorReadings.ToList() } });
+                    _devicesRepo.AddSensorReadings(new Dictionary<string, List<SensorReading>>() { { SensorSerialNumber, sensorReadings.ToList() } });
                     Log.Information($"Wrote sensor data to IoT hub: {sensorReadings.ToList()}");
                     SensorReadings = sensorReadings;
                     ResultingSensor.SensorReadings = sensorReadings;

@@ -59,13 +59,13 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
       // because the constructor's own assignment raises nothing.
       _sensor = new ResourceWrapper<Core.Entities.Sensor>(
         null,
-        onResourceDataChanged: () =>
+        dataChanged: () =>
         {
           Sensor = _sensor?.Data;
           OnPropertyChanged("Sensor");
           OnPropertyChanged("IsLabelSet");
         },
-        onResourceStateChanged: () => OnPropertyChanged("IsBusy")
+        stateChanged: () => OnPropertyChanged("IsBusy")
       );
       DeviceSerialNumber = deviceSerialNumber;
 
@@ -87,7 +87,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
     public Core.Entities.Sensor Sensor { get; private set; }
     public bool IsLabelSet => !string.IsNullOrEmpty(Sensor?.Label);
 
-    public bool IsBusy => _sensor.ResourceState == ResourceState.Busy;
+    public bool IsBusy => _sensor.ResourceState == ResourceState.Loading;
     public ICommand Refresh { get; }
     public ICommand Remove { get; }
     public ICommand SetLabel { get; }
@@ -229,7 +229,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
     private void ShowNotification(string message)
     {
       // Callers may resume off the UI thread, so the toast is marshalled to the main thread.
-      Device.BeginInvokeOnMainThread(
+      Xamarin.Forms.Device.BeginInvokeOnMainThread(
         () =>
         {
           _toastFactory
