@@ -5,8 +5,8 @@ using System.IO.Pipelines;
 namespace SyveVik.Devices.Utility.Pipelines.Logging
 {
     /// <summary>
-    /// Snapshot of one logged channel. Its bytes are readable from ChannelData, and its index
-    /// triples are queued in order.
+    /// Snapshot of one logged channel. Its bytes are readable from ChannelData, and each write's
+    /// UTC ticks, stream offset and length are queued in order.
     /// </summary>
     public interface IChannelRecord
     {
@@ -14,6 +14,6 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging
         IDictionary<string, string>          Metadata            { get; }
         PipeReader                           ChannelData         { get; }
         long                                 Length              { get; }
-        Queue<(long sIndex, long fIndex, long rIndex)> StreamIndices { get; }
+        Queue<(long timeUtc, long index, long length)> StreamIndices { get; }
     }
 }

@@ -7,7 +7,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
 {
     /// <summary>
     /// Groups channel loggers under one scope id and is disposed asynchronously. Completion and
-    /// Token mark its lifetime, and LogNames pairs each channel id with its log name.
+    /// Token mark its lifetime, and LogNames gives the uploader's file name and URI of each channel log.
     /// </summary>
     public interface IChannelLoggerScope : IAsyncDisposable
     {
@@ -17,7 +17,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
         bool                            TrySetScopeMetadata(string key, string value);
         bool                            TryGetScopeMetadata(string key, out string value);
         IEnumerable<KeyValuePair<string, string>> ScopeMetadata { get; }
-        IEnumerable<(string channelId, string logName)> LogNames { get; }
+        IEnumerable<(string fileName, string uri)> LogNames { get; }
         IChannelLogger CreateChannelLogger(string channelId, ChannelDirection direction);
 
     }
