@@ -42,8 +42,9 @@ namespace SyveVik.Devices.ESeries.Connections
             _frameWriter = frameWriter;
             _frameReader = frameReader;
 
-            // Frame-size errors are registered as handled, with reconnect and cancel both off.
-            _pipeExceptionHandlers.Add<FrameBufferSizeOutOfRangeException>(handled: true, reconnect: false, cancel: false);
+            // Frame-size errors mean more bytes are needed: the bytes are kept, nothing is logged or
+            // rethrown.
+            _pipeExceptionHandlers.Add<FrameBufferSizeOutOfRangeException>(resetToStart: true, log: false, throwException: false);
         }
 
         protected void InstallContextBase(ConnectionContext context)

@@ -75,7 +75,8 @@ namespace SyveVik.Devices.ESeries.Connections.Middleware
 								{
 									// A header split across segments is copied into a leased
 									// buffer, which must be disposed after the id is read.
-									var leased = !buffer.TryGetSingleSegment(out var bufferSegment, out var lease);
+									IMemoryOwner<byte> lease = null;
+									var leased = !buffer.TryGetSingleSegment(out var bufferSegment, ref lease);
 									// The id starts at byte 2 of the header, e.g. HeaderIdLength 8
 									// reads bytes 2 to 9.
 									var deviceIdSpan = bufferSegment.Slice(2, esFactory.HeaderIdLength);

@@ -101,11 +101,12 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 				totalLength += headerLength;
 
 				// If the message is coming in pieces, handle it here
+				var frame = span;
 				span = span.Slice( headerLength );
 				ReadOnlySpan<byte> currentSpan = span;
 				// The IsSegment flag decides whether this frame carries one segment of a larger
 				// payload or a complete message.
-				if( ( newV2Message.MessageHeader.Flags & ( ushort )RoutedMessageFlags.IsSegment ) != 0 )
+				if( newV2Message.MessageHeader.Flags.HasFlag( MessageFlags.Segmented ) )
 				{
 					// try to parse the message and increment the total length read if there is no exception
 					if( !ProcessSegmentedMessage( ref currentSpan, ref newV2Message, ref totalLength, out ex ) )
@@ -128,7 +129,8 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 				else
 				{
 					// verify that the sum of the header length and the reported length of the message matches the overall length of the transmission. 
-					var expectedTotalLength = newV2Message.MessageHeader.PayloadLength;
+					// The typed body is PayloadLength bytes, followed by the 2-byte CRC.
+					var expectedTotalLength = newV2Message.MessageHeader.PayloadLength + 2;
 					// Only a shortfall is rejected. Bytes past this frame stay unconsumed, because
 					// consumed is set from totalLength below.
 					if( span.Length < expectedTotalLength )
@@ -136,6 +138,11 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 						ex = FrameBufferSizeOutOfRangeException.Instance;
 						return false;
 					}
+
+					currentSpan = span.Slice( 0, expectedTotalLength );
+					// A complete frame's CRC covers its header and body only, not the bytes of a
+					// following frame in the same buffer.
+					crc = FCRC16.RunFcs( frame.Slice( 0, headerLength + newV2Message.MessageHeader.PayloadLength ), doCrcTable: true, 65535 );
 
 					// parse the message body and movethe totallength location up based on the read data
 					if( !ProcessSingleMessage( ref currentSpan, ref newV2Message, ref totalLength, out ex ) )
@@ -240,12 +247,20 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 		}
 
 		/// <summary>
-		/// Parses the typed message and then the two-byte CRC that follows it, adding both lengths
-		/// to totalLength.
+		/// Parses the typed message and then the two-byte CRC that ends the span, adding both lengths
+		/// to totalLength. The typed message spans every byte before the CRC, whatever the parser
+		/// reads of it.
 		/// </summary>
 		private bool ProcessSingleMessage( ref ReadOnlySpan<byte> span,ref IESeriesRoutedMessage element, ref int totalLength, out Exception ex )
 		{
-			if( !ParseTypedMessage( span, ref element, out var tmLength, out ex ) )
+			if( span.Length < 2 )
+			{
+				ex = FrameBufferSizeOutOfRangeException.Instance;
+				return false;
+			}
+
+			var tmLength = span.Length - 2;
+			if( !ParseTypedMessage( span.Slice( 0, tmLength ), ref element, out _, out ex ) )
 			{
 				return false;
 			}

@@ -3,7 +3,6 @@ using System.Buffers;
 using System.Buffers.Binary;
 using System.Threading.Channels;
 using System.Threading.Tasks;
-using SyveVik.Devices.Cryptography.Device.CryptoAlgorithms.Aes;
 using SyveVik.Devices.Cryptography.Device.Encryption;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Packet;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Packet.Options;
