@@ -204,6 +204,12 @@ namespace SyveVik.Devices.Utility.Pipelines
         }
 
         /// <summary>
+        /// Queues <paramref name="element"/> for the transmit pump.
+        /// </summary>
+        public ValueTask SendAsync(T element, CancellationToken token = default) =>
+            _transmitChannel.Writer.WriteAsync(element, token);
+
+        /// <summary>
         /// Rents a channel: what is written to its Output is sent, and it receives the elements
         /// <paramref name="subscriptionPredicate"/> accepts (all when null). Disposing it ends the rent.
         /// </summary>

@@ -11,11 +11,12 @@ namespace SyveVik.Devices.Utility.Enumerations
     /// <summary>
     /// Base of the class-based enumerations: each value is a static member of the enumeration type
     /// (or of a type nested in it) with a name, the name of the original constant and a numeric id.
-    /// Two values are equal when their ids match and one's type is, or derives from, the other's;
-    /// <see cref="IdEquals"/> compares the ids alone.
+    /// Values are compared by reference: lookups hand back the static instances. Ids need not be
+    /// unique across a type (class codes are per interface); <see cref="IdEquals"/> compares the
+    /// ids alone.
     /// </summary>
     [DataContract]
-    public class Enumeration : IEquatable<Enumeration>
+    public class Enumeration
     {
         private static readonly ConcurrentDictionary<Type, Enumeration[]> _typeMembers =
             new ConcurrentDictionary<Type, Enumeration[]>();
@@ -76,6 +77,20 @@ namespace SyveVik.Devices.Utility.Enumerations
         }
 
         /// <summary>
+        /// Gets the value of <typeparamref name="T"/> with the given name, or null when there is none.
+        /// </summary>
+        public static T FromName<T>(string name) where T : Enumeration, new()
+        {
+            foreach (var member in GetTypeMembers(typeof(T)))
+            {
+                if (member.Name == name && member is T value)
+                    return value;
+            }
+
+            return null;
+        }
+
+        /// <summary>
         /// Caches the values of <typeparamref name="T"/>: its public static fields and properties
         /// of type <typeparamref name="T"/>, its base types' and those of its nested types, followed
         /// by <paramref name="additionalMembers"/> when given. Called from the enumeration's static
@@ -121,33 +136,7 @@ namespace SyveVik.Devices.Utility.Enumerations
         }
 
         /// <inheritdoc />
-        public bool Equals(Enumeration other)
-        {
-            if (other is null)
-                return false;
-
-            if (ReferenceEquals(this, other))
-                return true;
-
-            var type = GetType();
-            var otherType = other.GetType();
-
-            return Id == other.Id && (type.IsAssignableFrom(otherType) || otherType.IsAssignableFrom(type));
-        }
-
-        /// <inheritdoc />
-        public override bool Equals(object obj) => Equals(obj as Enumeration);
-
-        /// <inheritdoc />
-        public override int GetHashCode() => Id.GetHashCode();
-
-        /// <inheritdoc />
         public override string ToString() => Name;
-
-        public static bool operator ==(Enumeration left, Enumeration right) =>
-            left is null ? right is null : left.Equals(right);
-
-        public static bool operator !=(Enumeration left, Enumeration right) => !(left == right);
 
         private sealed class ReferenceComparer : IEqualityComparer<Enumeration>
         {

@@ -36,20 +36,4 @@ namespace SyveVik.Devices.Abstractions.Connections.Features
         /// </summary>
         EndPoint RemoteEndpoint { get; set; }
     }
-
-    /// <summary>
-    /// Keeps the names of the middlewares that are running on a connection.
-    /// </summary>
-    public interface IMiddlewareTaskTrackerFeature
-    {
-        /// <summary>
-        /// Marks <paramref name="name"/> as running until the result is disposed.
-        /// </summary>
-        IDisposable TrackMiddleware(string name);
-
-        /// <summary>
-        /// The names of the running middlewares.
-        /// </summary>
-        IEnumerable<string> ActiveMiddlewares { get; }
-    }
 }
