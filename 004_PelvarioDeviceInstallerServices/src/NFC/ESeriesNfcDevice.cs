@@ -129,6 +129,12 @@ namespace Pelvario.DeviceInstaller.Services.NFC
                 else
                 {
                     Log.Error(exception?.Message);
+
+                    // A reader that consumed nothing cannot frame the rest of the buffer.
+                    if (consumed.Equals(readerSequence.Start))
+                    {
+                        break;
+                    }
                 }
 
                 // The buffer advances by the consumed count whether or not the frame parsed, so a

@@ -12,7 +12,6 @@ using SyveVik.Devices.ESeries.IO.NFC.Tag.ESeries.Abstractions.NFC;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;
 using SyveVik.Devices.ESeries.Messages.Default.Processing;
 using SyveVik.Devices.ESeries.Messaging.Processing;
-using SyveVik.Devices.Utility.Abstractions.Collections;
 using SyveVik.Devices.Utility.Pipelines.Framing;
 using SyveVik.Devices.Utility.Pipelines.Parsing;
 using System.Buffers;
