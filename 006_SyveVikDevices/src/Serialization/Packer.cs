@@ -30,11 +30,13 @@ namespace SyveVik.Devices.Serialization
         {
             get
             {
-                return _size;
+                // The bytes written so far.
+                return (int)(_stream.Position - _start);
             }
         }
         private byte[] _buffer;
         private Stream _stream;
+        private long _start;
         private TSource _source;
         private bool disposeStream = true;
 
@@ -58,11 +60,23 @@ namespace SyveVik.Devices.Serialization
             disposeStream = false;
             _source = source;
             _stream = s;
+            _start = s.CanSeek ? s.Position : 0;
             _size = 0;
             
         }
         public byte[] Pack()
         {           
+            if (_buffer == null)
+            {
+                // The caller's stream: the bytes written since construction are read back, so
+                // the stream must be able to seek and read.
+                var end = _stream.Position;
+                var written = new byte[end - _start];
+                _stream.Position = _start;
+                _stream.ReadExactly(written);
+                return written;
+            }
+
             // The end of the data is the stream position, not the array length. For example, after
             // Add(int) and Add(byte) this returns 5 bytes out of the 4096-byte buffer.
             return _buffer.Take((int)_stream.Position).ToArray();
@@ -93,16 +107,21 @@ namespace SyveVik.Devices.Serialization
             }
             else if (t.IsValueType)
             {
-                // lastly just get the struct's size and process
+                // lastly just get the struct's size and process: its marshalled bytes, as
+                // Marshal.SizeOf counts them.
+                int size = System.Runtime.InteropServices.Marshal.SizeOf(t);
+                var bytes = new byte[size];
+                var ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
                 try
                 {
-                    int size = System.Runtime.InteropServices.Marshal.SizeOf(t);
-                    var ptr = IntPtr.Zero;
                     System.Runtime.InteropServices.Marshal.StructureToPtr(o, ptr, false);
+                    System.Runtime.InteropServices.Marshal.Copy(ptr, bytes, 0, size);
                 }
-                catch(Exception)
-                {                    
-                }                
+                finally
+                {
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+                }
+                _stream.Write(bytes, 0, size);
             }
             else if (t.IsClass)
             {

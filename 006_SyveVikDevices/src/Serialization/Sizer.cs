@@ -29,23 +29,22 @@ namespace SyveVik.Devices.Serialization
         {
             if (t.IsPrimitive)
             {
-                // Every primitive maps to 4 here, whatever its width; for byte that is 1 * 4 = 4.
+                // The widths Packer writes.
                 if (t == typeof(byte))
                 {
-                    // bytes must be padded to 4 bytes due to x86_64 arch alignment considerations                
-                    return sizeof(byte) * 4;
+                    return sizeof(byte);
                 }
                 else if (t == typeof(sbyte))
                 {
-                    return sizeof(sbyte) * 4;
+                    return sizeof(sbyte);
                 }
                 else if (t == typeof(short))
                 {
-                    return 4;
+                    return 2;
                 }
                 else if (t == typeof(ushort))
                 {
-                    return 4;
+                    return 2;
                 }
                 else if (t == typeof(int))
                 {
@@ -57,11 +56,11 @@ namespace SyveVik.Devices.Serialization
                 }
                 else if (t == typeof(long))
                 {
-                    return 4;
+                    return 8;
                 }
                 else if (t == typeof(ulong))
                 {
-                    return 4;
+                    return 8;
                 }
                 else if (t == typeof(float))
                 {
@@ -69,15 +68,15 @@ namespace SyveVik.Devices.Serialization
                 }
                 else if (t == typeof(double))
                 {
-                    return 4;
+                    return 8;
                 }
                 else if (t == typeof(char))
                 {
-                    return 4;
+                    return 1;
                 }
                 else if (t == typeof(bool))
                 {
-                    return sizeof(bool) * 4;
+                    return sizeof(bool);
                 }
             }
             else
@@ -107,9 +106,9 @@ namespace SyveVik.Devices.Serialization
 
             if(o is string s)
             {
-                // Strings are not primitive, so they always come through here. ASCII gives one
-                // byte per character, so "abc" counts 3.
-                return Encoding.ASCII.GetBytes(o as string).Length;
+                // Strings are not primitive, so they always come through here. Packer writes them
+                // as UTF-8, so "abc" counts 3.
+                return Encoding.UTF8.GetBytes(o as string).Length;
             }
             else if(t.IsValueType)
             {

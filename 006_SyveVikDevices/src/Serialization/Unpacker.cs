@@ -94,15 +94,16 @@ namespace SyveVik.Devices.Serialization
             IsDisposed = true;
         }
 
+        /// <summary>
+        /// Reads the member's bytes as Take&lt;T&gt; would, sized by its current value for strings and
+        /// arrays, and leaves the member unchanged.
+        /// </summary>
         public Unpacker<TTarget> Skip<T>(Expression<Func<TTarget, T>> memberToSkip)
         {
             if (!(memberToSkip.Body is MemberExpression memberExp))
                 return this;
 
-            if(typeof(T).IsPrimitive)
-            {
-
-            }
+            ReadMemberValue(memberToSkip);
 
             return this;
         }
@@ -110,9 +111,8 @@ namespace SyveVik.Devices.Serialization
         public Unpacker<TTarget> Skip<T>() where T: struct
         {
             int i = 0;
-            // This is the marshalled size. Marshal.SizeOf<bool>() is 4, while Packer writes one
-            // byte for a bool.
-            int size = System.Runtime.InteropServices.Marshal.SizeOf<T>();
+            // The packed size: Packer's width for a primitive, the marshalled size for a struct.
+            int size = Sizer.GetSize<T>();
             while (i++ < size)
             {
                 // ReadByte returns -1 at the end of the stream instead of throwing, so skipping
@@ -132,18 +132,20 @@ namespace SyveVik.Devices.Serialization
             return this;
         }
 
+        /// <summary>
+        /// Initialises a member from a value read from the stream: the factory is handed a reader
+        /// that takes the next TFactoryParam from the stream (a length, say) and returns the
+        /// member's new value, e.g. <c>read =&gt; new byte[read(target)]</c>. A string or array made
+        /// this way then sizes the Take&lt;T&gt; that fills it.
+        /// </summary>
         public Unpacker<TTarget> Take<T, TFactoryParam>(Expression<Func<TTarget, T>> applyToMember, Expression<Func<Func<TTarget, TFactoryParam>, T>> memberInitializerFactory)
         {
             if (!(applyToMember.Body is MemberExpression memberExp))
                 return this;
 
-            if (!(memberInitializerFactory.Body is MemberExpression newMemberInit))
-                return this;
-
-
-            object newMemberValue = null;
-
             var compiledFactory = memberInitializerFactory.Compile();
+            object newMemberValue = compiledFactory(target => ReadObject<TFactoryParam>());
+
             if(memberExp.Member is PropertyInfo)
             {
                 var origProp = (memberExp.Member as PropertyInfo);
@@ -579,11 +581,12 @@ namespace SyveVik.Devices.Serialization
                 {
                     // Same flags and order as Packer.WriteObject: properties first, then fields,
                     // declared members only.
-                    prop.SetValue(resultObj, ReadObject(prop.PropertyType));
+                    // The member's initial value sizes a string or array member.
+                    prop.SetValue(resultObj, ReadObject(prop.PropertyType, prop.GetValue(resultObj)));
                 }
                 foreach (var field in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
-                    field.SetValue(resultObj, ReadObject(field.FieldType));
+                    field.SetValue(resultObj, ReadObject(field.FieldType, field.GetValue(resultObj)));
                 }
                     return resultObj;
             }
@@ -611,24 +614,39 @@ namespace SyveVik.Devices.Serialization
             }
             else if(t == typeof(string))
             {
-                // No length is available here, so nothing is read and the result is an empty
-                // string.
-                return ReadString(0);
+                // Nothing in the stream gives the length: context does, as a count or as the
+                // current string, whose Length is read as in Take<T>. Without one nothing is read.
+                return ReadString(GetContextLength(context));
             }
             else if(t.IsArray)
             {
-                // Arrays reached this way always read 10 elements, so the writer must have written
-                // exactly 10.
-                return ReadArray(t, 10);
+                // The element count comes from context the same way.
+                return ReadArray(t, GetContextLength(context));
             }
             else if(t.IsClass)
             {
                 return ReadClass(t);
             }
-            // Other value types read nothing and come back as their default; Packer's struct
-            // branch writes no bytes either.
-            return Activator.CreateInstance(t);
+            // Other value types are read back from their marshalled bytes, as Packer writes them.
+            int size = System.Runtime.InteropServices.Marshal.SizeOf(t);
+            var bytes = new byte[size];
+            _stream.ReadExactly(bytes, 0, size);
+            var ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
+            try
+            {
+                System.Runtime.InteropServices.Marshal.Copy(bytes, 0, ptr, size);
+                return System.Runtime.InteropServices.Marshal.PtrToStructure(ptr, t);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+            }
         }
+
+        private static int GetContextLength(object context) =>
+            context is int count ? count :
+            context is string s ? s.Length :
+            context is Array a ? a.Length : 0;
 
         public T ReadObject<T>(object context = null)
         {
@@ -640,6 +658,29 @@ namespace SyveVik.Devices.Serialization
             if (!(applyToMember.Body is MemberExpression memberExp))
                 return this;
 
+            object value = ReadMemberValue(applyToMember);
+
+            if (applyToMember.Body is MemberExpression memberInfo)
+            {
+                if (memberInfo.Member is PropertyInfo)
+                {
+                    var propInf = (memberInfo.Member as PropertyInfo);
+                    // A read-only property is skipped, but its bytes have already been consumed.
+                    if (propInf.CanWrite)
+                        propInf.SetValue(_target, value);
+                }
+                else if (memberInfo.Member is FieldInfo)
+                {
+                    var fieldInf = (memberInfo.Member as FieldInfo);
+                    fieldInf.SetValue(_target, value);
+                }
+            }
+
+            return this;
+        }
+
+        private object ReadMemberValue<T>(Expression<Func<TTarget, T>> applyToMember)
+        {
             object value = null;
             if(typeof(T).IsPrimitive)
             {
@@ -673,23 +714,7 @@ namespace SyveVik.Devices.Serialization
                 value = ReadObject(typeof(T));
             }
 
-            if (applyToMember.Body is MemberExpression memberInfo)
-            {
-                if (memberInfo.Member is PropertyInfo)
-                {
-                    var propInf = (memberInfo.Member as PropertyInfo);
-                    // A read-only property is skipped, but its bytes have already been consumed.
-                    if (propInf.CanWrite)
-                        propInf.SetValue(_target, value);
-                }
-                else if (memberInfo.Member is FieldInfo)
-                {
-                    var fieldInf = (memberInfo.Member as FieldInfo);
-                    fieldInf.SetValue(_target, value);
-                }
-            }
-
-            return this;
+            return value;
         }      
     }
 }
