@@ -7,7 +7,6 @@ using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Enumerations;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Packet.Features;
-using SyveVik.Devices.ESeries.Abstractions.Messages.Status;
 using SyveVik.Devices.ESeries.Abstractions.Processing;
 using SyveVik.Devices.ESeries.Abstractions.Resolver;
 using SyveVik.Devices.Utility.Crypt;
@@ -45,6 +44,35 @@ namespace SyveVik.Devices.ESeries.Connections
             // Frame-size errors mean more bytes are needed: the bytes are kept, nothing is logged or
             // rethrown.
             _pipeExceptionHandlers.Add<FrameBufferSizeOutOfRangeException>(resetToStart: true, log: false, throwException: false);
+        }
+
+        /// <summary>
+        /// Reads routed messages with the frame reader. A stored segment of a segmented message is
+        /// consumed without an element, and reading goes on after it.
+        /// </summary>
+        protected override bool ReadFrame(ReadOnlySequence<byte> readableBuffer, out SequencePosition consumed,
+            out SequencePosition examined, ref IESeriesRoutedMessage element, out Exception ex)
+        {
+            while (_frameReader.ReadFrame(readableBuffer, out consumed, out examined, ref element, out ex)
+                   && ex is PartialMessageConsumedException)
+            {
+                readableBuffer = readableBuffer.Slice(consumed);
+                if (readableBuffer.IsEmpty)
+                {
+                    ex = null;
+                    return false;
+                }
+            }
+
+            return ex == null && element != null;
+        }
+
+        /// <summary>
+        /// Writes routed messages with the frame writer.
+        /// </summary>
+        protected override int WriteFrame(IESeriesRoutedMessage element, IBufferWriter<byte> writer)
+        {
+            return _frameWriter.WriteFrame(element, writer);
         }
 
         protected void InstallContextBase(ConnectionContext context)

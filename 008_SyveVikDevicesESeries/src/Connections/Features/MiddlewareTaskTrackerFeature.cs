@@ -16,7 +16,7 @@ namespace SyveVik.Devices.ESeries.Connections.Features
         /// <summary>
         /// Names of the middlewares now running
         /// </summary>
-        IReadOnlyCollection<string> ActiveMiddlewares { get; }
+        IEnumerable<string> ActiveMiddlewares { get; }
     }
 
     /// <inheritdoc />
@@ -25,7 +25,7 @@ namespace SyveVik.Devices.ESeries.Connections.Features
         private readonly List<string> _active = new List<string>();
 
         /// <inheritdoc />
-        public IReadOnlyCollection<string> ActiveMiddlewares
+        public IEnumerable<string> ActiveMiddlewares
         {
             get { lock (_active) return _active.ToArray(); }
         }

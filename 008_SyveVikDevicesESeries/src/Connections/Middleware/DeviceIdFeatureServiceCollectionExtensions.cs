@@ -2,10 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using SyveVik.Devices.Abstractions.Connections.Features;
-using SyveVik.Devices.ESeries.Abstractions.Connections.Features.Middleware;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Packet.Features;
-using SyveVik.Devices.ESeries.Abstractions.Connections;
-using SyveVik.Devices.ESeries.Abstractions.CustomConfiguration;
 using SyveVik.Devices.ESeries.Application;
 
 namespace SyveVik.Devices.ESeries.Connections.Middleware

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using SyveVik.Devices.Abstractions.Connections;
-using SyveVik.Devices.ESeries.Abstractions.Connections.Features.Middleware;
-using SyveVik.Devices.ESeries.Abstractions.Connections.Features.PipelineApplication;
 using SyveVik.Devices.ESeries.Application;
 using SyveVik.Devices.ESeries.Connections.Features;
 using SyveVik.Devices.ESeries.Services;

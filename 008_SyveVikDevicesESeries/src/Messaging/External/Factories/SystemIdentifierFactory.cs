@@ -1,6 +1,5 @@
 using System.Buffers;
 using SyveVik.Devices.ESeries.Abstractions.Identifiers;
-using SyveVik.Devices.ESeries.Abstractions.Messages.Encryption;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Enumerations;
 
 namespace SyveVik.Devices.ESeries.Messaging.External.Factories
