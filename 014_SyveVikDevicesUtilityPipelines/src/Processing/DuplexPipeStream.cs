@@ -26,6 +26,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Processing
 
         private bool _isDisposed = false;
 
+        private bool _started = false;
+
         private readonly ManualResetEventSlim _disposeWait = new ManualResetEventSlim(false);
         
         private readonly CancellationTokenSource _cts = new CancellationTokenSource();
@@ -79,13 +81,18 @@ namespace SyveVik.Devices.Utility.Pipelines.Processing
 
         public async Task RunAsync(CancellationToken taskToken)
         {
+            _started = true;
+
+            // Abort cancels both loops through the linked token.
+            using var linked = CancellationTokenSource.CreateLinkedTokenSource(taskToken, _cts.Token);
+
             // Both loops run at once. Each status becomes Running only after its task has been
             // created.
-            var rx = ReceiveAsync(taskToken);
+            var rx = ReceiveAsync(linked.Token);
 
             _status.ReceiveStatus = PipeTaskStatus.Running;
 
-            var tx = SendAsync(taskToken);
+            var tx = SendAsync(linked.Token);
 
             _status.SendStatus = PipeTaskStatus.Running;
 
@@ -265,8 +272,10 @@ namespace SyveVik.Devices.Utility.Pipelines.Processing
         {
             if (_isDisposed) return;
 
-            // Blocks until RunAsync has finished both loops, then disposes the stream.
-            _disposeWait.Wait();
+            // Blocks until RunAsync has finished both loops, then disposes the stream; a stream
+            // that never ran has no loops to wait for.
+            if (_started)
+                _disposeWait.Wait();
 
             _isDisposed = true;
             

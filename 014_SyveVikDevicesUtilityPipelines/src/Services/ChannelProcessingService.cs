@@ -52,8 +52,9 @@ namespace SyveVik.Devices.Utility.Pipelines.Services
         /// <param name="element"></param>
         public void WriteToChannel(T element)
         {
-            // Once stopping has begun, new items are dropped without error.
-            if (_cts.IsCancellationRequested) return;
+            // Once stopping has begun, new items are dropped without error; items written before
+            // StartAsync wait in the channel.
+            if (_cts?.IsCancellationRequested == true) return;
 
             _channel.Writer.TryWrite(element);
         }
