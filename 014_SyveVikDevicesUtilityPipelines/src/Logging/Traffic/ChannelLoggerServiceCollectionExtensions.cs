@@ -14,7 +14,11 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
         /// </summary>
         public static IServiceCollection AddChannelLoggerFactory<TUploadHandler>(this IServiceCollection services, IConfiguration configuration = null) where TUploadHandler : class, ITrafficUploader
         {
-            return services.Configure<ChannelLoggerFactoryOptions>(configuration)
+            // Without a configuration the options keep their defaults.
+            if (configuration != null)
+                services.Configure<ChannelLoggerFactoryOptions>(configuration);
+
+            return services.AddOptions()
                 .AddSingleton<ChannelLoggerFactory>()
                 .AddSingleton<IChannelLoggerFactory>(s => s.GetRequiredService<ChannelLoggerFactory>())
                 .AddSingleton<IHostedService>(s => s.GetRequiredService<ChannelLoggerFactory>())
