@@ -80,7 +80,9 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
             Status = _localizationService.FormatString("CommissionNewDevice_Status_Activating", UnitInfo?.SerialNumber);
             try
             {
-                var eSeries = _eSeriesNfcDeviceFactory(await _nfcAdapter.FindAndConnect(cancellationToken));
+                var device = await _nfcAdapter.FindAndConnect(cancellationToken);
+                ESeriesParserFactory.SetVersion(Core.NFC.Models.UnitInfo.Models.GetMessagingVersion(UnitInfo.Model));
+                var eSeries = _eSeriesNfcDeviceFactory(device);
                 var unitInfo = await _deviceService.GetUnitInfo(eSeries, cancellationToken);
                 if (unitInfo?.SerialNumber != UnitInfo?.SerialNumber)
                 {

@@ -108,7 +108,9 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
             Status = _localizationService.GetString("TagScanning_Status_Reading");
             try
             {
-                var eSeries = _eSeriesNfcDeviceFactory(await _nfcAdapter.FindAndConnect(cancellationToken));
+                var device = await _nfcAdapter.FindAndConnect(cancellationToken);
+                ESeriesParserFactory.SetVersion(Core.NFC.Models.UnitInfo.Models.GetMessagingVersion(UnitInfo.Model));
+                var eSeries = _eSeriesNfcDeviceFactory(device);
                 UnitInfo = await _deviceService.GetUnitInfo(eSeries, cancellationToken);
                 var networkInfo = await _deviceService.GetManagerNetworkInfo(eSeries, cancellationToken);
 

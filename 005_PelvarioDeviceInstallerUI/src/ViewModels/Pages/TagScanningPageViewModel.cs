@@ -119,6 +119,10 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
                 }
 
                 Status = _localizationService.GetString("TagScanning_Status_Reading");
+                // E-series units and sensors speak messaging version 1, BogieIQ and WagonIQ version
+                // 2; the serial in the tag's NDEF info tells which before any message is sent.
+                var serialNumber = _eSeriesNfcDeviceFactory(device).ReadNDefInfo().SerialNumber ?? string.Empty;
+                ESeriesParserFactory.SetVersion(UnitInfo.DeviceSerialNumberRegex.IsMatch(serialNumber) || UnitInfo.SensorSerialNumberRegex.IsMatch(serialNumber) ? 1 : 2);
                 var unitInfo = await _deviceService.GetUnitInfo(_eSeriesNfcDeviceFactory(device), cancellationToken);
                 if (unitInfo == null)
                     throw new InvalidOperationException("No unit info");

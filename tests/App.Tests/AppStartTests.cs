@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Nfc.Stub;
+using Pelvario.DeviceInstaller.UI;
+using Pelvario.DeviceInstaller.UI.Pages;
+using Pelvario.DeviceInstaller.UI.PopupsPages;
+using Pelvario.DeviceInstaller.UI.ViewModels.Pages;
+using Phone.Stub;
+using Xamarin.Forms;
+
+namespace App.Tests
+{
+    /// <summary>
+    /// One app on the phone stand-in, started through the app's own container.
+    /// </summary>
+    public class PhoneFixture
+    {
+        public PhoneFixture()
+        {
+            // The database and the phone's stored settings go to a fresh home folder.
+            var home = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            App = Program.Start(SimulatedWorld.Load());
+        }
+
+        public App App { get; }
+
+        public T OnMain<T>(Func<T> function) => Program.MainThread.Invoke(function);
+
+        public void OnMain(Func<Task> function) => Program.MainThread.Invoke(function).GetAwaiter().GetResult();
+    }
+
+    public class AppStartTests : IClassFixture<PhoneFixture>
+    {
+        private readonly PhoneFixture _phone;
+
+        public AppStartTests(PhoneFixture phone) => _phone = phone;
+
+        private NavigationPage Root => (NavigationPage)_phone.App.MainPage;
+
+        [Fact]
+        public void Start_OpensOnTheTagScanningPage_AndReadsAPlacedUnit()
+        {
+            var start = Assert.IsType<GenericPage<TagScanningPage, TagScanningPageViewModel>>(Root.Navigation.NavigationStack[0]);
+            var viewModel = Assert.IsType<TagScanningPageViewModel>(start.RootPage.BindingContext);
+
+            _phone.OnMain(() => { viewModel.OnAppearing(); return Task.CompletedTask; });
+            Program.Nfc.Place("E5AB10001");
+            var until = DateTime.UtcNow.AddSeconds(60);
+            while (viewModel.UnitInfo == null && DateTime.UtcNow < until)
+                Task.Delay(100).Wait();
+
+            Assert.Equal("E5AB10001", viewModel.UnitInfo?.SerialNumber);
+            Assert.Equal("E5", viewModel.UnitInfo.Model);
+        }
+
+        [Fact]
+        public void PushAndPop_ModalFirst_ThenTheStack_ThenToTheRoot()
+        {
+            var app = _phone.App;
+            _phone.OnMain(app.PushCommissionNewDevice);
+            _phone.OnMain(app.PushDeviceConfiguration);
+            Assert.IsType<GenericPage<CommissionNewDevicePage, CommissionNewDevicePageViewModel>>(Root.Navigation.NavigationStack[1]);
+            Assert.IsType<GenericPage<DeviceConfigurationPage, DeviceConfigurationPageViewModel>>(Root.Navigation.NavigationStack[2]);
+
+            _phone.OnMain(() => Root.Navigation.PushModalAsync(new ContentPage()));
+            _phone.OnMain(app.PopTopPage);
+            Assert.Empty(Root.Navigation.ModalStack);
+            Assert.Equal(3, Root.Navigation.NavigationStack.Count);
+
+            _phone.OnMain(app.PopTopPage);
+            Assert.Equal(2, Root.Navigation.NavigationStack.Count);
+
+            _phone.OnMain(app.PushDeviceConfiguration);
+            _phone.OnMain(app.PopToRoot);
+            Assert.IsType<GenericPage<TagScanningPage, TagScanningPageViewModel>>(Assert.Single(Root.Navigation.NavigationStack));
+        }
+
+        [Fact]
+        public void ResetDevicePopup_IsRefusedWithoutAPopupService_AndShownThroughIt()
+        {
+            var app = _phone.App;
+            Assert.Throws<Exception>(() => app.PushResetDevicePopup());
+
+            var popups = new RecordingPopupService();
+            app.SetPopupService(popups);
+            app.PushResetDevicePopup();
+            Assert.Equal("DEVICE RESET", popups.Title);
+        }
+
+        private class RecordingPopupService : IPopupService
+        {
+            public string Title { get; private set; }
+
+            public void DisplayAlert(string title, string message) => Title = title;
+        }
+    }
+}
