@@ -23,6 +23,7 @@ namespace App.Tests
             var home = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
             App = Program.Start(SimulatedWorld.Load());
         }
 
