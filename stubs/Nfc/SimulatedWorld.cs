@@ -343,11 +343,11 @@ namespace Nfc.Stub
             var readings = new List<ESeriesMap>();
 
             if (sensor.TemperatureCelsius.HasValue)
-                readings.Add(new ESeriesMap(MessageMapKey.TemperatureCelsius, Map(MessageMapKey.InThreshold, MessageValueType.Float32, new ESeriesFloat32(sensor.TemperatureCelsius.Value))));
+                readings.Add(new ESeriesMap(MessageMapKey.TemperatureCelsius, Map(MessageMapKey.InThreshold, MessageValueType.Float, new ESeriesFloat32(sensor.TemperatureCelsius.Value))));
             if (sensor.InternalTemperatureCelsius.HasValue)
-                readings.Add(new ESeriesMap(MessageMapKey.InternalTemperatureCelsius, Typed(MessageValueType.Float32, new ESeriesFloat32(sensor.InternalTemperatureCelsius.Value))));
+                readings.Add(new ESeriesMap(MessageMapKey.InternalTemperatureCelsius, Typed(MessageValueType.Float, new ESeriesFloat32(sensor.InternalTemperatureCelsius.Value))));
             if (sensor.Kilograms.HasValue)
-                readings.Add(new ESeriesMap(MessageMapKey.Kilograms, Map(MessageMapKey.InThreshold, MessageValueType.Float32, new ESeriesFloat32(sensor.Kilograms.Value))));
+                readings.Add(new ESeriesMap(MessageMapKey.Kilograms, Map(MessageMapKey.InThreshold, MessageValueType.Float, new ESeriesFloat32(sensor.Kilograms.Value))));
 
             return new ESeriesTypedMessage(MessageValueType.Array, Array(MessageValueType.Map, readings));
         }
