@@ -12,7 +12,12 @@ namespace Pelvario.DeviceInstaller.Services.Auth
         protected abstract string Domain { get; }
         public abstract string Tenant { get; }
         public abstract string ClientId { get; }
-        public string Authority => $"https://{Instance}/{Domain}/{PolicyName}/oauth2/v2.0/token";
+        public string Authority => $"{Scheme}://{Instance}/{Domain}/{PolicyName}/oauth2/v2.0/token";
+
+        /// <summary>
+        /// Every environment's authority is reached over HTTPS; Local takes the scheme of its setting.
+        /// </summary>
+        protected virtual string Scheme => "https";
 
         /// <summary>
         /// Environments may override the policy; none here do.
@@ -64,6 +69,23 @@ namespace Pelvario.DeviceInstaller.Services.Auth
             {
                 "https://directorystage.example/installer-app/user_impersonation"
         });
+        }
+
+        /// <summary>
+        /// Dev's directory, client and scopes at a host given by a setting (AppSettings.AuthHost, a URL
+        /// such as the back end's stand-in on this machine), with that URL's scheme and port.
+        /// </summary>
+        public class Local : Dev
+        {
+            private readonly System.Uri _host;
+
+            public Local(string host)
+            {
+                _host = new System.Uri(host);
+            }
+
+            protected override string Scheme => _host.Scheme;
+            protected override string Instance => _host.Authority;
         }
 
         public class Prod : AuthConfig

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading;
 
 namespace Pelvario.DeviceInstaller.Services.Data.Resources
@@ -25,5 +26,12 @@ namespace Pelvario.DeviceInstaller.Services.Data.Resources
         /// Returns <c>true</c> if the next page request was made; otherwise <c>false</c>.
         /// </returns>
         bool LoadNextPage(CancellationToken cancellationToken = default);
+    }
+
+    /// <summary>
+    /// A paged resource whose Data is every item loaded so far.
+    /// </summary>
+    public interface IPagedResource<T> : IPagedResource, IResource<IEnumerable<T>>
+    {
     }
 }

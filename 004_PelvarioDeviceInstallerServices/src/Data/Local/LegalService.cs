@@ -1,0 +1,23 @@
+using System;
+using Pelvario.DeviceInstaller.Services.AppSettingsConfig;
+
+namespace Pelvario.DeviceInstaller.Services.Data.Local
+{
+    /// <summary>
+    /// The app's legal documents, under the legal base address of its settings.
+    /// </summary>
+    public class LegalService : BaseLegalService
+    {
+        private readonly Uri _baseAddress;
+
+        public LegalService(ILocalizationService localizationService, IPreferences preferences, AppSettings settings)
+            : base(localizationService, preferences)
+        {
+            _baseAddress = new Uri(settings.LegalBaseAddress.TrimEnd('/') + "/");
+        }
+
+        protected override string IOSEulaLink => new Uri(_baseAddress, "legal/eula-ios").ToString();
+        protected override string AndroidEulaLink => new Uri(_baseAddress, "legal/eula-android").ToString();
+        public override string OpenSourceAttributionsLink => new Uri(_baseAddress, "legal/attributions").ToString();
+    }
+}
