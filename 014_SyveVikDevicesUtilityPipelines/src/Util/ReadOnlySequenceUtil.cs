@@ -12,7 +12,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Util
         /// The bytes of <paramref name="sequence"/> as one span: the first segment itself when
         /// there is only one, else a copy.
         /// </summary>
-        public static ReadOnlySpan<byte> ToSpan(this in ReadOnlySequence<byte> sequence) =>
+        public static ReadOnlySpan<byte> ToSpan(this ReadOnlySequence<byte> sequence) =>
             sequence.IsSingleSegment ? sequence.FirstSpan : sequence.ToArray();
     }
 }
