@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Xamarin.Forms;
 
 
 namespace Pelvario.DeviceInstaller.UI.Values {
@@ -32,7 +33,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
                 Label_Heading.Style = FindStyle("Label_Heading");
                 StackLayout_PageContent.Children.Add(Label_Heading);
 
-                Label_Body.SetBinding(Xamarin.Forms.Label.TextProperty, "Body");
+                Label_Body.SetBinding(Xamarin.Forms.Label.FormattedTextProperty, "Body");
                 StackLayout_PageContent.Children.Add(Label_Body);
 
                 Frame_Result.Padding = new Xamarin.Forms.Thickness(15D);
@@ -76,9 +77,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
 
             /// <summary>
             /// Each entry of parentValues is checked in order and the first match wins;
-            /// Application.Current resources are only a fallback. A provider is read only when
-            /// IsResourcesCreated is true, so the lookup never forces an empty Resources dictionary
-            /// into being.
+            /// Application.Current resources are only a fallback.
             /// </summary>
             private global::Xamarin.Forms.Style FindStyle(string key) {
                 object value;
@@ -86,7 +85,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
                     foreach (object parent in parentValues) {
                         if (parent is global::Xamarin.Forms.ResourceDictionary dictionary && dictionary.TryGetValue(key, out value))
                             return (global::Xamarin.Forms.Style)value;
-                        if (parent is global::Xamarin.Forms.IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out value))
+                        if (parent is global::Xamarin.Forms.VisualElement element && element.Resources.TryGetValue(key, out value))
                             return (global::Xamarin.Forms.Style)value;
                     }
                 }

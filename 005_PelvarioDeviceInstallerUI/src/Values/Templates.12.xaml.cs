@@ -6,7 +6,6 @@ namespace Pelvario.DeviceInstaller.UI.Values
     /// <summary>
     ///     Code behind of <see cref="Templates" />.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Templates : ResourceDictionary
     {
         /// <summary>
@@ -27,7 +26,7 @@ namespace Pelvario.DeviceInstaller.UI.Values
             heading.SetBinding(Label.TextProperty, "Heading");
 
             var body = new Label();
-            body.SetBinding(Label.TextProperty, "Body");
+            body.SetBinding(Label.FormattedTextProperty, "Body");
 
             var result = new Label { Style = GetStyle("Label_Result") };
             result.SetBinding(Label.TextProperty, "Result");

@@ -3,21 +3,11 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelvario.DeviceInstaller.UI.Values
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Templates : ResourceDictionary
 	{
-		#region Constructors
-
-		public Templates()
-		{
-			InitializeComponent();
-		}
-
-		#endregion
-
 		#region Methods
 
-		private object CreatePageLayout()
+		private object CreateActivateDevicePageLayout()
 		{
 			// Each cast throws if the resource under that key is not a Style.
 			var container = new StackLayout { Style = (Style)FindResource("StackLayout_PageContainer") };
@@ -28,7 +18,7 @@ namespace Pelvario.DeviceInstaller.UI.Values
 			content.Children.Add(heading);
 
 			var body = new Label();
-			body.SetBinding(Label.TextProperty, "Body");
+			body.SetBinding(Label.FormattedTextProperty, "Body");
 			content.Children.Add(body);
 
 			var image = new Image

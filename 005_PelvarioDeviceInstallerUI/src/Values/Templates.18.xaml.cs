@@ -33,7 +33,7 @@ namespace Pelvario.DeviceInstaller.UI.Values
                 pageContent.Children.Add(heading);
 
                 var body = new Label();
-                body.SetBinding(Label.TextProperty, "Body");
+                body.SetBinding(Label.FormattedTextProperty, "Body");
                 pageContent.Children.Add(body);
 
                 // FillAndExpand lets the readings frame take the leftover height of pageContent.

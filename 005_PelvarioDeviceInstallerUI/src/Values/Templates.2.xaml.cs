@@ -25,7 +25,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
                 pageContent.Children.Add(headingLabel);
 
                 var bodyLabel = new Label();
-                bodyLabel.SetBinding(Label.TextProperty, "Body");
+                bodyLabel.SetBinding(Label.FormattedTextProperty, "Body");
                 pageContent.Children.Add(bodyLabel);
 
                 var imageContainer = new ContentView();
@@ -39,6 +39,10 @@ namespace Pelvario.DeviceInstaller.UI.Values {
                 image.HorizontalOptions = LayoutOptions.Center;
                 imageContainer.Content = image;
                 pageContent.Children.Add(imageContainer);
+
+                var bottomWarning = new Label();
+                bottomWarning.SetBinding(Label.FormattedTextProperty, "BottomWarning");
+                pageContent.Children.Add(bottomWarning);
 
                 var progressLayout = new StackLayout();
                 progressLayout.Style = FindStyle("StackLayout_Progress");

@@ -35,7 +35,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
                 pageContent.Children.Add(headingLabel);
 
                 global::Xamarin.Forms.Label bodyLabel = new global::Xamarin.Forms.Label();
-                bodyLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("Body"));
+                bodyLabel.SetBinding(global::Xamarin.Forms.Label.FormattedTextProperty, new global::Xamarin.Forms.Binding("Body"));
                 pageContent.Children.Add(bodyLabel);
 
                 global::Xamarin.Forms.ContentView contentView = new global::Xamarin.Forms.ContentView {

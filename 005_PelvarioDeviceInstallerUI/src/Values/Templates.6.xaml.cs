@@ -27,7 +27,7 @@ namespace Pelvario.DeviceInstaller.UI.Values
 				pageContent.Children.Add(headingLabel);
 
 				var bodyLabel = new Label();
-				bodyLabel.SetBinding(Label.TextProperty, "Body");
+				bodyLabel.SetBinding(Label.FormattedTextProperty, "Body");
 				pageContent.Children.Add(bodyLabel);
 
 				var imageLayout = new StackLayout();
@@ -97,12 +97,10 @@ namespace Pelvario.DeviceInstaller.UI.Values
 				foreach (var parent in parentValues)
 				{
 					ResourceDictionary resources = null;
-					// A provider is skipped until IsResourcesCreated is true, so checking it never
-					// forces a Resources dictionary to be created.
 					if (parent is ResourceDictionary dictionary)
 						resources = dictionary;
-					else if (parent is IResourcesProvider provider && provider.IsResourcesCreated)
-						resources = provider.Resources;
+					else if (parent is VisualElement element)
+						resources = element.Resources;
 
 					if (resources != null && resources.TryGetValue(key, out var value))
 						return (Style)value;

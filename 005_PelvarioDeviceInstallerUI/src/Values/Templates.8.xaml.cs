@@ -5,7 +5,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
 
 	public partial class Templates : global::Xamarin.Forms.ResourceDictionary {
 
-		private sealed partial class StepPageTemplate {
+		private sealed partial class AnimationStepTemplate {
 
 			/// <summary>
 			/// Builds the step page from bindings only, so one template serves every step. Children

@@ -3,8 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelvario.DeviceInstaller.UI.Values
 {
-    [XamlFilePath("Values\\Templates.xaml")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Templates : ResourceDictionary
     {
         /// <summary>

@@ -17,6 +17,7 @@ using Serilog;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Accounts
 {

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Pelvario.DeviceInstaller.Services;
-using Pelvario.DeviceInstaller.UI.Pages.Base;
+using Pelvario.DeviceInstaller.UI.Models;
 using Pelvario.DeviceInstaller.UI.ViewModels.Devices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -80,7 +80,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 
                 // Below High the confirm button and validation frame stay visible, so the entry
                 // gets focus with the cursor at the end for correcting the ID.
-                if (ViewModel.ConfidenceLevel < CaptureAssetIdViewModel.CaptureAssetIdConfidenceLevel.High)
+                if (ViewModel.ConfidenceLevel < Values.Enums.ConfidenceLevel.High)
                 {
                     // A null Text puts the cursor at 0.
                     _entry.CursorPosition = _entry.Text?.Length ?? 0;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeviceDetailPage : BasePage
     {
         /// <summary>

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices {
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeviceDetailPage : BasePage {
 
         public DeviceDetailPage(DeviceDetailViewModel.Factory viewModelFactory,

@@ -1,5 +1,4 @@
 using Pelvario.DeviceInstaller.Core.Entities;
-using Pelvario.DeviceInstaller.Core.Extensions;
 using Pelvario.DeviceInstaller.Core.Models;
 using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.Services.Data.Resources;
@@ -20,6 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 {
@@ -70,10 +70,11 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
             RemoveSensor = commandFactory.Create<Sensor>(OnRemoveSensor);
 
             InitializeComponent();
+            _sensors.ItemTemplate = new DataTemplate(CreateSensorItemView);
 
             // The same instance serves as the binding context and as the source of Error events,
             // which are turned into toasts.
-            BindingContext = ViewModel = viewModelFactory(serialNumber, model, location, side);
+            BindingContext = ViewModel = viewModelFactory(serialNumber, model, lastReportedIn, location, side);
             ViewModel.Error += ViewModel_Error;
         }
 

@@ -9,7 +9,6 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 	using Pelvario.DeviceInstaller.Services.Data;
 	using Pelvario.DeviceInstaller.Services.Data.Remote;
 	using Pelvario.DeviceInstaller.Services.Data.Resources;
-	using Pelvario.DeviceInstaller.UI.Analytics;
 	using Pelvario.DeviceInstaller.UI.Commands;
 	using Pelvario.DeviceInstaller.UI.Models;
 	using Pelvario.DeviceInstaller.UI.Services;
@@ -159,7 +158,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 		internal static async Task<string> NavigateTo_ScanBarcode(INavigation navigation, ScanBarcodePage.Factory pageFactory)
 		{
 			// The scanner validates codes as device serial numbers.
-			var page = pageFactory(ViewModels.Devices.SerialNumberValidation.Device);
+			var page = pageFactory(ViewModels.Devices.SerialNumberValidation.DeviceSerial);
 			await navigation.PushModalAsync(page);
 			return await page.Task;
 		}

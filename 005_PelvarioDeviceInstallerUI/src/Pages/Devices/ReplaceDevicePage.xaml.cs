@@ -129,7 +129,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 
         internal static async Task<bool> ConfirmDiscardChanges(
             IPopupNavigation popupNavigation,
-            Services.ILocalizationService localizationService,
+            DeviceInstaller.Services.ILocalizationService localizationService,
             ConfirmPopupPage.Factory confirmPopupFactory)
         {
             var popup = confirmPopupFactory.Invoke();
@@ -144,7 +144,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
         internal static Task<bool> ConfirmDiscardChanges() =>
             ConfirmDiscardChanges(
                 DependencyService.Resolve<IPopupNavigation>(),
-                DependencyService.Resolve<Services.ILocalizationService>(),
+                DependencyService.Resolve<DeviceInstaller.Services.ILocalizationService>(),
                 DependencyService.Resolve<ConfirmPopupPage.Factory>());
 
         public delegate ReplaceDevicePage Factory(string serialNumber, string model);

@@ -6,8 +6,6 @@ using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.Services.Data.Local;
 using Pelvario.DeviceInstaller.UI.Commands;
 using Pelvario.DeviceInstaller.UI.Converters;
-using Pelvario.DeviceInstaller.UI.Models.Operations;
-using Pelvario.DeviceInstaller.UI.Models.Sensors;
 using Pelvario.DeviceInstaller.UI.Models.Workflows;
 using Pelvario.DeviceInstaller.UI.Pages.Popups;
 using Pelvario.DeviceInstaller.UI.Pages.Sensors;
@@ -105,11 +103,13 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
                     BackgroundImageSource = null;
                 }
 
-                // ReplaceDevice returns to the navigation root. NavigateBackToAdvancedOptions pops
-                // one page. The two completion states pop two pages.
+                // ReplaceDevice returns to the navigation root and opens the replace-device page.
+                // NavigateBackToAdvancedOptions pops one page. The two completion states pop two
+                // pages.
                 if (ViewModel.State == RunDiagnosticsDeviceWorkflowStep.ReplaceDevice)
                 {
                     await Navigation.PopToRootAsync();
+                    await DependencyService.Resolve<INavigation>().PushAsync(DependencyService.Resolve<ReplaceDevicePage.Factory>()(_serialNumber, _model));
                 }
 
                 if (ViewModel.State == RunDiagnosticsDeviceWorkflowStep.NavigateBackToAdvancedOptions)

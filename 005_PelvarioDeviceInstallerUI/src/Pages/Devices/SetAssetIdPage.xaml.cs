@@ -8,7 +8,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using DelegateCommand = Pelvario.DeviceInstaller.UI.Commands.DelegateCommand;
 using ICommand = Pelvario.DeviceInstaller.UI.Commands.ICommand;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices

@@ -5,7 +5,6 @@ using Pelvario.DeviceInstaller.UI.Commands;
 using Pelvario.DeviceInstaller.UI.Models.Workflows;
 using Pelvario.DeviceInstaller.UI.Pages.Devices;
 using Pelvario.DeviceInstaller.UI.Pages.Popups;
-using Pelvario.DeviceInstaller.UI.Pages.Workflows;
 using Pelvario.DeviceInstaller.UI.Services;
 using Pelvario.DeviceInstaller.UI.ViewModels.Devices;
 using Pelvario.DeviceInstaller.UI.ViewModels.Sensors;
@@ -272,9 +271,9 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 			addStep_ConfigureDevice.SetBinding(AnimationWorkflowStep.StatusProperty,     nameof(ViewModel.CurrentStepStatus));
 			addStep_ConfigureDevice.SetBinding(AnimationWorkflowStep.ProgressProperty,   nameof(ViewModel.CurrentStepProgress));
 
-			// ConfiguredSensor and ResetSensor both map to the same configure-device step, so the
-			// device is configured the same way whether the sensor was configured or reset.
-			// ResetingSensor is the only state that shows the reset step.
+			// A reset sensor returns to ConfiguredSensor, so the device is configured the same way
+			// whether the sensor was configured or reset. ResetingSensor is the only state that
+			// shows the reset step.
 			return new Dictionary<AddSensorWorkflowState, BaseWorkflowStep>
 			{
 				{ AddSensorWorkflowState.ActivatingDevice,  addStep_Activate          },
@@ -282,7 +281,6 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 				{ AddSensorWorkflowState.SelectedSensor,    addStep_PrepareDevice     },
 				{ AddSensorWorkflowState.PreparedDevice,    addStep_ConfigureSensor   },
 				{ AddSensorWorkflowState.ConfiguredSensor,  addStep_ConfigureDevice   },
-				{ AddSensorWorkflowState.ResetSensor,  addStep_ConfigureDevice   },
 				{ AddSensorWorkflowState.ResetingSensor,  addStep_ResetSensor   },
 			};
 		}

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Pelvario.DeviceInstaller.Core.NFC.Models;
-using Pelvario.DeviceInstaller.Core.NFC.Models.UnitInfo;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -111,11 +110,11 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 						var serialNumber = parameters[1];
 						NetworkElement networkElement;
 
-						if(Models.IsDevice(model))
+						if(UnitInfo.Models.IsDevice(model))
 						{
 							// A later device line replaces an earlier one, while sensor lines all
 							// accumulate, duplicates included.
-							networkComposition.Device = networkElement = new NetworkElement.Device
+							networkElement = networkComposition.Device = new NetworkElement.Device
 							                                             {
 								                                             Model = model,SerialNumber = serialNumber
 							                                             };

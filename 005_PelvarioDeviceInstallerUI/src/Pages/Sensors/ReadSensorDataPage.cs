@@ -1,10 +1,9 @@
 using Pelvario.DeviceInstaller.Core.Models;
-using Pelvario.DeviceInstaller.Core.Resources;
+using Pelvario.DeviceInstaller.UI.Values;
 using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.Services.Data.Repositories;
 using Pelvario.DeviceInstaller.UI.Commands;
 using Pelvario.DeviceInstaller.UI.Models.Workflows;
-using Pelvario.DeviceInstaller.UI.Pages.Base;
 using Pelvario.DeviceInstaller.UI.Pages.Popups;
 using Pelvario.DeviceInstaller.UI.ViewModels.Sensors;
 using Rg.Plugins.Popup.Contracts;

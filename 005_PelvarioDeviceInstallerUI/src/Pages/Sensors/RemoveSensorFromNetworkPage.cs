@@ -1,7 +1,6 @@
 using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.UI.Commands;
 using Pelvario.DeviceInstaller.UI.Models.Workflows;
-using Pelvario.DeviceInstaller.UI.Pages.Base;
 using Pelvario.DeviceInstaller.UI.Pages.Popups;
 using Pelvario.DeviceInstaller.UI.ViewModels.Devices;
 using Pelvario.DeviceInstaller.UI.ViewModels.Sensors;
@@ -41,7 +40,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
         {
             _navigation = navigation;
 
-            Title = localizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Title));
+            Title = localizationService.GetString(nameof(Values.Strings.RemoveSensor_Title));
             Steps = CreateSteps(localizationService);
 
             Carousel.ItemsSource = Steps.Values;
@@ -57,10 +56,10 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
         {
             confirmPopupPage = new ConfirmPopupPage(PopupNavigation)
             {
-                Heading = LocalizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Popup_Discard_Heading)),
-                Body = LocalizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Popup_Discard_Body)),
-                CancelButton = LocalizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Popup_Discard_Button_No)),
-                ConfirmButton = LocalizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Popup_Discard_Button_Yes)),
+                Heading = LocalizationService.GetString(nameof(Values.Strings.RemoveSensor_Popup_Discard_Heading)),
+                Body = LocalizationService.GetString(nameof(Values.Strings.RemoveSensor_Popup_Discard_Body)),
+                CancelButton = LocalizationService.GetString(nameof(Values.Strings.RemoveSensor_Popup_Discard_Button_No)),
+                ConfirmButton = LocalizationService.GetString(nameof(Values.Strings.RemoveSensor_Popup_Discard_Button_Yes)),
             };
 
             // This relies on the enum order. Every state declared before ConfiguredDevice asks
@@ -112,7 +111,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
         {
             var findSensorStep = new AnimationWorkflowStep()
             {
-                PrimaryButtonText = localizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Button_FindSensor)),
+                PrimaryButtonText = localizationService.GetString(nameof(Values.Strings.RemoveSensor_Button_FindSensor)),
                 AnimationSource = "sensor.json",
             };
 
@@ -127,7 +126,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 
             var foundSensorStep = new AnimationWorkflowStep()
             {
-                PrimaryButtonText = localizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Button_ConfigureDevice)),
+                PrimaryButtonText = localizationService.GetString(nameof(Values.Strings.RemoveSensor_Button_ConfigureDevice)),
                 AnimationSource = "e5_nfc.json",
             };
 
@@ -140,9 +139,9 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 
             var configureDeviceStep = new AnimationWorkflowStep()
             {
-                Heading = localizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Heading_DeactivateSensor)),
-                Body = localizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Body_DeactivateSensor)),
-                PrimaryButtonText = localizationService.GetString(nameof(Core.Resources.Strings.RemoveSensor_Button_DeactivateSensor)),
+                Heading = localizationService.GetString(nameof(Values.Strings.RemoveSensor_Heading_DeactivateSensor)),
+                Body = localizationService.GetString(nameof(Values.Strings.RemoveSensor_Body_DeactivateSensor)),
+                PrimaryButtonText = localizationService.GetString(nameof(Values.Strings.RemoveSensor_Button_DeactivateSensor)),
                 AnimationSource = "sensor.json",
             };
 

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Sensors {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SensorDetailPage : ContentPage {
         /// <summary>
         /// Builds the page in code. _root is set first because the no-readings tap uses it as its
@@ -86,7 +85,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors {
             var readingsView = new RepeaterView { Style = Resource<Style>("LineItems_StackLayout") };
             readingsView.SetBinding(VisualElement.IsVisibleProperty, new Binding("SensorReadings", converter: Resource<IValueConverter>("Converter_CollectionAny")));
             readingsView.SetBinding(RepeaterView.ItemsSourceProperty, "SensorReadings");
-            readingsView.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(CreateSensorReadingView));
+            readingsView.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(LoadSensorReadingTemplate));
             itemsStack.Children.Add(readingsView);
 
             // No readings

@@ -4,8 +4,6 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors {
     using Pelvario.DeviceInstaller.UI.Effects;
     
     
-    [Xamarin.Forms.Xaml.XamlFilePathAttribute("Pages\\Sensors\\SensorDetailPage.xaml")]
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class SensorDetailPage : Xamarin.Forms.ContentPage {
         
         /// <summary>

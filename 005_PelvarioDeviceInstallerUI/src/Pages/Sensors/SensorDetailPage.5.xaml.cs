@@ -1,8 +1,6 @@
 using Pelvario.DeviceInstaller.Core.Entities;
 using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.UI.Extensions;
-using Pelvario.DeviceInstaller.UI.Models.Menus;
-using Pelvario.DeviceInstaller.UI.Pages.Helppages;
 using Pelvario.DeviceInstaller.UI.Pages.Sensors;
 using Pelvario.DeviceInstaller.UI.Views;
 using Xamarin.Forms;

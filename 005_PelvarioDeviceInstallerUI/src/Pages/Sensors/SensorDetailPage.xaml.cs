@@ -17,10 +17,10 @@ using System.Collections.Generic;
 namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages\\Sensors\\SensorDetailPage.xaml")]
     public partial class SensorDetailPage : ContentPage
     {
         private readonly Sensor _sensor;
+        private Page _root;
         private readonly IPopupNavigation _popupNavigation;
 
         public SensorDetailViewModel ViewModel { get; }

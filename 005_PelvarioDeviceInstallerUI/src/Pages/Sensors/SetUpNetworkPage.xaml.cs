@@ -1,12 +1,8 @@
-using Pelvario.DeviceInstaller.Core.Enumerations;
 using Pelvario.DeviceInstaller.Core.NFC.Models;
 using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.UI.Commands;
-using Pelvario.DeviceInstaller.UI.Models.Configuration;
 using Pelvario.DeviceInstaller.UI.Models.Workflows;
-using Pelvario.DeviceInstaller.UI.Pages.Helppages;
 using Pelvario.DeviceInstaller.UI.Pages.Popups;
-using Pelvario.DeviceInstaller.UI.ViewModels.Network;
 using Pelvario.DeviceInstaller.UI.ViewModels.Sensors;
 using SyveVik.Devices.ESeries.Enumerations.Default;
 using Microsoft.Extensions.DependencyInjection;
