@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml.Linq;
-using SyveVik.Devices.ESeries.Abstractions.MessageHandling;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Abstractions.Resolver;
 using SyveVik.Devices.ESeries.Messages.Default.Values;

@@ -74,13 +74,22 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Values
         {
             var value = (List<ESeriesMessage>)_value;
 
-            // Only a non-empty list takes the given element type.
+            // Only a non-empty list takes the given element type. An empty one is marked with
+            // InvalidMessageType.Default, as in the constructor above.
             if (value.Any())
             {
                 ElementType = elementType;
             }
+            else
+            {
+                ElementType = InvalidMessageType.Default;
+            }
 
             Length = (ushort)value.Count;
+        }
+
+        public ESeriesArray(Enumeration elementType, params ESeriesMessage[] values) : this(elementType, (IEnumerable<ESeriesMessage>)values)
+        {
         }
 
         /// <summary>

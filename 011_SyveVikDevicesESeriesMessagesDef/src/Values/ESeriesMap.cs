@@ -35,19 +35,19 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Values
             Key = UnknownName.FromZero;
         }
 
-        public ESeriesMap(ushort key, ESeriesTypedMessage msg)
+        public ESeriesMap(ushort key, ESeriesTypedMessage value)
         {
             NumericKey = key;
-            // Copies the Type and Message references from msg. The msg object itself is not kept.
-            Type = msg.Type;
-            Message = msg.Message;
+            // Copies the Type and Message references from value. The value object itself is not kept.
+            Type = value.Type;
+            Message = value.Message;
         }
 
-        public ESeriesMap(Enumeration key, ESeriesTypedMessage msg)
+        public ESeriesMap(Enumeration key, ESeriesTypedMessage value)
         {
             Key = key;
-            Type = msg.Type;
-            Message = msg.Message;
+            Type = value.Type;
+            Message = value.Message;
         }
 
         public TMessageMapKey GetKey<TMessageMapKey>() where TMessageMapKey : Enumeration, new() =>

@@ -5,16 +5,19 @@ using System.Text.Json;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Enumerations;
+using SyveVik.Devices.ESeries.Abstractions.Messages.Headers;
 using SyveVik.Devices.ESeries.Abstractions.Resolver;
 using SyveVik.Devices.ESeries.Messages.Default.Values;
+using SyveVik.Devices.Utility.Enumerations;
 using SyveVik.Devices.Utility.Pipelines.Util;
 
 namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Json;
 
 /// <summary>
-/// Builds a routed message from UTF-8 JSON. Top-level properties fill the headers. A property
-/// nested deeper becomes the typed content, and only the last such property is kept because each
-/// one replaces _rootMessage.
+/// Builds a routed message from the UTF-8 JSON that <see cref="ESeriesRoutedMessageJsonWriter"/>
+/// writes. Top-level properties fill the headers. A property nested deeper (in "content") becomes
+/// the typed content, and only the last such property is kept because each one replaces
+/// _rootMessage.
 /// </summary>
 public class ESeriesRoutedMessageJsonReader
 {
@@ -32,10 +35,28 @@ public class ESeriesRoutedMessageJsonReader
         _messageResolver = messageResolver;
     }
 
+    /// <summary>
+    /// Reads one message, of the version the routed-message factory creates; false when the JSON
+    /// does not parse.
+    /// </summary>
     public bool TryRead(ReadOnlySpan<byte> jsonData, out IESeriesRoutedMessage message)
     {
         message = default;
-        return false;
+        _message = ESeriesRoutedMessageFactory.Create();
+        _rootMessage = null;
+
+        try
+        {
+            var reader = new Utf8JsonReader(jsonData);
+            ReadInternal(ref reader);
+        }
+        catch (Exception)
+        {
+            return false;
+        }
+
+        message = _message;
+        return true;
     }
 
     /// <summary>
@@ -70,30 +91,115 @@ public class ESeriesRoutedMessageJsonReader
 
     private void HandleRootProperty(ref Utf8JsonReader reader, string propertyName)
     {
-        // Moves from the property name onto its value. For an object or array value, only the
-        // opening token is consumed here and the rest is left to the caller's loop.
+        // Moves from the property name onto its value. The timestamp and metadata objects are read
+        // whole here; for "content" only the opening token is consumed and the rest is left to the
+        // caller's loop.
         reader.Read();
+        var header = _message.MessageHeader;
+        var v2 = _message as ESeriesRoutedMessageV2;
+        var names = _enumResolver.NameResolver;
+        var numerals = _enumResolver.NumeralResolver;
         switch (propertyName)
         {
-            case "DeviceId":
+            case "deviceId":
                 _message.ServerHeader.DeviceId = reader.GetString();
                 break;
-            case "Timestamp":
-                _message.ServerHeader.ServerTime = reader.GetDateTimeOffset();
+            case "serverTimestamp":
+                _message.ServerHeader.ServerTime = DateTimeOffset.FromUnixTimeMilliseconds(ReadUtcMs(ref reader));
                 break;
-            case "DeviceTimestamp":
-                _message.DeviceTimestamp = reader.GetUInt64();
+            case "deviceTimestamp":
+                _message.DeviceTimestamp = (ulong)ReadUtcMs(ref reader);
                 break;
-            case "Type":
-                _message.MessageHeader.MessageType = _enumResolver.NameResolver.GetMessageType(reader.GetString());
+            case "metadata":
+                ReadMetadata(ref reader);
                 break;
-            // These names are recognized, but their values are dropped.
-            case "DeviceIdentifier":
+            case "locationPrefix":
+                header.LocationPrefix = ReadEnum(ref reader, names.GetLocationPrefix, numerals.GetLocationPrefix);
                 break;
-            case "ClassIdentifier":
+            case "locationNumber":
+                header.LocationNumber = reader.GetByte();
                 break;
-            case "Payload":
+            case "component":
+                header.Component = ReadEnum(ref reader, names.GetComponent, numerals.GetComponent);
                 break;
+            case "instance":
+                header.Instance = reader.GetByte();
+                break;
+            case "interface":
+                header.Interface = ReadEnum(ref reader, names.GetInterface, numerals.GetInterface);
+                break;
+            case "class":
+                header.Class = ReadEnum(ref reader, n => names.GetClass(header.Interface, n), id => numerals.GetClass(header.Interface, id) ?? UnknownName.FromValue(id));
+                break;
+            case "classInstance" when v2 is not null:
+                v2.MessageHeader.ClassInstance = reader.GetByte();
+                break;
+            case "type":
+                header.MessageType = ReadEnum(ref reader, names.GetMessageType, numerals.GetMessageType);
+                break;
+            case "sequenceNumber" when v2 is not null:
+                v2.MessageHeader.SequenceNumber = reader.GetByte();
+                break;
+            case "crc" when v2 is not null:
+                v2.Crc = reader.GetUInt16();
+                break;
+        }
+    }
+
+    /// <summary>
+    /// An enumeration written by name, or by id when it had no name.
+    /// </summary>
+    private static Enumeration ReadEnum(ref Utf8JsonReader reader, Func<string, Enumeration> byName, Func<int, Enumeration> byId) =>
+        reader.TokenType == JsonTokenType.String ? byName(reader.GetString()) : byId(reader.GetInt32());
+
+    /// <summary>
+    /// Reads a timestamp object ({"utcMs": …, "iso8601": …}) up to its end and gives utcMs.
+    /// </summary>
+    private static long ReadUtcMs(ref Utf8JsonReader reader)
+    {
+        long utcMs = 0;
+        while (reader.Read() && reader.TokenType == JsonTokenType.PropertyName)
+        {
+            var name = reader.GetString();
+            reader.Read();
+            if (name == "utcMs")
+                utcMs = reader.GetInt64();
+        }
+
+        return utcMs;
+    }
+
+    /// <summary>
+    /// Reads the metadata object up to its end: its entries come back as text, its "flags" array
+    /// as the header flags.
+    /// </summary>
+    private void ReadMetadata(ref Utf8JsonReader reader)
+    {
+        while (reader.Read() && reader.TokenType == JsonTokenType.PropertyName)
+        {
+            var name = reader.GetString();
+            reader.Read();
+            if (name == "flags" && reader.TokenType == JsonTokenType.StartArray)
+            {
+                MessageFlags flags = 0;
+                while (reader.Read() && reader.TokenType == JsonTokenType.String)
+                {
+                    flags |= reader.GetString() switch
+                    {
+                        "upstream" => MessageFlags.Upstream,
+                        "segmented" => MessageFlags.Segmented,
+                        "forwarded" => MessageFlags.Forwarded,
+                        "ack" => MessageFlags.Acknowledge,
+                        _ => 0,
+                    };
+                }
+
+                _message.MessageHeader.Flags = flags;
+            }
+            else
+            {
+                _message.ServerHeader.AddOrUpdateMetadata(name, reader.GetString());
+            }
         }
     }
 
@@ -104,10 +210,11 @@ public class ESeriesRoutedMessageJsonReader
     /// </summary>
     private void HandleRootMessage(ref Utf8JsonReader reader, string propertyName)
     {
-        ESeriesMap root = _current = new()
+        var root = new ESeriesMap
         {
             Key = _enumResolver.NameResolver.GetMapKey(propertyName),
         };
+        _current = root;
         _rootMessage = _messageResolver.TypeMessage(root);
         _rootMessage.Type = _enumResolver.NumeralResolver.GetMessageValueType(_rootMessage.NumericType);
 
@@ -296,7 +403,7 @@ public class ESeriesRoutedMessageJsonReader
 
             pf = _postFixes[i];
             var end = pf.Length;
-            if (!decimal.TryParse(vspan.Slice(0, pf.Length - end).ToString(), out d))
+            if (!decimal.TryParse(vspan.Slice(0, vspan.Length - end).ToString(), out d))
                 continue;
 
             return true;

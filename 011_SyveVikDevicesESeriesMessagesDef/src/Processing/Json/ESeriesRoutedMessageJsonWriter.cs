@@ -66,7 +66,7 @@ public struct ESeriesRoutedMessageJsonWriter
         _writer.WriteStringValue(direction);
         if (flags.HasFlag(MessageFlags.Segmented)) _writer.WriteStringValue("segmented");
         if (flags.HasFlag(MessageFlags.Forwarded)) _writer.WriteStringValue("forwarded");
-        if (flags.HasFlag(MessageFlags.Ack)) _writer.WriteStringValue("ack");
+        if (flags.HasFlag(MessageFlags.Acknowledge)) _writer.WriteStringValue("ack");
         _writer.WriteEndArray();
 
         // Closes metadata, so the routing fields below are at the top level.

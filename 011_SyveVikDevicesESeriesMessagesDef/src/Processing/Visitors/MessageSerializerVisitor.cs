@@ -29,9 +29,12 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Visitors
             Visit(message);
         }
         
+        /// <summary>
+        /// Binds at run time to the overload for the message's own type.
+        /// </summary>
         public void Visit(ESeriesMessage message, object context = null)
         {
-            throw new Exception("Not implemented... if needed add required dynamic support to project");
+            Visit((dynamic)message);
         }
 
         void Visit(ESeriesTypedMessage message)
