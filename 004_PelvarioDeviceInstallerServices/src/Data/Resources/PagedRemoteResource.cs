@@ -74,20 +74,27 @@ namespace Pelvario.DeviceInstaller.Services.Data.Resources
                         _skip += remote.Count;
                         TotalItemCount = page?.Total ?? _skip;
                         _isComplete = remote.Count < _source._pageSize || _skip >= TotalItemCount;
-                        SetData(_items.ToList(), ResourceState.Success);
+                        var data = _items.ToList();
+                        Loaded();
+                        SetData(data, ResourceState.Success);
                     }
                     catch (Exception e)
                     {
                         Log.Error(e, "Unable to fetch a page of {Type}", typeof(TLocal).Name);
+                        Loaded();
                         OnError(e);
-                    }
-                    finally
-                    {
-                        lock (_items)
-                            _isLoading = false;
                     }
                 });
                 return true;
+            }
+
+            /// <summary>
+            /// Cleared before the state changes, so a caller woken by the change can ask for the next page.
+            /// </summary>
+            private void Loaded()
+            {
+                lock (_items)
+                    _isLoading = false;
             }
         }
     }
