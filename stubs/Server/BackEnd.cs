@@ -1,6 +1,6 @@
 // Stand-in for the installer app's back end, on 127.0.0.1 only: the sign-in token endpoint (password and
 // refresh-token grants, as the app's AuthService sends them), the accounts, devices, assets, sensors,
-// network-credential, diagnostics, reset-log and OCR routes its API clients call, the signed photo upload
+// network-credential, battery, diagnostics, reset-log and OCR routes its API clients call, the signed photo upload
 // and the legal documents with their last-updated header. Every answer is computed from the in-memory
 // state (seed.json) and the request; API routes need a valid bearer token (else 401) for the account in
 // the route (else 403).
@@ -152,6 +152,23 @@ namespace Stubs.Server
                     device.InstallerAppResetCount++;
                     device.LastResetDate = DateTime.UtcNow;
                     return Results.Ok();
+                }));
+
+            // A battery installed in another unit is a conflict; the unit's old battery joins its previous ones.
+            app.MapPost(Workspace + "/Devices/{serialNumber}/Battery", (HttpContext ctx, int accountId, string workspace, string serialNumber, string batterySerialNumber) =>
+                Api(ctx, accountId, _ =>
+                {
+                    var device = store.Device(accountId, workspace, serialNumber);
+                    if (device == null)
+                        return Results.NotFound();
+                    if (string.IsNullOrWhiteSpace(batterySerialNumber))
+                        return Results.BadRequest("batterySerialNumber is required");
+                    if (store.Devices.Any(d => d != device && Store.Same(d.InstalledBattery, batterySerialNumber)))
+                        return Results.Conflict("The battery is installed in another unit");
+                    if (device.InstalledBattery != null && !Store.Same(device.InstalledBattery, batterySerialNumber))
+                        device.PreviousBatteries.Add(device.InstalledBattery);
+                    device.InstalledBattery = batterySerialNumber.Trim();
+                    return Results.Json(Ads(store, device));
                 }));
 
             app.MapPost(Workspace + "/Devices/{serialNumber}/Diagnostics", (HttpContext ctx, int accountId, string workspace, string serialNumber, JsonElement body) =>
@@ -501,6 +518,8 @@ namespace Stubs.Server
                 lastReportedIn = d.LastReportedIn,
                 lastResetDate = d.LastResetDate,
                 installerAppResetCount = d.InstallerAppResetCount,
+                installedBattery = d.InstalledBattery == null ? null : new { serialNumber = d.InstalledBattery },
+                previousBatteries = d.PreviousBatteries.Select(b => new { serialNumber = b }),
                 totalDiagnosticsRun = d.TotalDiagnosticsRun,
                 successfulDiagnosticsRun = d.SuccessfulDiagnosticsRun,
                 lastRunDiagnostic = d.LastRunDiagnostic,

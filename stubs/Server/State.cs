@@ -37,6 +37,8 @@ namespace Stubs.Server
         public DateTime? LastReportedIn { get; set; }
         public DateTime? LastResetDate { get; set; }
         public int InstallerAppResetCount { get; set; }
+        public string InstalledBattery { get; set; }
+        public List<string> PreviousBatteries { get; set; } = new List<string>();
         public int TotalDiagnosticsRun { get; set; }
         public int SuccessfulDiagnosticsRun { get; set; }
         public DateTime? LastRunDiagnostic { get; set; }
