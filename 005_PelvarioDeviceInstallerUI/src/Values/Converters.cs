@@ -8,6 +8,7 @@ using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.UI.Converters;
 using Pelvario.DeviceInstaller.UI.ViewModels.Devices;
 using Xamarin.Forms;
+using Device = Pelvario.DeviceInstaller.Core.Entities.Device;
 
 namespace Pelvario.DeviceInstaller.UI.Values
 {
