@@ -160,15 +160,11 @@ namespace Phone.Stub
         {
             foreach (var element in ((IElementController)shell).LogicalChildren)
             {
-                switch (element)
-                {
-                    case ShellItem item:
-                        AddTarget(shot, "menu", item.Title, () => shell.CurrentItem = item);
-                        break;
-                    case MenuShellItem menu:
-                        AddTarget(shot, "menu", menu.Title, () => ((IMenuItemController)menu.MenuItem).Activate());
-                        break;
-                }
+                // A menu entry is a ShellItem that is also a menu item.
+                if (element is IMenuItemController menu && element is BaseShellItem menuItem)
+                    AddTarget(shot, "menu", menuItem.Title, menu.Activate);
+                else if (element is ShellItem item)
+                    AddTarget(shot, "menu", item.Title, () => shell.CurrentItem = item);
             }
         }
 
