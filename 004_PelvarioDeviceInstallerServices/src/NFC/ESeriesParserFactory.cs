@@ -1,14 +1,8 @@
-using SyveVik.Devices.ESeries.Abstractions.IO.Requests.Encoding;
-using SyveVik.Devices.ESeries.Abstractions.IO.Requests.Encoding.Models;
-using SyveVik.Devices.ESeries.Abstractions.IO.Responses.Decoding;
-using SyveVik.Devices.ESeries.Abstractions.IO.Responses.Decoding.Models;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Options;
-using SyveVik.Devices.ESeries.Abstractions.NFC;
 using SyveVik.Devices.ESeries.Abstractions.Resolver;
 using SyveVik.Devices.ESeries.Enumerations.Default.Factories;
-using SyveVik.Devices.ESeries.IO.NFC.Tag.ESeries.Abstractions.NFC;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;
 using SyveVik.Devices.ESeries.Messages.Default.Processing;
 using SyveVik.Devices.ESeries.Messaging.Processing;
