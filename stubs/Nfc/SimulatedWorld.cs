@@ -16,6 +16,7 @@ using Serilog;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Enumerations;
+using SyveVik.Devices.ESeries.Abstractions.Messages.Headers;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Options;
 using SyveVik.Devices.ESeries.Enumerations.Default;
 using SyveVik.Devices.ESeries.Enumerations.Default.Factories;

@@ -25,6 +25,12 @@ namespace Services.Tests
         private readonly ESeriesNfcSensorService _sensors;
         private readonly CancellationToken _ct = new CancellationTokenSource(TimeSpan.FromMinutes(1)).Token;
 
+        static NfcServiceTests()
+        {
+            // Each test's adapter starts a job consumer that keeps a pool thread for good.
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         public NfcServiceTests()
         {
             _adapter = new SimulatedNfcAdapter(_world);
@@ -111,7 +117,7 @@ namespace Services.Tests
             var eSeries = await PlaceOn("E5AB10001");
             var hatch = Node("W401AB000001").DeviceIdentifier;
 
-            var motes = await _devices.GetMoteArray(eSeries, new DeviceIdentifier[0], 1, _ct);
+            var motes = await _devices.GetMoteArray(eSeries, TimeSpan.FromSeconds(5), 1, _ct);
             Assert.Equal(new[] { "00170D0000000401", "00170D0000000414" }, motes.Select(x => x.MacAddress.ToHexString()));
 
             var found = await _devices.FindMoteInArray(eSeries, hatch, TimeSpan.FromSeconds(20), _ct);
