@@ -197,7 +197,7 @@ namespace Phone.Stub
                     return;
                 case Picker picker:
                     shot.Targets.Add(new Target { Kind = "picker", Text = picker.Title, Picker = picker });
-                    shot.Lines.Add($"{indent}[picker {shot.Targets.Count(t => t.Picker != null)}] {picker.Title}: {picker.SelectedItem} (of {string.Join(", ", picker.Items)})");
+                    shot.Lines.Add($"{indent}[picker {shot.Targets.Count(t => t.Picker != null)}] {picker.Title}: {picker.SelectedItem} (of {string.Join(", ", PickerItems(picker))})");
                     return;
                 case Switch toggle:
                     AddTarget(shot, "switch", toggle.IsToggled ? "on" : "off", () => toggle.IsToggled = !toggle.IsToggled, indent);
@@ -233,6 +233,12 @@ namespace Phone.Stub
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Add(shot, child, indent);
         }
+
+        /// <summary>
+        /// The picker's choices as shown: its bound items, else its own list.
+        /// </summary>
+        public static List<string> PickerItems(Picker picker) =>
+            picker.ItemsSource?.Cast<object>().Select(i => i?.ToString()).ToList() ?? picker.Items.ToList();
 
         private static string ImageName(ImageSource source) => source is FileImageSource file ? file.File : "image";
 
@@ -315,8 +321,8 @@ namespace Phone.Stub
                 var text = string.Join(" | ", inner.Lines.Where(l => !l.StartsWith("[")));
                 AddTarget(shot, "item", $"{number}: {text}", () => Select(itemsView, item, view), indent);
                 foreach (var swipe in Descendants(view).OfType<SwipeView>())
-                    foreach (var swipeItem in swipe.RightItems.Concat(swipe.LeftItems).OfType<SwipeItem>())
-                        AddTarget(shot, "swipe", $"{swipeItem.Text} #{number}", () => ((ISwipeItem)swipeItem).OnInvoked(), indent + "  ");
+                    foreach (var swipeItem in swipe.RightItems.Concat(swipe.LeftItems).OfType<ISwipeItem>())
+                        AddTarget(shot, "swipe", $"{(swipeItem as SwipeItem)?.Text ?? "remove"} #{number}", swipeItem.OnInvoked, indent + "  ");
             }
 
             if (itemsView is ItemsView loading && loading.RemainingItemsThresholdReachedCommand != null && items.Count > 0)
