@@ -10,8 +10,10 @@ using SyveVik.Devices.ESeries.Enumerations.Default;
 using SyveVik.Devices.ESeries.Messages.Default.Composite;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;
 using SyveVik.Devices.ESeries.Messages.Default.Processing;
+using SyveVik.Devices.ESeries.Messages.Default.Processing.Visitors;
 using SyveVik.Devices.ESeries.Messages.Default.Values;
 using SyveVik.Devices.ESeries.Util.CommonMessages;
+using SyveVik.Devices.Processing.Validation.CRC;
 
 namespace ESeries.Tests
 {
@@ -57,6 +59,11 @@ namespace ESeries.Tests
             var read = Frames.Read(Frames.Reader(2), frame, out var ex);
             Assert.Null(ex);
             Assert.Equal(false, read.ServerHeader.Metadata["CrcMatched"]);
+
+            // The PPP FCS-16 (check value 0x906E once complemented), table and bitwise alike,
+            // continued from a partial run.
+            Assert.Equal(0x906E, FCRC16.RunFcs("123456789"u8, doCrcTable: true, 0xFFFF) ^ 0xFFFF);
+            Assert.Equal(FCRC16.RunFcs("123456789"u8, doCrcTable: true, 0xFFFF), FCRC16.RunFcs("6789"u8, doCrcTable: false, FCRC16.RunFcs("12345"u8, doCrcTable: true, 0xFFFF)));
         }
 
         [Fact]
@@ -100,6 +107,19 @@ namespace ESeries.Tests
             var rewritten = new ArrayBufferWriter<byte>();
             rewritten.Advance(new ESeriesMessageBufferWriter().WriteFrame(read.TypedMessage, rewritten));
             Assert.Equal(body, rewritten.WrittenSpan.ToArray());
+        }
+
+        [Fact]
+        public void Serializer_visitor_writes_the_body_as_the_frame_writer_does()
+        {
+            var body = Body();
+            var expected = new ArrayBufferWriter<byte>();
+            expected.Advance(new ESeriesMessageBufferWriter().WriteFrame(body, expected));
+            var stream = new System.IO.MemoryStream();
+
+            new MessageSerializerVisitor().Serialize(body, stream);
+
+            Assert.Equal(expected.WrittenSpan.ToArray(), stream.ToArray());
         }
 
         [Fact]
