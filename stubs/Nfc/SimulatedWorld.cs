@@ -68,13 +68,13 @@ namespace Nfc.Stub
         }
 
         /// <summary>
-        /// The sensors that have joined the unit's network: listed in its ACL, set to its network
-        /// id and join key, and awake.
+        /// The sensors that have joined the unit's network: listed in its ACL (by MAC) or among its
+        /// participants (by address), set to its network id and join key, and awake.
         /// </summary>
         public IEnumerable<SimulatedNode> JoinedSensors(SimulatedNode unit)
         {
             return Sensors.Where(s => !s.NfcDeactivated && s.MacAddress != null
-                                      && unit.Acl.Contains(s.MacAddress, StringComparer.OrdinalIgnoreCase)
+                                      && (unit.Acl.Contains(s.MacAddress, StringComparer.OrdinalIgnoreCase) || unit.Participants.Contains(s.DeviceIdentifier))
                                       && s.NetworkId == unit.NetworkId
                                       && string.Equals(s.JoinKey, unit.JoinKey, StringComparison.OrdinalIgnoreCase));
         }
@@ -166,14 +166,12 @@ namespace Nfc.Stub
             else if (map.KeyIs(MessageMapKey.Clear))
             {
                 node.Acl.Clear();
+                node.Participants.Clear();
             }
             else if (map.KeyIs(MessageMapKey.SystemReset))
             {
-                node.Acl.Clear();
-                node.Participants.Clear();
-                node.NetworkFormingMode = false;
-                node.NetworkId = 0;
-                node.JoinKey = null;
+                // A restart: what was configured stays; the unit reports its version from its
+                // (possibly new) address.
                 Reply(node, Map(MessageMapKey.Version, MessageValueType.String, new ESeriesString(node.Firmware)));
             }
             else if (map.KeyIs(MessageMapKey.ManagerNetworkId) || map.KeyIs(MessageMapKey.MoteNetworkId))

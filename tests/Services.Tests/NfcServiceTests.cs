@@ -83,10 +83,7 @@ namespace Services.Tests
 
             Assert.Equal(identifier, startup.DeviceIdentifier);
             Assert.Equal("2.4.1", startup.Version);
-            Assert.Empty(Node("E5AB10001").Acl);
-            Assert.Equal(0, Node("E5AB10001").NetworkId);
 
-            Node("E5AB10001").Acl.Add("00170D0000000401");
             await _devices.Clear(eSeries, _ct);
             Assert.Empty(Node("E5AB10001").Acl);
         }
