@@ -11,7 +11,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Operations
     /// manner of the channel operations of System.Threading.Channels (MIT). A pooled operation
     /// starts available and must be taken with <see cref="TryOwnAndReset"/> before each use; it
     /// becomes available again once its result has been read. A cancelable operation completes as
-    /// canceled when its token fires.
+    /// canceled when its token fires. Only the first TrySet* of a use completes it.
     /// </summary>
     public class AsyncOperation<TResult> : AsyncOperation, IValueTaskSource, IValueTaskSource<TResult>
     {
@@ -112,6 +112,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Operations
             if (ReferenceEquals(Interlocked.CompareExchange(ref _continuation, null, s_availableSentinel), s_availableSentinel))
             {
                 _continuationState = null;
+                _completionReserved = 0;
                 _result = default;
                 _error = null;
                 _schedulingContext = null;
@@ -247,8 +248,10 @@ namespace SyveVik.Devices.Utility.Pipelines.Operations
             return false;
         }
 
+        // Every operation reserves its completion, cancelable or not, so that only the first
+        // TrySet* of a use completes it and later ones return false (the channel operation
+        // manager relies on that).
         private bool TryReserveCompletionIfCancelable() =>
-            !CancellationToken.CanBeCanceled ||
             Interlocked.CompareExchange(ref _completionReserved, 1, 0) == 0;
 
         private void SignalCompletion()

@@ -181,11 +181,13 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
                 return logger;
             }
 
-            public ValueTask DisposeAsync()
+            public async ValueTask DisposeAsync()
             {
-                // Cancelling aborts every logger and completes its pipe writer.
+                // Cancelling aborts every logger and completes its pipe writer; the scope is
+                // complete once every logger has uploaded what it had.
                 _cts.Cancel();
-                return new ValueTask(Completion);
+                await Task.WhenAll(Loggers.Values);
+                _tcs?.TrySetResult(null);
             }
 
             /// <summary>
@@ -197,7 +199,9 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
             {
                 int batchCount = 0;
                 PipeReader loggedReader = logger.LoggedTrafficReader;
-                while (!logger.Token.IsCancellationRequested)
+                // Runs until the logger's writer completes (abort or cancellation), after the
+                // last data has been uploaded.
+                while (true)
                 {
                     ValueTask<ReadResult> rr = loggedReader.ReadAsync();
                     ReadResult result;

@@ -1,0 +1,204 @@
+using System;
+using System.Buffers;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using SyveVik.Devices.Utility.Pipelines.Exceptions;
+using SyveVik.Devices.Utility.Pipelines.Files;
+using SyveVik.Devices.Utility.Pipelines.Logging.Traffic;
+using SyveVik.Devices.Utility.Pipelines.Operations;
+using SyveVik.Devices.Utility.Pipelines.Services;
+
+namespace Utility.Tests
+{
+    /// <summary>
+    /// 014 rules: framing and the exception policy, operations, batching, traffic upload, files.
+    /// </summary>
+    public class PipelineTests
+    {
+        [Fact]
+        public void FrameReader_KeepsAPartialFrameAndTakesOneWholeFrame()
+        {
+            var reader = new JobTests.FourByteReader();
+            byte[] frame = null;
+
+            var partial = new ReadOnlySequence<byte>(new byte[] { 1, 2, 3 });
+            Assert.False(reader.ReadFrame(partial, out var consumed, out var examined, ref frame, out _));
+            Assert.Equal(partial.Start, consumed);
+            Assert.Equal(partial.End, examined);
+
+            var whole = new ReadOnlySequence<byte>(new byte[] { 1, 2, 3, 4, 5 });
+            Assert.True(reader.ReadFrame(whole, out consumed, out _, ref frame, out _));
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, frame);
+            Assert.Equal(1, whole.Slice(consumed).Length);
+        }
+
+        [Fact]
+        public void ExceptionPolicy_KeepsBytesForAwaitedDataAndThrowsForUnregistered()
+        {
+            var buffer = new ReadOnlySequence<byte>(new byte[8]);
+            var handlers = new PipeExceptionHandlers().Add<AwaitingMoreDataException>(resetToStart: true, log: false, throwException: false);
+
+            handlers.Apply(AwaitingMoreDataException.Default, buffer, out var consumed, out var examined);
+            Assert.Equal(buffer.Start, consumed);
+            Assert.Equal(buffer.End, examined);
+
+            Assert.Throws<InvalidDataException>(() => handlers.Apply(new InvalidDataException(), buffer, out _, out _));
+        }
+
+        [Fact]
+        public async Task PooledOperation_IsReusedAfterItsResultIsRead_AndCancelableOneCancels()
+        {
+            var op = new AsyncOperation<int>(runContinuationsAsynchronously: false, pooled: true);
+
+            Assert.True(op.TryOwnAndReset());
+            Assert.False(op.TryOwnAndReset());
+            var first = op.ValueTaskOfT;
+            Assert.True(op.TrySetResult(1));
+            Assert.False(op.TrySetResult(2));
+            Assert.Equal(1, await first);
+
+            Assert.True(op.TryOwnAndReset());
+            var second = op.ValueTaskOfT;
+            op.TrySetException(new TimeoutException());
+            await Assert.ThrowsAsync<TimeoutException>(async () => await second);
+
+            using var cts = new CancellationTokenSource();
+            var cancelable = new AsyncOperation<int>(true, cts.Token);
+            var pending = cancelable.ValueTaskOfT;
+            cts.Cancel();
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(async () => await pending);
+            Assert.False(cancelable.TrySetResult(3));
+        }
+
+        private sealed class CountingBatcher : BatchProcessingService<int>
+        {
+            private readonly List<int> _current = new List<int>();
+            public readonly ConcurrentQueue<int[]> Batches = new ConcurrentQueue<int[]>();
+
+            public CountingBatcher(BatchProcessingOptions options) : base(options, null) { }
+
+            protected override Task OnDequeuedFromBatch(int item)
+            {
+                _current.Add(item);
+                return Task.CompletedTask;
+            }
+
+            protected override Task PerformBatch()
+            {
+                Assert.Equal(_current.Count, _batched);
+                Batches.Enqueue(_current.ToArray());
+                _current.Clear();
+                return Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public async Task BatchService_PerformsFullBatchesThenTheRestOnStop()
+        {
+            var batcher = new CountingBatcher(new BatchProcessingOptions { BatchSize = 2, FlushInterval = TimeSpan.FromMinutes(5) });
+            IHostedService hosted = batcher;
+            await hosted.StartAsync(CancellationToken.None);
+
+            foreach (var i in Enumerable.Range(1, 5))
+                Assert.True(batcher.Enqueue(i));
+
+            await hosted.StopAsync(CancellationToken.None);
+
+            Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3, 4 }, new[] { 5 } }, batcher.Batches.ToArray());
+            Assert.False(batcher.Enqueue(6));
+        }
+
+        [Fact]
+        public async Task BatchService_PerformsAnIncompleteBatchAfterTheInterval()
+        {
+            var batcher = new CountingBatcher(new BatchProcessingOptions { BatchSize = 10, FlushInterval = TimeSpan.FromMilliseconds(50) });
+            await batcher.StartAsync(CancellationToken.None);
+            batcher.Enqueue(1);
+
+            var waited = 0;
+            while (batcher.Batches.IsEmpty && waited++ < 100)
+                await Task.Delay(20);
+
+            Assert.Equal(new[] { 1 }, batcher.Batches.Single());
+            await batcher.StopAsync(CancellationToken.None);
+        }
+
+        /// <summary>Collects uploads in memory in place of remote storage.</summary>
+        private sealed class MemoryUploader : ITrafficUploader
+        {
+            public readonly MemoryStream Uploaded = new MemoryStream();
+            public readonly List<int> BatchNumbers = new List<int>();
+            public bool Enabled => true;
+            public bool FlagTransportAsBad => true;
+
+            public Task<bool> Upload(IChannelLogger logger, int batchCount, long offset, ReadOnlySequence<byte> data)
+            {
+                BatchNumbers.Add(batchCount);
+                foreach (var segment in data)
+                    Uploaded.Write(segment.Span);
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> CommitAsync(IChannelLogger logger, IEnumerable<KeyValuePair<string, string>> additionalMetadata = null) => Task.FromResult(true);
+            public string CreateFileName(string loggerName) => loggerName + ".bin";
+            public string GetFileUri(string loggerName) => "mem://" + loggerName;
+            public Task StartAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+            public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+        }
+
+        [Fact]
+        public async Task TrafficLogging_UploadsWritesThatReadBackAsEntries()
+        {
+            var services = new ServiceCollection()
+                .AddSingleton(typeof(Microsoft.Extensions.Logging.ILogger<>), typeof(Microsoft.Extensions.Logging.Abstractions.NullLogger<>))
+                .AddChannelLoggerFactory<MemoryUploader>()
+                .Configure<ChannelLoggerFactoryOptions>(o => o.Enabled = true)
+                .BuildServiceProvider();
+            var factory = services.GetRequiredService<IChannelLoggerFactory>();
+            var uploader = services.GetRequiredService<MemoryUploader>();
+
+            var scope = factory.CreateChannelLoggerScope("conn-1");
+            var logger = scope.CreateChannelLogger("rx", ChannelDirection.Upstream);
+            await logger.WriteAsync(new byte[] { 1, 2, 3 });
+            await logger.WriteAsync(new byte[] { 4 });
+            await scope.DisposeAsync();
+
+            Assert.Equal(("conn-1.rx.Upstream.bin", "mem://conn-1.rx.Upstream"), scope.LogNames.Single());
+            uploader.Uploaded.Position = 0;
+            var entries = TrafficEntry.ReadAllTraffic(uploader.Uploaded).ToArray();
+            Assert.Equal(new byte[] { 1, 2, 3 }, entries[0].Item2.ToArray());
+            Assert.Equal(3, entries[1].Item1.Index);
+            Assert.Equal(new byte[] { 4 }, entries[1].Item2.ToArray());
+        }
+
+        [Fact]
+        public async Task FileService_AppendsWritesInOrderUnderTheRoot()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "util-files-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var service = new DefaultFileService(new FileServiceOptions { RootDirectory = root });
+                using var writer = service.CreateWriter<string>("a.txt", "logs");
+                var first = writer.WriteAsync("one,");
+                await writer.WriteAsync("two");
+                await first;
+                await service.CompleteAsync();
+
+                Assert.Equal(Path.Combine(root, "logs", "a.txt"), writer.Path);
+                Assert.Equal("one,two", File.ReadAllText(writer.Path));
+                await Assert.ThrowsAsync<InvalidOperationException>(() => writer.WriteAsync("late"));
+            }
+            finally
+            {
+                if (Directory.Exists(root))
+                    Directory.Delete(root, true);
+            }
+        }
+    }
+}
