@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Pelvario.DeviceInstaller.Services.NFC
+namespace Pelvario.DeviceInstaller.Core.NFC
 {
     /// <summary>
     /// Head of the unit's NDEF file, as its firmware writes it. Layout (decided here, 34 bytes):

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Pelvario.DeviceInstaller.Services.NFC
+namespace Pelvario.DeviceInstaller.Core.NFC
 {
     /// <summary>
     /// The NFC type-4 tag's system file (file id E101), 18 bytes: its length, I2C protection,
