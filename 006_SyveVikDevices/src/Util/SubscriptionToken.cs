@@ -40,8 +40,8 @@ namespace SyveVik.Devices.Util
         {
             // Disposing the Unsubscribe entry before removing the key takes the observer out of
             // its observer list as well as the dictionary. A second Dispose finds no key and does
-            // nothing.
-            if (_unsubscribeDictionary.ContainsKey(_observer))
+            // nothing, as does one for an observer that was not a key at construction.
+            if (_unsubscribeDictionary != null && _unsubscribeDictionary.ContainsKey(_observer))
             {
                 _unsubscribeDictionary[_observer].Dispose();
                 _unsubscribeDictionary.Remove(_observer);

@@ -38,8 +38,9 @@ namespace SyveVik.Devices.Util
         /// </summary>
         public void Dispose()
         {
-            // A second Dispose finds the observer gone and does nothing.
-            if (_observers.Contains(_observer))
+            // A second Dispose finds the observer gone and does nothing, as does one for an
+            // observer that was not in the list at construction.
+            if (_observers != null && _observers.Contains(_observer))
             {
                 _observers.Remove(_observer);
             }
