@@ -22,6 +22,9 @@ namespace Server.Tests
             Assert.True(await backEnd.SignIn("railco", "act100"));
             Assert.Equal(1001, backEnd.Auth.Account.AccountId);
             Assert.Equal("RAILCO", backEnd.Auth.Account.CompanyCode);
+            var accounts = backEnd.Repositories().Accounts;
+            Assert.Equal("Rail Co East", (await accounts.AddAccount(1001).AsTask()).Name);
+            Assert.Equal(new[] { 1001 }, accounts.GetAccounts().Data.Select(a => a.Id));
 
             var restarted = new AuthService(new AuthConfig.Local(backEnd.Address), null, backEnd.Preferences, backEnd.SecureStorage);
             Assert.True(await restarted.Init(1001));
@@ -77,27 +80,31 @@ namespace Server.Tests
             Assert.Equal(6, (await all.AsTask()).Count());
             Assert.False(all.LoadNextPage());
 
-            var search = await devices.RetrieveDevices(1001, "e5ab1");
-            Assert.Equal(new[] { "E5AB10001", "E5AB10002", "E5AB10003" }, search.Items.Select(d => d.SerialNumber));
+            var repository = backEnd.Repositories().Devices;
+            var search = repository.GetDevices(1001, "e5ab1");
+            Assert.Equal(new[] { "E5AB10001", "E5AB10002", "E5AB10003" }, (await search.AsTask()).Select(d => d.SerialNumber));
+            Assert.Equal("ABCX 123456", repository.LoadDevices(1001).Single(d => d.SerialNumber == "E5AB10001").AssetName);
         }
 
         [Fact]
-        public async Task Asset_IsCreatedRenamed_AndATakenPlaceIsAConflict()
+        public async Task AssetName_IsCreatedRenamed_AndATakenPlaceIsAConflictToReplace()
         {
             await using var backEnd = await BackEnd.StartAsync();
             await backEnd.SignIn("RAILCO", "ACT100");
+            var repository = backEnd.Repositories().Devices;
             var assets = new AssetsApiClient(backEnd.Address, backEnd.Http());
+            await repository.GetDevice(1001, "all", "E5AB10002", forceFetch: true).AsTask();
+            await repository.GetDevice(1001, "all", "E5AB10003", forceFetch: true).AsTask();
 
-            var created = await assets.CreateAssetAsync(1001, "all", new AssetCreateRequest { AssetName = "TEST 100001", DeviceSerial = "E5AB10002", Active = true });
-            Assert.Equal("E5AB10002", created.DeviceSerial);
+            var device = await repository.SetAssetName(1001, "all", "E5AB10002", "TEST 100001").AsTask();
+            Assert.NotEqual(0, device.AssetId);
 
-            var renamed = await assets.PatchAssetAsync(1001, "all", created.AssetId.Value,
+            var renamed = await assets.PatchAssetAsync(1001, "all", device.AssetId,
                 new List<Operation> { new Operation { op = "replace", path = "/assetName", value = "TEST 100002" } });
             Assert.Equal("TEST 100002", (await assets.AssetsAsync(1001, "all", "TEST 1000", null, null, null)).Items.Single().AssetName);
-            Assert.Equal(created.AssetId, renamed.AssetId);
+            Assert.Equal(device.AssetId, renamed.AssetId);
 
-            var taken = await Assert.ThrowsAsync<ApiException>(() =>
-                assets.CreateAssetAsync(1001, "all", new AssetCreateRequest { AssetName = "ABCX 123456", DeviceSerial = "E5AB10003" }));
+            var taken = await Assert.ThrowsAsync<ApiException>(() => repository.SetAssetName(1001, "all", "E5AB10003", "ABCX 123456").AsTask());
             Assert.Equal(409, taken.StatusCode);
             var replaced = await assets.ReplaceDeviceAsync(1001, "all", 501, "E5AB10003");
             Assert.Equal("E5AB10003", replaced.DeviceSerial);
