@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Nfc.Stub;
 using Pelvario.DeviceInstaller.Core.Models;
 using Pelvario.DeviceInstaller.Core.NFC;
+using Pelvario.DeviceInstaller.Core.NFC.Exceptions;
 using Pelvario.DeviceInstaller.Core.NFC.Models;
 using Pelvario.DeviceInstaller.Services.NFC;
 using Pelvario.DeviceInstaller.Services.NFC.Jobs;
@@ -200,6 +201,16 @@ namespace Services.Tests
             var network = await _sensors.GetMoteNetworkInfo(eSeries, _ct);
             Assert.Equal(4242, network.NetworkId);
             Assert.Equal(new byte[] { 1, 2 }, network.JoinKey);
+        }
+
+        [Fact]
+        public async Task AUnitThatCannotBeReachedCannotBeWoken()
+        {
+            var eSeries = await PlaceOn("E5AB10001");
+            _adapter.TakeAway();
+
+            var e = await Assert.ThrowsAsync<NfcCommuncicationException>(() => _devices.EnsureActivated(eSeries, _ct));
+            Assert.Equal("Unable to wake device", e.Message);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Pelvario.DeviceInstaller.Core.NFC.Exceptions;
 using Serilog;
 
 namespace Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract
@@ -8,8 +9,9 @@ namespace Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract
     /// <summary>
     /// Base of every NFC job: runs up to NumAttempts attempts, each cut off after AttemptTimeout,
     /// and completes Task with the first successful result. When every attempt fails, Task ends as
-    /// the last attempt ended: cancelled when it timed out (or the job was cancelled), faulted when
-    /// it threw, otherwise with the attempt's result.
+    /// the last attempt ended: cancelled when it timed out (or the job was cancelled), faulted with
+    /// its exception when it threw, and faulted with an NfcCommuncicationException when it could
+    /// not talk to the unit (TryExecute returned false).
     /// </summary>
     public abstract class NfcJob<T> : INfcJob
     {
@@ -45,7 +47,6 @@ namespace Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract
 
         public bool Execute(CancellationToken cancellationToken)
         {
-            var result = default(T);
             Exception failure = null;
             var timedOut = false;
 
@@ -65,7 +66,7 @@ namespace Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract
                 {
                     try
                     {
-                        if (TryExecute(out result, attemptCts.Token))
+                        if (TryExecute(out var result, attemptCts.Token))
                         {
                             Result = result;
                             _tcs.TrySetResult(result);
@@ -95,7 +96,7 @@ namespace Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract
             }
             else
             {
-                _tcs.TrySetResult(result);
+                _tcs.TrySetException(new NfcCommuncicationException($"{GetType().Name} failed after {NumAttempts} attempt(s)"));
             }
 
             return false;
