@@ -8,9 +8,21 @@ namespace SyveVik.Devices.TSeries
     [Flags]
     public enum IonxTerminalModel
     {
+        /// <summary>
+        /// Edge T4
+        /// </summary>
         EdgeT4 = 1,
+        /// <summary>
+        /// Edge T5
+        /// </summary>
         EdgeT5 = 2,
+        /// <summary>
+        /// Edge T6
+        /// </summary>
         EdgeT6 = 4,
+        /// <summary>
+        /// Edge T7
+        /// </summary>
         EdgeT7 = 8,
     }
 }

@@ -29,6 +29,9 @@ namespace SyveVik.Devices.Utility.Pipelines.Services
         /// </summary>
         protected int _batched;
 
+        /// <summary>
+        /// Creates the service; null options give the defaults, a null logger logs nothing.
+        /// </summary>
         protected BatchProcessingService(BatchProcessingOptions options, ILogger logger)
         {
             _options = options ?? new BatchProcessingOptions();
@@ -50,12 +53,18 @@ namespace SyveVik.Devices.Utility.Pipelines.Services
         /// </summary>
         protected abstract Task PerformBatch();
 
+        /// <summary>
+        /// Starts the background loop; a second call does nothing.
+        /// </summary>
         public Task StartAsync(CancellationToken cancellationToken)
         {
             _processTask ??= Task.Run(ProcessAsync);
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// Takes no more items and completes once the last batch has been performed.
+        /// </summary>
         public Task StopAsync(CancellationToken cancellationToken)
         {
             _channel.Writer.TryComplete();

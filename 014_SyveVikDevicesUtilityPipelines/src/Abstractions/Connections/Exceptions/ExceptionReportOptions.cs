@@ -8,8 +8,17 @@ namespace SyveVik.Devices.Abstractions.Connections.Exceptions
     [Flags]
     public enum ExceptionReportOptions
     {
+        /// <summary>
+        /// Reported as usual.
+        /// </summary>
         None = 0,
+        /// <summary>
+        /// Not logged.
+        /// </summary>
         WithNoLogging = 1,
+        /// <summary>
+        /// No connection summary is posted for it.
+        /// </summary>
         WithNoSummary = 2,
     }
 
