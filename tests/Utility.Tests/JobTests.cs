@@ -91,8 +91,9 @@ namespace Utility.Tests
             device.Close();
             await pumps;
             Assert.True(transport.InputChannelCompleteToken.IsCancellationRequested);
+            // Abort ends the send loop, which would otherwise wait for data until the timeout.
             connection.Abort();
-            await connectionRun;
+            await connectionRun.WaitAsync(TimeSpan.FromSeconds(5));
             connection.Dispose();
         }
 
