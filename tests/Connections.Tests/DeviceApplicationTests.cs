@@ -63,6 +63,7 @@ namespace Connections.Tests
             AssertSame(second, device.Handler.Messages[1]);
             Assert.Equal("connection-1", device.Handler.Messages[0].ServerHeader.Metadata["ConnectionId"]);
             Assert.Equal(true, device.Handler.Messages[1].ServerHeader.Metadata["CrcMatched"]);
+            Assert.Null(Assert.Single(device.Summaries.Errors));
         }
 
         [Fact]
@@ -95,6 +96,7 @@ namespace Connections.Tests
             var applicationRan = false;
             await silent.RunAsync(Application(), TimeSpan.FromMilliseconds(100), _ => applicationRan = true);
             Assert.IsType<DeadConnectionHandlerMiddleware.DeadConnectionException>(Assert.Single(silent.Context.Errors));
+            Assert.Single(silent.Summaries.Errors);
 
             // Closed with no data: aborted, reported with neither log nor summary
             var closed = new DeviceConnection();
@@ -102,6 +104,7 @@ namespace Connections.Tests
             await closed.RunAsync(Application(), TimeSpan.FromSeconds(10), _ => applicationRan = true);
             var noData = Assert.IsType<DeadConnectionHandlerMiddleware.NoDataReceivedException>(Assert.Single(closed.Context.Errors));
             Assert.Equal(ExceptionReportOptions.WithNoLogging | ExceptionReportOptions.WithNoSummary, noData.GetReportingOptions());
+            Assert.Empty(closed.Summaries.Errors);
 
             // A first packet bearing an id that is not an E-series id
             var stranger = new DeviceConnection();

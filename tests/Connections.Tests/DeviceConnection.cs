@@ -32,6 +32,7 @@ using SyveVik.Devices.ESeries.Messages.Default.Processing;
 using SyveVik.Devices.ESeries.Messaging.Processing;
 using SyveVik.Devices.ESeries.Messaging.Processing.Packet;
 using SyveVik.Devices.Abstractions.Connections.Features;
+using SyveVik.Devices.Utility.Pipelines.Services;
 
 namespace Connections.Tests
 {
@@ -87,7 +88,18 @@ namespace Connections.Tests
             public void Handle(IESeriesRoutedMessage message, object context = null) => Messages.Add(message);
         }
 
+        public sealed class SummaryRecorder : IConnectionSummaryService
+        {
+            public readonly List<object> Errors = new List<object>();
+            public Task PostConnectionSummaryAsync(DateTimeOffset start, DateTimeOffset end, ConnectionContext connectionContext, object context = null)
+            {
+                Errors.Add(context);
+                return Task.CompletedTask;
+            }
+        }
+
         public readonly Collector Handler = new Collector();
+        public readonly SummaryRecorder Summaries = new SummaryRecorder();
         public readonly ServiceProvider Services;
         public readonly DuplexPipe.DuplexPipePair Pipes = DuplexPipe.CreateConnectionPair(new PipeOptions(), new PipeOptions());
         public readonly TransportConnection Context;
@@ -103,7 +115,8 @@ namespace Connections.Tests
                 .AddSingleton<IESeriesMessageResolver>(new ESeriesMessageResolverBuilder().AddDefaults().Build())
                 .UseMessageFraming<ESeriesRoutedMessageReaderV2, ESeriesRoutedMessageWriterV2, ESeriesMessageBufferReader, ESeriesMessageBufferWriter>()
                 .AddSingleton<IESeriesMessageHandlers, ESeriesMessageHandler>()
-                .AddSingleton<IESeriesRoutedMessageHandler>(Handler);
+                .AddSingleton<IESeriesRoutedMessageHandler>(Handler)
+                .AddSingleton<IConnectionSummaryService>(Summaries);
             Services = services.BuildServiceProvider();
 
             Context = new Connection { ConnectionId = "connection-1", Transport = Pipes.Transport, Application = Pipes.Application };
@@ -120,6 +133,7 @@ namespace Connections.Tests
         {
             var app = application.Build();
             ConnectionDelegate pipeline = new ConnectionMiddlewareBuilder()
+                .LogConnectionSummaries()
                 .DeadConnectionTimeout(deadTimeout)
                 .AcquireDeviceIdAndEncryptionKey()
                 .Use(next => async context =>

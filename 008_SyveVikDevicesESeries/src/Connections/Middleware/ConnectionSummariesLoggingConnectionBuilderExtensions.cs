@@ -46,7 +46,8 @@ namespace SyveVik.Devices.ESeries.Connections.Middleware
 
 					var end = DateTimeOffset.UtcNow;
 
-					string? error = null;
+					// The messages of what the rest of the pipeline threw, null when it completed.
+					string? error = exception != null ? connectionErrors.ToString() : null;
 					var errors = context.Errors;
 					var skipSummary = false;
 					// A single recorded error flagged WithNoSummary suppresses the summary, e.g. a
