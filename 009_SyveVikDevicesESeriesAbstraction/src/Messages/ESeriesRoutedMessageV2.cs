@@ -43,6 +43,13 @@ namespace SyveVik.Devices.ESeries.Abstractions.Messages
             TypedMessage = ESeriesTypedMessage.Default;
         }
 
+        /// <summary>
+        /// The serializer runs no constructor, and DeviceTimestamp is read before the header, so
+        /// a header must exist to take it; the deserialized header then replaces this one.
+        /// </summary>
+        [System.Runtime.Serialization.OnDeserializing]
+        private void OnDeserializing(System.Runtime.Serialization.StreamingContext context) => MessageHeader = new ESeriesMessageHeaderV2();
+
         public static ESeriesRoutedMessageV2 Create<TMessageType>(TMessageType type)
             where TMessageType : Enumeration => new ESeriesRoutedMessageV2 { MessageHeader = { MessageType = type } };
 

@@ -27,9 +27,10 @@ namespace SyveVik.Devices.ESeries.Abstractions.Messages.Headers
         [DataMember] public Dictionary<string, object> Metadata { get; private set; } = new Dictionary<string, object>();
 
         /// <summary>
-        /// Lock that guards <see cref="Metadata"/>.
+        /// Lock that guards <see cref="Metadata"/>: the dictionary itself, so a deserialized
+        /// header (whose initializers never ran) has one too.
         /// </summary>
-        [IgnoreDataMember] public object DictionaryLock { get; } = new object();
+        [IgnoreDataMember] public object DictionaryLock => Metadata;
 
         /// <summary>
         /// Sets the metadata entry <paramref name="key"/> to <paramref name="value"/>.
