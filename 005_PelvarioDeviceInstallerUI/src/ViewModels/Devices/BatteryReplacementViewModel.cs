@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Pelvario.DeviceInstaller.Core.NFC.Exceptions;
 using Pelvario.DeviceInstaller.Core.NFC.Models;
 using Pelvario.DeviceInstaller.Services;
+using Pelvario.DeviceInstaller.Services.Data.Local;
 using Pelvario.DeviceInstaller.Services.Data.Remote;
 using Pelvario.DeviceInstaller.Services.NFC;
 using Pelvario.DeviceInstaller.UI.Commands;

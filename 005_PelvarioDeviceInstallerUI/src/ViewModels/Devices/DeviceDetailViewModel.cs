@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Pelvario.DeviceInstaller.Core.Entities;
 using Pelvario.DeviceInstaller.Services;
+using Pelvario.DeviceInstaller.Services.Data.Local;
 using Pelvario.DeviceInstaller.Services.Data;
 using Pelvario.DeviceInstaller.Services.Data.Repositories;
 using Pelvario.DeviceInstaller.Services.Data.Resources;

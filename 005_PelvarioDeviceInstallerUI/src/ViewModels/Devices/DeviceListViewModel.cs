@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Pelvario.DeviceInstaller.Core.Entities;
 using Pelvario.DeviceInstaller.Services;
+using Pelvario.DeviceInstaller.Services.Data.Local;
 using Pelvario.DeviceInstaller.Services.Data;
 using Pelvario.DeviceInstaller.Services.Data.Repositories;
 using Pelvario.DeviceInstaller.Services.Data.Resources;
