@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SyveVik.Devices.Cryptography;
+using SyveVik.Devices.Cryptography.AlgProviders;
 using SyveVik.Devices.Cryptography.Device.Encryption;
 using SyveVik.Devices.Cryptography.Device.KeyProviders;
 using SyveVik.Devices.Cryptography.Device.Transform;
@@ -67,8 +68,18 @@ namespace Connections.Tests
         }
 
         [Fact]
-        public void Key_pool_clears_returned_keys()
+        public void Pools_clear_returned_keys_and_keep_at_most_MaxObjects_algorithms()
         {
+            var aesPool = new AesPool(new Microsoft.Extensions.ObjectPool.DefaultObjectPoolProvider(), new AesAlgorithmPooledObjectPolicy(
+                Microsoft.Extensions.Options.Options.Create(new AesAlgorithmPoolingOptions { MaxObjects = 1 })));
+            var first = aesPool.Get();
+            var second = aesPool.Get();
+            aesPool.Return(first);
+            aesPool.Return(second);
+            Assert.Same(second, aesPool.Get());
+            Assert.NotSame(first, aesPool.Get());
+
+
             var pool = new AesPrivateKeyPool(new Microsoft.Extensions.ObjectPool.DefaultObjectPoolProvider(),
                 new AesPrivateKeyPooledObjectPolicy(Microsoft.Extensions.Options.Options.Create(new AesPrivateKeyPoolOptions())));
             var key = pool.Rent();
