@@ -15,8 +15,14 @@ namespace SyveVik.Devices.ESeries.Abstractions.Processing
     /// </summary>
     public abstract class ESeriesPacketHeaderFrameReaderBase : FrameReader<(ESeriesPacketHeader, ReadOnlyMemory<byte>)>
     {
+        /// <summary>
+        /// Framing options: id length and encryptor factory
+        /// </summary>
         protected readonly PacketFramingOptions _options;
 
+        /// <summary>
+        /// Creates the reader with its framing options
+        /// </summary>
         protected ESeriesPacketHeaderFrameReaderBase(PacketFramingOptions options)
         {
             _options = options;
@@ -28,12 +34,24 @@ namespace SyveVik.Devices.ESeries.Abstractions.Processing
         /// </summary>
         public IDeviceEncryptor Encryptor { get; set; }
 
+        /// <summary>
+        /// Builds the 16-byte AES counter block of the packet
+        /// </summary>
         public abstract void PopulateCounterSpan(ref ESeriesPacketHeader header, in Span<byte> counterSpan);
 
+        /// <summary>
+        /// Reads the packet length; consumed is the number of bytes read
+        /// </summary>
         public abstract bool ParsePacketLength(in ReadOnlySpan<byte> buffer, ref ESeriesPacketHeader header, out int consumed, out Exception ex);
 
+        /// <summary>
+        /// Reads the device id; consumed is the number of bytes read
+        /// </summary>
         public abstract bool ParseDeviceId(in ReadOnlySpan<byte> buffer, ref ESeriesPacketHeader header, out int consumed, out Exception ex);
 
+        /// <summary>
+        /// Reads the AES counter; consumed is the number of bytes read
+        /// </summary>
         public abstract bool ParseAesCounter(in ReadOnlySpan<byte> buffer, ref ESeriesPacketHeader header, out int consumed, out Exception ex);
 
         /// <inheritdoc />

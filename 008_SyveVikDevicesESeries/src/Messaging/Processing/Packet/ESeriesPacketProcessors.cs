@@ -20,6 +20,9 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing.Packet
     {
         private readonly PacketHeaderOptions _options;
 
+        /// <summary>
+        /// Creates the factory from the configured header options
+        /// </summary>
         public ESeriesPacketHeaderFactory(IOptions<PacketHeaderOptions> options)
         {
             _options = options.Value;
