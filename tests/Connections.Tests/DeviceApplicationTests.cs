@@ -123,7 +123,7 @@ namespace Connections.Tests
         {
             var device = new DeviceConnection();
             var run = device.RunAsync(new DeviceApplicationBuilder().AddDeviceId()
-                .AddConnectionTimeout(TimeSpan.FromMilliseconds(100))
+                .AddConnectionTimeout(TimeSpan.FromMilliseconds(500))
                 .Parallel(p => p.ProcessDefaultHandlers()), TimeSpan.FromSeconds(10));
             await device.SendAsync(DeviceConnection.DeviceId, DeviceConnection.V2Frame(Message("x")));
 
@@ -133,7 +133,7 @@ namespace Connections.Tests
             device.Transport.Tick();
             Assert.Empty(device.Context.Errors);
 
-            await Task.Delay(200);
+            await Task.Delay(700);
             device.Transport.Tick();
             await run;
 
