@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
 using SyveVik.Devices.Abstractions.Connections.Exceptions;
 using SyveVik.Devices.Cryptography.Device.Encryption;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
@@ -48,7 +49,7 @@ namespace Connections.Tests
             var device = new DeviceConnection();
             var first = Message("356938035643809");
             var second = Message("second");
-            var run = device.RunAsync(Application(), TimeSpan.FromSeconds(10));
+            var run = device.RunAsync(Application().Parallel(p => p.HandleTask<DeviceConnection.TaskCounter>()), TimeSpan.FromSeconds(10));
 
             await device.SendAsync(DeviceConnection.DeviceId, DeviceConnection.V2Frame(first), DeviceConnection.V2Frame(second));
             await device.Pipes.Application.Output.CompleteAsync();
@@ -64,6 +65,9 @@ namespace Connections.Tests
             Assert.Equal("connection-1", device.Handler.Messages[0].ServerHeader.Metadata["ConnectionId"]);
             Assert.Equal(true, device.Handler.Messages[1].ServerHeader.Metadata["CrcMatched"]);
             Assert.Null(Assert.Single(device.Summaries.Errors));
+            var runs = device.Services.GetRequiredService<DeviceConnection.TaskCounter>().Runs;
+            Assert.NotEmpty(runs);
+            Assert.All(runs, id => Assert.Equal(DeviceConnection.DeviceId, id));
         }
 
         [Fact]

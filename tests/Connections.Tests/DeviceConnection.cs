@@ -33,6 +33,7 @@ using SyveVik.Devices.ESeries.Messaging.Processing;
 using SyveVik.Devices.ESeries.Messaging.Processing.Packet;
 using SyveVik.Devices.Abstractions.Connections.Features;
 using SyveVik.Devices.Utility.Pipelines.Services;
+using SyveVik.Devices.ESeries.Services;
 
 namespace Connections.Tests
 {
@@ -98,6 +99,18 @@ namespace Connections.Tests
             }
         }
 
+        public sealed class TaskCounter : ITaskHandler
+        {
+            public readonly List<string> Runs = new List<string>();
+            public string HandlerName => nameof(TaskCounter);
+            public int IterationDelay => 50;
+            public Task CheckForAndPerformTasksAsync(ESeriesBufferedTransport transport, System.Threading.CancellationToken token)
+            {
+                lock (Runs) Runs.Add(transport.DeviceId);
+                return Task.CompletedTask;
+            }
+        }
+
         public readonly Collector Handler = new Collector();
         public readonly SummaryRecorder Summaries = new SummaryRecorder();
         public readonly ServiceProvider Services;
@@ -116,7 +129,8 @@ namespace Connections.Tests
                 .UseMessageFraming<ESeriesRoutedMessageReaderV2, ESeriesRoutedMessageWriterV2, ESeriesMessageBufferReader, ESeriesMessageBufferWriter>()
                 .AddSingleton<IESeriesMessageHandlers, ESeriesMessageHandler>()
                 .AddSingleton<IESeriesRoutedMessageHandler>(Handler)
-                .AddSingleton<IConnectionSummaryService>(Summaries);
+                .AddSingleton<IConnectionSummaryService>(Summaries)
+                .AddTaskHandler<TaskCounter>();
             Services = services.BuildServiceProvider();
 
             Context = new Connection { ConnectionId = "connection-1", Transport = Pipes.Transport, Application = Pipes.Application };
