@@ -9,6 +9,8 @@ using Pelvario.DeviceInstaller.Services.NFC;
 using Pelvario.DeviceInstaller.Services.OCR;
 using Pelvario.DeviceInstaller.Services.Other;
 using SQLite;
+using SyveVik.Devices.ESeries.Abstractions.Messages.Enumerations;
+using SyveVik.Devices.ESeries.Enumerations.Default.Factories;
 
 namespace Pelvario.DeviceInstaller.IoC.Modules
 {
@@ -61,11 +63,13 @@ namespace Pelvario.DeviceInstaller.IoC.Modules
             builder.RegisterType<AuthService>().As<IAuthService>().AsSelf().SingleInstance();
 
             builder.RegisterInstance(_splitConfig).As<SplitConfig>();
-            builder.RegisterType<SplitService>().As<ISplitService>().SingleInstance();
+            // Started once, when first asked for.
+            builder.RegisterType<SplitService>().As<ISplitService>().SingleInstance().OnActivated(e => e.Instance.Initialize());
 
             builder.Register(c => new AssetIdMultiParser(new UsAssetIdParser(), new EuAssetIdParser(), new IsoAssetIdParser()))
                 .As<IAssetIdParser>().SingleInstance();
 
+            builder.RegisterType<ESeriesEnumerationResolver>().As<IESeriesEnumerationResolver>().SingleInstance();
             builder.RegisterType<ESeriesNfcDeviceService>().As<IESeriesNfcDeviceService>().SingleInstance();
             builder.RegisterType<ESeriesNfcSensorService>().As<IESeriesNfcSensorService>().SingleInstance();
             // IESeriesNfcDevice.Factory(nfcDevice) creates one per connected tag.
