@@ -2,8 +2,11 @@ using Autofac;
 using Autofac.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 using Pelvario.DeviceInstaller.Core.Messages;
+using System.Net.Http;
+using Pelvario.DeviceInstaller.Services.AppSettingsConfig;
 using Pelvario.DeviceInstaller.Services.Auth;
 using Pelvario.DeviceInstaller.Services.Data.Local;
+using Pelvario.DeviceInstaller.Services.Data.Remote;
 using Pelvario.DeviceInstaller.Services.Data.Repositories;
 using Pelvario.DeviceInstaller.Services.NFC;
 using Pelvario.DeviceInstaller.Services.OCR;
@@ -22,17 +25,18 @@ namespace Pelvario.DeviceInstaller.IoC.Modules
     /// </summary>
     public class ServicesModule : Module
     {
-        private readonly AuthConfig _authConfig;
+        private readonly AppSettings _settings;
         private readonly SplitConfig _splitConfig;
 
         /// <summary>
         /// Creates the module for one environment.
         /// </summary>
-        /// <param name="authConfig">The sign-in endpoint to use.</param>
+        /// <param name="settings">The back end's addresses; a sign-in host, when set, replaces the
+        /// development sign-in endpoint.</param>
         /// <param name="splitConfig">The feature-flag settings to use.</param>
-        public ServicesModule(AuthConfig authConfig, SplitConfig splitConfig)
+        public ServicesModule(AppSettings settings, SplitConfig splitConfig)
         {
-            _authConfig = authConfig;
+            _settings = settings;
             _splitConfig = splitConfig;
         }
 
@@ -58,9 +62,22 @@ namespace Pelvario.DeviceInstaller.IoC.Modules
             builder.RegisterType<DevicesDao>().As<IDevicesDao>().SingleInstance();
             builder.RegisterType<SensorsReadingsDao>().As<ISensorsReadingsDao>().SingleInstance();
             builder.RegisterType<DevicesRepository>().As<IDevicesRepository>().SingleInstance();
+            builder.RegisterType<AccountsRepository>().As<IAccountsRepository>().SingleInstance();
 
-            builder.RegisterInstance(_authConfig).As<AuthConfig>();
+            builder.RegisterInstance(_settings);
+            builder.RegisterInstance(_settings.AuthHost != null ? new AuthConfig.Local(_settings.AuthHost) : new AuthConfig.Dev()).As<AuthConfig>();
             builder.RegisterType<AuthService>().As<IAuthService>().AsSelf().SingleInstance();
+            builder.RegisterType<LegalService>().As<ILegalService>().SingleInstance();
+
+            // The API clients send the signed-in account's token, refreshed when it runs out.
+            builder.Register(c => new DevicesApiClient(_settings.ApiBaseAddress, new HttpClient(c.Resolve<IAuthService>().CreateHandler())))
+                .As<IDevicesApiClient>().SingleInstance();
+            builder.Register(c => new AssetsApiClient(_settings.ApiBaseAddress, new HttpClient(c.Resolve<IAuthService>().CreateHandler())))
+                .As<IAssetsApiClient>().SingleInstance();
+            builder.Register(c => new AccountsApiClient(_settings.ApiBaseAddress, new HttpClient(c.Resolve<IAuthService>().CreateHandler())))
+                .As<IAccountsApiClient>().SingleInstance();
+            builder.Register(c => new OcrApiClient(_settings.ApiBaseAddress, new HttpClient(c.Resolve<IAuthService>().CreateHandler())))
+                .As<IOcrApiClient>().SingleInstance();
 
             builder.RegisterInstance(_splitConfig).As<SplitConfig>();
             // Started once, when first asked for.

@@ -103,7 +103,7 @@ namespace Phone.Stub
             {
                 shot.Lines.Add($"=== {page.Title} ===");
                 foreach (var item in page.ToolbarItems)
-                    AddTarget(shot, "toolbar", item.Text, () => ((IMenuItemController)item).Activate());
+                    AddTarget(shot, "toolbar", string.IsNullOrEmpty(item.Text) ? ImageName(item.IconImageSource) : item.Text, () => ((IMenuItemController)item).Activate());
                 if (Application.Current.MainPage is Shell shell)
                     AddShellMenu(shot, shell);
                 Add(shot, page, "");

@@ -24,7 +24,7 @@ namespace App.Tests
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
-            App = Program.Start(SimulatedWorld.Load());
+            App = Program.Start(SimulatedWorld.Load(), Program.Settings("http://127.0.0.1:5080"));
         }
 
         public App App { get; }

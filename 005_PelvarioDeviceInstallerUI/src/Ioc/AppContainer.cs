@@ -1,7 +1,7 @@
 using System;
 using Autofac;
 using Pelvario.DeviceInstaller.IoC.Modules;
-using Pelvario.DeviceInstaller.Services.Auth;
+using Pelvario.DeviceInstaller.Services.AppSettingsConfig;
 using Pelvario.DeviceInstaller.Services.Other;
 using Xamarin.Forms.Internals;
 
@@ -14,10 +14,10 @@ namespace Pelvario.DeviceInstaller.UI.Ioc
     /// </summary>
     public static class AppContainer
     {
-        public static IContainer Build(AuthConfig authConfig, SplitConfig splitConfig, Action<ContainerBuilder> registerPlatform)
+        public static IContainer Build(AppSettings settings, SplitConfig splitConfig, Action<ContainerBuilder> registerPlatform)
         {
             var builder = new ContainerBuilder();
-            builder.RegisterModule(new ServicesModule(authConfig, splitConfig));
+            builder.RegisterModule(new ServicesModule(settings, splitConfig));
             builder.RegisterModule(new UiModule());
             registerPlatform?.Invoke(builder);
 
