@@ -3,12 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Nfc.Stub;
-using Pelvario.DeviceInstaller.UI;
 using Pelvario.DeviceInstaller.UI.Pages;
 using Pelvario.DeviceInstaller.UI.PopupsPages;
 using Pelvario.DeviceInstaller.UI.ViewModels.Pages;
 using Phone.Stub;
 using Xamarin.Forms;
+using UiApp = Pelvario.DeviceInstaller.UI.App;
 
 namespace App.Tests
 {
@@ -27,7 +27,7 @@ namespace App.Tests
             App = Program.Start(SimulatedWorld.Load(), Program.Settings("http://127.0.0.1:5080"));
         }
 
-        public App App { get; }
+        public UiApp App { get; }
 
         public T OnMain<T>(Func<T> function) => Program.MainThread.Invoke(function);
 
@@ -45,7 +45,7 @@ namespace App.Tests
         [Fact]
         public void Start_OpensOnTheTagScanningPage_AndReadsAPlacedUnit()
         {
-            var start = Assert.IsType<GenericPage<TagScanningPage, TagScanningPageViewModel>>(Root.Navigation.NavigationStack[0]);
+            var start = Assert.IsType<GenericPage<TagScanningPage, TagScanningPageViewModel>>(_phone.App.MainPage);
             var viewModel = Assert.IsType<TagScanningPageViewModel>(start.RootPage.BindingContext);
 
             _phone.OnMain(() => { viewModel.OnAppearing(); return Task.CompletedTask; });
@@ -77,7 +77,7 @@ namespace App.Tests
 
             _phone.OnMain(app.PushDeviceConfiguration);
             _phone.OnMain(app.PopToRoot);
-            Assert.IsType<GenericPage<TagScanningPage, TagScanningPageViewModel>>(Assert.Single(Root.Navigation.NavigationStack));
+            Assert.IsType<TagScanningPage>(Assert.Single(Root.Navigation.NavigationStack));
         }
 
         [Fact]
