@@ -216,6 +216,9 @@ namespace Phone.Stub
                     shot.Lines.Add($"{indent}(animation {animation.Animation})");
                     return;
                 case CarouselView carousel:
+                    // As the platform's carousel does once its items are set: show the item at Position.
+                    if (carousel.CurrentItem == null && carousel.ItemsSource != null)
+                        carousel.CurrentItem = carousel.ItemsSource.Cast<object>().ElementAtOrDefault(carousel.Position);
                     if (carousel.CurrentItem != null)
                         Add(shot, ItemView(carousel.ItemTemplate, carousel.CurrentItem, carousel), indent);
                     return;
