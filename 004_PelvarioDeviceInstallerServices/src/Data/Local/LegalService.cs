@@ -4,7 +4,7 @@ using Pelvario.DeviceInstaller.Services.AppSettingsConfig;
 namespace Pelvario.DeviceInstaller.Services.Data.Local
 {
     /// <summary>
-    /// The app's legal documents, under the legal base address of its settings.
+    /// The app's legal documents, named relative to the legal base address of its settings.
     /// </summary>
     public class LegalService : BaseLegalService
     {
@@ -16,8 +16,8 @@ namespace Pelvario.DeviceInstaller.Services.Data.Local
             _baseAddress = new Uri(settings.LegalBaseAddress.TrimEnd('/') + "/");
         }
 
-        protected override string IOSEulaLink => new Uri(_baseAddress, "legal/eula-ios").ToString();
-        protected override string AndroidEulaLink => new Uri(_baseAddress, "legal/eula-android").ToString();
-        public override string OpenSourceAttributionsLink => new Uri(_baseAddress, "legal/attributions").ToString();
+        protected override string IOSEulaLink => new Uri(_baseAddress, "eula-ios").ToString();
+        protected override string AndroidEulaLink => new Uri(_baseAddress, "eula-android").ToString();
+        public override string OpenSourceAttributionsLink => new Uri(_baseAddress, "attributions").ToString();
     }
 }
