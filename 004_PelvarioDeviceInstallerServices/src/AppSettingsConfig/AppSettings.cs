@@ -22,7 +22,7 @@ namespace Pelvario.DeviceInstaller.Services.AppSettingsConfig
         /// <summary>
         /// Base address of the legal documents (DEVICEINSTALLER_LEGAL_BASE_ADDRESS).
         /// </summary>
-        public string LegalBaseAddress { get; set; } = "https://legalstage.example/";
+        public string LegalBaseAddress { get; set; } = "https://legalstage.example/legal/";
 
         public static AppSettings FromEnvironment()
         {
