@@ -22,7 +22,6 @@ namespace Pelvario.DeviceInstaller.UI.Pages
                     PageViews.Field(localizationService.GetString("TagScanning_Label_Board"), "UnitInfo.BoardNumber"),
                     PageViews.Field(localizationService.GetString("DeviceConfiguration_Label_NetworkId"), "NetworkId"),
                     PageViews.Field(localizationService.GetString("DeviceConfiguration_Label_JoinKey"), "JoinKey"),
-                    PageViews.Field(localizationService.GetString("DeviceConfiguration_Label_Participants"), "Participants"),
                     PageViews.Bound(new Label(), "Status"),
                     PageViews.Button(localizationService.GetString("DeviceConfiguration_Button_Read"), "Read"),
                 }

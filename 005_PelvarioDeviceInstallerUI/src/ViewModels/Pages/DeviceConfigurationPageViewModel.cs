@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Pelvario.DeviceInstaller.Core.Messages;
@@ -27,7 +26,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
         private UnitInfo _unitInfo;
         private string _networkId;
         private string _joinKey;
-        private string _participants;
         private string _status;
         private bool _isBusy;
 
@@ -66,12 +64,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
         {
             get => _joinKey;
             private set => SetProperty(ref _joinKey, value);
-        }
-
-        public string Participants
-        {
-            get => _participants;
-            private set => SetProperty(ref _participants, value);
         }
 
         public string Status
@@ -118,7 +110,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
                 JoinKey = _localizationService.GetString(NetworkInfo.IsDefault(networkInfo)
                     ? "DeviceConfiguration_Value_DefaultNetwork"
                     : "DeviceConfiguration_Value_CustomNetwork");
-                Participants = (networkInfo?.Participants?.Count() ?? 0).ToString();
                 Status = _localizationService.FormatString("TagScanning_Status_Read", UnitInfo?.SerialNumber, UnitInfo?.Model);
             }
             catch (Exception e)

@@ -90,6 +90,28 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
         public override void OnDisappearing() => Scan.Cancel();
 
         /// <summary>
+        /// E-series units and sensors speak messaging version 1, BogieIQ and WagonIQ version 2.
+        /// The model is not known before the unit answers, so version 1 is tried first.
+        /// </summary>
+        private async Task<UnitInfo> ReadUnitInfo(INfcDevice device, CancellationToken cancellationToken)
+        {
+            try
+            {
+                ESeriesParserFactory.SetVersion(1);
+                var unitInfo = await _deviceService.GetUnitInfo(_eSeriesNfcDeviceFactory(device), cancellationToken);
+                if (unitInfo != null)
+                    return unitInfo;
+            }
+            catch (Exception e) when (!cancellationToken.IsCancellationRequested)
+            {
+                Log.Information(e, "No answer in messaging version 1");
+            }
+
+            ESeriesParserFactory.SetVersion(2);
+            return await _deviceService.GetUnitInfo(_eSeriesNfcDeviceFactory(device), cancellationToken);
+        }
+
+        /// <summary>
         /// Waits for a tag until one is read or the page goes away; each search of the adapter
         /// ends after 15 seconds, so it is started again.
         /// </summary>
@@ -119,11 +141,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Pages
                 }
 
                 Status = _localizationService.GetString("TagScanning_Status_Reading");
-                // E-series units and sensors speak messaging version 1, BogieIQ and WagonIQ version
-                // 2; the serial in the tag's NDEF info tells which before any message is sent.
-                var serialNumber = _eSeriesNfcDeviceFactory(device).ReadNDefInfo().SerialNumber ?? string.Empty;
-                ESeriesParserFactory.SetVersion(UnitInfo.DeviceSerialNumberRegex.IsMatch(serialNumber) || UnitInfo.SensorSerialNumberRegex.IsMatch(serialNumber) ? 1 : 2);
-                var unitInfo = await _deviceService.GetUnitInfo(_eSeriesNfcDeviceFactory(device), cancellationToken);
+                var unitInfo = await ReadUnitInfo(device, cancellationToken);
                 if (unitInfo == null)
                     throw new InvalidOperationException("No unit info");
 
