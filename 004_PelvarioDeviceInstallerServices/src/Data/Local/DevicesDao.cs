@@ -105,22 +105,27 @@ namespace Pelvario.DeviceInstaller.Services.Data.Local
 
         internal DeviceEntity InsertOrUpdate(Device device)
         {
-            var entity = GetDevice(device.SerialNumber);
-            if (entity == null)
+            // Page loads save on worker threads over the one connection: the look-up and the
+            // insert must not interleave, or both insert the same serial number.
+            lock (_db)
             {
-                // Devices not yet stored are mapped into a fresh entity.
-                entity = _mapper.Map<DeviceEntity>(device);
-                _db.Insert(entity);
-            }
-            else
-            {
-                // Maps onto the stored row, so columns the map does not write keep their stored
-                // values.
-                entity = _mapper.Map<Device, DeviceEntity>(device, entity);
-                _db.Update(entity);
-            }
+                var entity = GetDevice(device.SerialNumber);
+                if (entity == null)
+                {
+                    // Devices not yet stored are mapped into a fresh entity.
+                    entity = _mapper.Map<DeviceEntity>(device);
+                    _db.Insert(entity);
+                }
+                else
+                {
+                    // Maps onto the stored row, so columns the map does not write keep their stored
+                    // values.
+                    entity = _mapper.Map<Device, DeviceEntity>(device, entity);
+                    _db.Update(entity);
+                }
 
-            return entity;
+                return entity;
+            }
         }
     }
 }
