@@ -80,8 +80,8 @@ namespace Pelvario.DeviceInstaller.IoC.Modules
                 .As<IOcrApiClient>().SingleInstance();
 
             builder.RegisterInstance(_splitConfig).As<SplitConfig>();
-            // Started once, when first asked for.
-            builder.RegisterType<SplitService>().As<ISplitService>().SingleInstance().OnActivated(e => e.Instance.Initialize());
+            // Started with the container, so the flags are there when the first screen asks.
+            builder.RegisterType<SplitService>().As<ISplitService>().SingleInstance().AutoActivate().OnActivated(e => e.Instance.Initialize());
 
             builder.Register(c => new AssetIdMultiParser(new UsAssetIdParser(), new EuAssetIdParser(), new IsoAssetIdParser()))
                 .As<IAssetIdParser>().SingleInstance();

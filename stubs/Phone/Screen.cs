@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Lottie.Forms;
 using Pelvario.DeviceInstaller.UI.Services.Implementations;
 using Pelvario.DeviceInstaller.UI.Views;
@@ -176,6 +177,11 @@ namespace Phone.Stub
 
         private void Add(ScreenShot shot, Element element, string indent)
         {
+            if (element is WebView web)
+            {
+                AddWebView(shot, web, indent);
+                return;
+            }
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
             if (element is View view)
@@ -220,7 +226,7 @@ namespace Phone.Stub
                     if (carousel.CurrentItem == null && carousel.ItemsSource != null)
                         carousel.CurrentItem = carousel.ItemsSource.Cast<object>().ElementAtOrDefault(carousel.Position);
                     if (carousel.CurrentItem != null)
-                        Add(shot, ItemView(carousel.ItemTemplate, carousel.CurrentItem, carousel), indent);
+                        Add(shot, _carouselViews.GetValue(carousel.CurrentItem, item => ItemView(carousel.ItemTemplate, item, carousel)), indent);
                     return;
                 case ItemsView items:
                     AddItems(shot, items, items.ItemsSource, items.ItemTemplate, indent);
@@ -242,6 +248,29 @@ namespace Phone.Stub
         /// </summary>
         public static List<string> PickerItems(Picker picker) =>
             picker.ItemsSource?.Cast<object>().Select(i => i?.ToString()).ToList() ?? picker.Items.ToList();
+
+        /// <summary>
+        /// A web view shows its address; it loads at once, as on a phone with a connection.
+        /// </summary>
+        private static void AddWebView(ScreenShot shot, WebView web, string indent)
+        {
+            var url = (web.Source as UrlWebViewSource)?.Url;
+            shot.Lines.Add($"{indent}[web] {url}");
+            if (url != null && !_loadedWebViews.TryGetValue(web, out _))
+            {
+                _loadedWebViews.Add(web, url);
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Success));
+            }
+        }
+
+        /// <summary>
+        /// The text of an item or a tappable view: its lines, with what can be tapped in it named
+        /// by its text.
+        /// </summary>
+        private static string Summary(ScreenShot inner) =>
+            string.Join(" | ", inner.Lines
+                .Select(l => l.StartsWith("[tap] ") || l.StartsWith("[link] ") ? l.Substring(l.IndexOf(']') + 2) : l)
+                .Where(l => !l.StartsWith("[") && l.Length > 0));
 
         private static string ImageName(ImageSource source) => source is FileImageSource file ? file.File : "image";
 
@@ -283,10 +312,16 @@ namespace Phone.Stub
             var inner = new ScreenShot();
             foreach (var child in ((IElementController)view).LogicalChildren)
                 Add(inner, child, "");
-            var text = string.Join(" | ", inner.Lines.Where(l => !l.StartsWith("[")));
+            var text = Summary(inner);
             var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
             AddTarget(shot, "tap", text, () => tap.SendTapped(view), indent);
         }
+
+        // A carousel keeps the view it made for an item, as the renderer does, so what is typed stays.
+        private static readonly ConditionalWeakTable<object, View> _carouselViews = new ConditionalWeakTable<object, View>();
+
+        // Web views already told they have loaded their page.
+        private static readonly ConditionalWeakTable<WebView, object> _loadedWebViews = new ConditionalWeakTable<WebView, object>();
 
         private static View ItemView(DataTemplate template, object item, BindableObject container)
         {
@@ -321,7 +356,7 @@ namespace Phone.Stub
                 var inner = new ScreenShot();
                 Add(inner, view, "");
                 var number = shot.Targets.Count(t => t.Kind == "item") + 1;
-                var text = string.Join(" | ", inner.Lines.Where(l => !l.StartsWith("[")));
+                var text = Summary(inner);
                 AddTarget(shot, "item", $"{number}: {text}", () => Select(itemsView, item, view), indent);
                 foreach (var swipe in Descendants(view).OfType<SwipeView>())
                     foreach (var swipeItem in swipe.RightItems.Concat(swipe.LeftItems).OfType<ISwipeItem>())

@@ -13,19 +13,22 @@ using UiApp = Pelvario.DeviceInstaller.UI.App;
 namespace App.Tests
 {
     /// <summary>
-    /// One app on the phone stand-in, started through the app's own container.
+    /// One app on the phone stand-in, started through the app's own container, against the back
+    /// end's stand-in started here on a free port of 127.0.0.1.
     /// </summary>
     public class PhoneFixture
     {
         public PhoneFixture()
         {
-            // The database and the phone's stored settings go to a fresh home folder.
-            var home = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
-            App = Program.Start(SimulatedWorld.Load(), Program.Settings("http://127.0.0.1:5080"));
+            // The database and the phone's stored settings go to a fresh folder.
+            Program.UseDataFolder(Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N")));
+            var server = Stubs.Server.BackEnd.Build(new[] { "--port", "0", "--Logging:LogLevel:Default", "Warning" });
+            server.StartAsync().Wait();
+            ServerAddress = server.Urls.First();
+            App = Program.Start(SimulatedWorld.Load(), Program.Settings(ServerAddress));
         }
+
+        public string ServerAddress { get; }
 
         public UiApp App { get; }
 
@@ -34,7 +37,16 @@ namespace App.Tests
         public void OnMain(Func<Task> function) => Program.MainThread.Invoke(function).GetAwaiter().GetResult();
     }
 
-    public class AppStartTests : IClassFixture<PhoneFixture>
+    /// <summary>
+    /// The tests of the one app share it.
+    /// </summary>
+    [CollectionDefinition("Phone")]
+    public class PhoneCollection : ICollectionFixture<PhoneFixture>
+    {
+    }
+
+    [Collection("Phone")]
+    public class AppStartTests
     {
         private readonly PhoneFixture _phone;
 
