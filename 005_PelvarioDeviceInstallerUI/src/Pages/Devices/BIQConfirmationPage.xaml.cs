@@ -30,7 +30,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
             InitializeComponent();
             BindingContext = ViewModel = viewModelFactory(serialNumber, assetName);
             ViewModel.BIQConfirmationSet += async (sender, e) => await Navigation.PushAsync(_setInstallSidePageFactory(_serialNumber, _assetName));
-            ViewModel.Saved += async (sender, e) => await PopToDeviceDetail(Navigation);
+            ViewModel.Saved += async (sender, e) => await PopToDeviceDetail(DependencyService.Resolve<INavigation>());
             ViewModel.BackEvent += async (sender, e) => await Navigation.PopAsync();
         }
 
@@ -38,14 +38,19 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 
         /// <summary>
         /// Closes the install pages (and the asset ID page under them) and refreshes the device's
-        /// page.
+        /// page. Takes the app's navigation: a popped page's own navigation no longer sees the stack.
         /// </summary>
         internal static async Task PopToDeviceDetail(INavigation navigation)
         {
-            while (navigation.NavigationStack.Count > 1 && !(navigation.NavigationStack.Last() is DeviceDetailPage))
+            // The pages under the top one are removed first and the top one is popped last: once
+            // popped, a page's own Navigation no longer reaches the stack.
+            var pages = navigation.NavigationStack.ToList();
+            for (var i = pages.Count - 2; i > 0 && !(pages[i] is DeviceDetailPage); i--)
+                navigation.RemovePage(pages[i]);
+            if (pages.Count > 1 && !(pages.Last() is DeviceDetailPage))
                 await navigation.PopAsync();
 
-            (navigation.NavigationStack.Last() as DeviceDetailPage)?.ViewModel.Refresh.Execute(false);
+            (pages.LastOrDefault(p => p is DeviceDetailPage) as DeviceDetailPage)?.ViewModel.Refresh.Execute(false);
         }
     }
 }

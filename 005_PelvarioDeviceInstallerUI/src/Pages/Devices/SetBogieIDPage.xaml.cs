@@ -1,5 +1,6 @@
 using Pelvario.DeviceInstaller.UI.ViewModels.Devices;
 using Pelvario.DeviceInstaller.UI.Views;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices
@@ -16,7 +17,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
         {
             InitializeComponent();
             BindingContext = ViewModel = viewModelFactory(selectedSide, serialNumber, assetName);
-            ViewModel.Saved += async (sender, e) => await BIQConfirmationPage.PopToDeviceDetail(Navigation);
+            ViewModel.Saved += async (sender, e) => await BIQConfirmationPage.PopToDeviceDetail(DependencyService.Resolve<INavigation>());
         }
 
         public SetBogieIDViewModel ViewModel { get; }
