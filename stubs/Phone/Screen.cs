@@ -234,6 +234,10 @@ namespace Phone.Stub
                 case ListView list:
                     AddItems(shot, list, list.ItemsSource, list.ItemTemplate, indent);
                     return;
+                case RefreshView refresh when refresh.Command != null:
+                    // Pull to refresh: the view runs its command once refreshing is set.
+                    AddTarget(shot, "button", "refresh", () => refresh.IsRefreshing = true, indent);
+                    break;
                 case Layout layout when layout.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     AddTappable(shot, layout, indent);
                     return;
