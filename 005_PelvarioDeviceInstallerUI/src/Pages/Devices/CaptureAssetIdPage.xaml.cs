@@ -23,7 +23,8 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
         {
             _localizationService = localizationService;
             // One source per page, so Task settles once, with the first save or the first cancel.
-            _tcs = new TaskCompletionSource<string>();
+            // Its awaiters resume after this page's own handler, so they see the modal closed.
+            _tcs = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
             InitializeComponent();
             BindingContext = ViewModel = viewModelFactory(serialNumber, model);
             ViewModel.Saved += ViewModel_Saved;

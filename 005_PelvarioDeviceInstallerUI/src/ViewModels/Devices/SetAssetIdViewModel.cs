@@ -324,7 +324,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                                         {
                                             // An AssetId of 0 with a null name marks the previous
                                             // device as having no asset.
-                                            var clearedResponse = _devicesRepo.SetAsset(new AssetDto { AssetId = 0, AssetName = null }, previousDevice.Data.SerialNumber);
+                                            var clearedResponse = _devicesRepo.SetAsset(new AssetDto { AssetId = 0, AssetName = null }, previousDevice.Data.SerialNumber, needsUiRefresh: true);
                                             previousDeviceResource.Data.NeedsUIRefresh = true;
                                             await previousDevice.SetResource(clearedResponse).AsTask();
                                         }
@@ -353,7 +353,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                                     {
                                         try
                                         {
-                                            var clearedResponse = _devicesRepo.SetAsset(new AssetDto { AssetId = 0, AssetName = null }, previousDevice.Data.SerialNumber);
+                                            var clearedResponse = _devicesRepo.SetAsset(new AssetDto { AssetId = 0, AssetName = null }, previousDevice.Data.SerialNumber, needsUiRefresh: true);
                                             previousDeviceResource.Data.NeedsUIRefresh = true;
                                             await previousDevice.SetResource(clearedResponse).AsTask();
                                         }
