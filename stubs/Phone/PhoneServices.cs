@@ -1,5 +1,5 @@
 // Stand-in for the phone platform's app information, dialer, mail composer, settings screen and
-// alert service: each prints what the phone would do.
+// alert service: the phone prints what it would open.
 using System;
 using Autofac;
 using Pelvario.DeviceInstaller.UI.PopupsPages;
@@ -20,11 +20,15 @@ namespace Phone.Stub
         public override string OSVersion => Environment.OSVersion.VersionString;
     }
 
+    /// <summary>
+    /// Dials and writes mail through the phone's apps, as the platform's Communications does.
+    /// </summary>
     public class PhoneCommunications : Communications
     {
-        public override void Dial(string phoneNumber) => Console.WriteLine($"(phone dials {phoneNumber})");
+        public override void Dial(string phoneNumber) => Xamarin.Essentials.Launcher.TryOpenAsync("tel:" + phoneNumber);
 
-        public override void Email(string emailAddress, string subject = null) => Console.WriteLine($"(phone writes an e-mail to {emailAddress}: {subject})");
+        public override void Email(string emailAddress, string subject = null) =>
+            Xamarin.Essentials.Email.ComposeAsync(new Xamarin.Essentials.EmailMessage { To = new System.Collections.Generic.List<string> { emailAddress }, Subject = subject });
     }
 
     public class PhoneSettings : IDeviceSetttingsService
