@@ -91,7 +91,6 @@ namespace Pelvario.DeviceInstaller.IoC.Modules
             builder.RegisterType<ESeriesNfcSensorService>().As<IESeriesNfcSensorService>().SingleInstance();
             // IESeriesNfcDevice.Factory(nfcDevice) creates one per connected tag.
             builder.RegisterType<ESeriesNfcDevice>().As<IESeriesNfcDevice>();
-            builder.RegisterType<NfcHelper>().As<INfcHelper>();
         }
     }
 }
