@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.ESeries.Connections;
+using SyveVik.Devices.ESeries.Abstractions.Connections;
 
 namespace SyveVik.Devices.ESeries.Application
 {

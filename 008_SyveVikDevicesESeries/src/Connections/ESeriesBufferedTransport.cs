@@ -14,6 +14,7 @@ using SyveVik.Devices.Utility.Pipelines;
 using SyveVik.Devices.Utility.Pipelines.DataFlow;
 using SyveVik.Devices.Utility.Pipelines.Exceptions;
 using Microsoft.Extensions.Logging;
+using SyveVik.Devices.ESeries.Abstractions.Messages.Status;
 
 namespace SyveVik.Devices.ESeries.Connections
 {

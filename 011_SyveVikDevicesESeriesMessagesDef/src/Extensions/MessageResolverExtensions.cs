@@ -12,6 +12,7 @@ using SyveVik.Devices.ESeries.Messages.Default.Values;
 using SyveVik.Devices.Utility.Enumerations;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SyveVik.Devices.ESeries.Abstractions.MessageHandling;
 
 #pragma warning disable 1591
 

@@ -4,6 +4,9 @@ using Microsoft.Extensions.DependencyInjection;
 using SyveVik.Devices.Abstractions.Connections.Features;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Packet.Features;
 using SyveVik.Devices.ESeries.Application;
+using SyveVik.Devices.ESeries.Abstractions.Connections.Features.Middleware;
+using SyveVik.Devices.ESeries.Abstractions.Connections;
+using SyveVik.Devices.ESeries.Abstractions.CustomConfiguration;
 
 namespace SyveVik.Devices.ESeries.Connections.Middleware
 {

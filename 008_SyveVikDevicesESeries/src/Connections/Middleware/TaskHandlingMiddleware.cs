@@ -9,6 +9,8 @@ using SyveVik.Devices.Abstractions.Connections;
 using SyveVik.Devices.ESeries.Application;
 using SyveVik.Devices.ESeries.Connections.Features;
 using SyveVik.Devices.ESeries.Services;
+using SyveVik.Devices.ESeries.Abstractions.Connections.Features.Middleware;
+using SyveVik.Devices.ESeries.Abstractions.Connections.Features.PipelineApplication;
 
 namespace SyveVik.Devices.ESeries.Connections.Middleware
 {

@@ -2,6 +2,7 @@ using System;
 using System.Buffers;
 using SyveVik.Devices.ESeries.Abstractions.Identifiers;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Enumerations;
+using SyveVik.Devices.ESeries.Abstractions.Messages.Encryption;
 
 namespace SyveVik.Devices.ESeries.Messaging.External.Factories
 {

@@ -8,6 +8,7 @@ using SyveVik.Devices.ESeries.Abstractions.Messages.Packet;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Packet.Options;
 using SyveVik.Devices.ESeries.Abstractions.Processing;
 using SyveVik.Devices.ESeries.Exceptions;
+using SyveVik.Devices.Cryptography.Device.CryptoAlgorithms.Aes;
 
 namespace SyveVik.Devices.ESeries.Messaging.Processing.Packet
 {

@@ -11,6 +11,7 @@ using SyveVik.Devices.ESeries.Abstractions.Processing;
 using SyveVik.Devices.ESeries.Exceptions;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
+using SyveVik.Devices.Utility.Binary;
 
 namespace SyveVik.Devices.ESeries.Messaging.Processing.Packet
 {

@@ -1,0 +1,3 @@
+// Namespaces that files of this library import, and that hold no type.
+
+namespace SyveVik.Devices.ESeries.Abstractions.MessageHandling { }
