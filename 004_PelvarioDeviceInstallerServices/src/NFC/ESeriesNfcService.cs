@@ -1,3 +1,4 @@
+using Pelvario.DeviceInstaller.Core.Extensions;
 using Pelvario.DeviceInstaller.Core.Models;
 using Pelvario.DeviceInstaller.Core.NFC;
 using Pelvario.DeviceInstaller.Core.NFC.Exceptions;

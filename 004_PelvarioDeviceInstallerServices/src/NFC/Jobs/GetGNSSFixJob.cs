@@ -6,6 +6,7 @@ using SyveVik.Devices.ESeries.Enumerations.Default;
 using SyveVik.Devices.Utility.Enumerations;
 using Serilog;
 using Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract;
+using Pelvario.DeviceInstaller.Services.Clients.REST;
 using System.Linq;
 using SyveVik.Devices.ESeries.Messages.Default.Values;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;

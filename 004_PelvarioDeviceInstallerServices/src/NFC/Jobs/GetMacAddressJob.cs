@@ -13,6 +13,7 @@ using AmsMessageValues = SyveVik.Devices.ESeries.Messages.Default.Values;
 using System.Linq;
 using System.Threading;
 using Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract;
+using Pelvario.DeviceInstaller.Core.ViewModels.SubViewModels.Commissioning;
 
 namespace Pelvario.DeviceInstaller.Services.NFC.Jobs
 {

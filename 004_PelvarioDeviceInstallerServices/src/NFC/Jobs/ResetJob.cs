@@ -1,11 +1,13 @@
 using Pelvario.DeviceInstaller.Core.Models;
 using Pelvario.DeviceInstaller.Core.NFC.Models;
 using Pelvario.DeviceInstaller.Services.NFC.Jobs.Abstract;
+using Pelvario.DeviceInstaller.Services.NFC.Jobs.Extensions;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Enumerations.Default;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;
 using SyveVik.Devices.ESeries.Messages.Default.Values;
+using SyveVik.Devices.ESeries.Messages.Default.Walkers.Mapper;
 using System;
 using System.Threading;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using Pelvario.DeviceInstaller.Core.Models;
+using Pelvario.DeviceInstaller.Services.NFC.Jobs.Extensions;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.Utility.Enumerations;
 using Serilog;
