@@ -211,7 +211,7 @@ namespace App.Tests
         {
             TypeAssetId("BQAB30001", "ABCX 222222");
             Run("wait === Install device", "tap Yes", "tap Continue", "wait === Install side", "tap Left", "tap Continue",
-                "wait === Bogie position", "pick 1 C", "tap Save", "wait ABCX 222222 | Rail car ID", "back");
+                "wait === Bogie position", "pick 1 C", "tap Save", "wait ABCX 222222 | Rail car ID", "back", "wait ABCX 222222 | BQAB30001");
             Search("BQAB30001");
             Run("wait ABCX 222222 | Side Left, position C | BQAB30001");
         }

@@ -30,7 +30,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
         private readonly ResourceWrapper<IEnumerable<Device>> _devices;
         private readonly Dictionary<string, Device> _updatedDevices = new Dictionary<string, Device>();
         private string _searchQuery;
-        private string _refreshedQuery;
 
         public event EventHandler<ResourceErrorEventArgs> Error;
 
@@ -83,11 +82,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
 
         private void OnRefresh()
         {
-            // The list's RefreshView runs Refresh again when IsBusy turns true: a search already
-            // loading for the same query is not started twice.
-            if (IsBusy && _refreshedQuery == SearchQuery)
-                return;
-            _refreshedQuery = SearchQuery;
             try
             {
                 _updatedDevices.Clear();
