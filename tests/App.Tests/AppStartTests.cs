@@ -26,15 +26,29 @@ namespace App.Tests
             server.StartAsync().Wait();
             ServerAddress = server.Urls.First();
             App = Program.Start(SimulatedWorld.Load(), Program.Settings(ServerAddress));
+            MainThread = Program.MainThread;
+            Nfc = Program.Nfc;
         }
 
         public string ServerAddress { get; }
 
         public UiApp App { get; }
 
-        public T OnMain<T>(Func<T> function) => Program.MainThread.Invoke(function);
+        public MainThread MainThread { get; }
 
-        public void OnMain(Func<Task> function) => Program.MainThread.Invoke(function).GetAwaiter().GetResult();
+        public SimulatedNfcAdapter Nfc { get; }
+
+        /// <summary>
+        /// Runs on this app's main thread, with this app as the current one (other tests may
+        /// start apps of their own in this process).
+        /// </summary>
+        public T OnMain<T>(Func<T> function) => MainThread.Invoke(() =>
+        {
+            Application.Current = App;
+            return function();
+        });
+
+        public void OnMain(Func<Task> function) => OnMain<Task>(function).GetAwaiter().GetResult();
     }
 
     /// <summary>
@@ -61,7 +75,7 @@ namespace App.Tests
             var viewModel = Assert.IsType<TagScanningPageViewModel>(start.RootPage.BindingContext);
 
             _phone.OnMain(() => { viewModel.OnAppearing(); return Task.CompletedTask; });
-            Program.Nfc.Place("E5AB10001");
+            _phone.Nfc.Place("E5AB10001");
             var until = DateTime.UtcNow.AddSeconds(60);
             while (viewModel.UnitInfo == null && DateTime.UtcNow < until)
                 Task.Delay(100).Wait();
