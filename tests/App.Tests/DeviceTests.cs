@@ -127,6 +127,9 @@ namespace App.Tests
         public void A5_DeviceList_PagesOnScroll_Searches_AndFindsAScannedSerial()
         {
             Until(s => s.Contains("[item] 50:") && !s.Contains("[item] 51:"), "first page of 50");
+            // A page asked for while one loads is not loaded: scroll again once the list is idle.
+            Until(_ => Program.MainThread.Invoke(() => Program.Screen.Capture().Views.Select(v => v.BindingContext)
+                .OfType<DeviceListViewModel>().Any(viewModel => !viewModel.IsBusy)), "the list loaded");
             Run("tap more", "wait [item] 61:");
 
             Run("type 1 E5AB", "enter 1");

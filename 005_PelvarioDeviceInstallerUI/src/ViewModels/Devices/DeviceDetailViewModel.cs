@@ -82,9 +82,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             _devicesRepo.SensorReadingsUpdated += (s, e) => LoadSensors();
             _devicesRepo.SensorLabelUpdated += (s, sensor) => AddUpdateSensor(sensor);
 
-            // Fetched, not only read from the list's copy: a search carries no report time, and
-            // the activation state rests on it.
-            _device.SetResource(_devicesRepo.GetDevice(_accountId, _workspace, _serialNumber, true));
+            _device.SetResource(_devicesRepo.GetDevice(_accountId, _workspace, _serialNumber));
             LoadSensors();
         }
 

@@ -30,6 +30,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
         private readonly ResourceWrapper<IEnumerable<Device>> _devices;
         private readonly Dictionary<string, Device> _updatedDevices = new Dictionary<string, Device>();
         private string _searchQuery;
+        private string _refreshedQuery;
 
         public event EventHandler<ResourceErrorEventArgs> Error;
 
@@ -82,6 +83,11 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
 
         private void OnRefresh()
         {
+            // The list's RefreshView runs Refresh whenever IsBusy turns true, a next page's load
+            // included: while the same search is loading, no new one replaces it.
+            if (IsBusy && _refreshedQuery == SearchQuery)
+                return;
+            _refreshedQuery = SearchQuery;
             try
             {
                 _updatedDevices.Clear();
