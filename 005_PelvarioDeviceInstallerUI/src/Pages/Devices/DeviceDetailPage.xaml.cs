@@ -192,6 +192,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 
         void ConfigureNetwork_Tapped(object sender, EventArgs e)
         {
+            _ = NavigateTo_ComposeNetwork(_serialNumber);
         }
 
         #endregion
