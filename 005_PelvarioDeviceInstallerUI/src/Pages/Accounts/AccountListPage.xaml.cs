@@ -5,6 +5,7 @@ using Pelvario.DeviceInstaller.Core.Entities;
 using Pelvario.DeviceInstaller.Services;
 using Pelvario.DeviceInstaller.Services.Auth;
 using Pelvario.DeviceInstaller.Services.Data.Local;
+using Pelvario.DeviceInstaller.Services.Data.Repositories;
 using Pelvario.DeviceInstaller.UI.Commands;
 using Pelvario.DeviceInstaller.UI.Pages.Popups;
 using Pelvario.DeviceInstaller.UI.Services;
@@ -26,6 +27,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Accounts
 	{
 		private readonly IPreferences _preferences;
 		private readonly IAuthService _authService;
+		private readonly IAccountsRepository _accountsRepo;
 
 		public AccountListViewModel ViewModel { get; }
 		public ICommand SelectAccount { get; }
@@ -38,11 +40,13 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Accounts
 		public AccountListPage(
 			IPreferences preferences,
 			IAuthService authService,
+			IAccountsRepository accountsRepo,
 			AccountListViewModel.Factory viewModelFactory,
 			ICommandFactory commandFactory)
 		{
 			_preferences = preferences;
 			_authService = authService;
+			_accountsRepo = accountsRepo;
 
 			// The commands are assigned before InitializeComponent because they are get-only
 			// properties with no change notification, and the XAML binds to them through _root.
@@ -154,6 +158,8 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Accounts
 			// left set.
 			if (!navigated)
 			{
+				// Marked expired, the account is selected again through the expired branch above.
+				_accountsRepo.SetAccountExpired(account.Id, true);
 				App.ShowToast_AccountExpired();
 				ViewModel.Refresh.Execute(this); // Refresh the screen after navigation fails
 				IsBusy = false;
