@@ -22,9 +22,7 @@ namespace App.Tests
 
         public async Task InitializeAsync()
         {
-            _server = Stubs.Server.BackEnd.Build(new[] { "--port", "0", "--Logging:LogLevel:Default", "Warning" });
-            await _server.StartAsync();
-            _address = _server.Urls.First();
+            await StartServer("0", "--accessTokenLifetimeSeconds", "2");
 
             Program.UseDataFolder(Path.Combine(Path.GetTempPath(), "account-tests-" + Guid.NewGuid().ToString("N")));
             // A first start: what an earlier test stored on the phone is cleared through the app's own preferences.
@@ -39,6 +37,15 @@ namespace App.Tests
         {
             Run("network on");
             await _server.DisposeAsync();
+        }
+
+        private async Task StartServer(string port, params string[] settings)
+        {
+            if (_server != null)
+                await _server.DisposeAsync();
+            _server = Stubs.Server.BackEnd.Build(new[] { "--port", port, "--Logging:LogLevel:Default", "Warning" }.Concat(settings).ToArray());
+            await _server.StartAsync();
+            _address = _server.Urls.First();
         }
 
         /// <summary>
@@ -92,6 +99,26 @@ namespace App.Tests
             Run("wait fab_add");
             Assert.DoesNotContain("[item] 2", Screen);
             Run("tap 1", "wait Rail Co East");
+        }
+
+        [Fact]
+        public async Task A4_AnAccountThatHasExpired_IsMarkedAndOfferedForRemovalWhenSelectedAgain()
+        {
+            AcceptTermsAndActivate("ACT100");
+            Run("tap Manage accounts", "wait fab_add", "tap fab_add", "wait Activation code",
+                "type 1 RAILCO", "type 2 ACT200", "tap Activate", "wait its licence agreement", "tap Accept", "wait Rail Co West");
+
+            // The back end now has ACT100 expired: once its two-second token has run out, the phone's
+            // session of account 1001 can no longer be refreshed.
+            var seed = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            seed["installers"].AsArray().First(i => (string)i["activationCode"] == "ACT100")["expiresUtc"] = "2020-01-01T00:00:00Z";
+            var expiredSeed = Path.GetTempFileName();
+            File.WriteAllText(expiredSeed, seed.ToJsonString());
+            await StartServer(new Uri(_address).Port.ToString(), "--seed", expiredSeed);
+
+            Run("sleep 2", "tap Manage accounts", "wait fab_add", "tap Rail Co East", "wait (toast) Your account has expired");
+            Run("tap Rail Co East", "wait The account Rail Co East has expired", "tap Remove", "wait fab_add");
+            Assert.DoesNotContain("Rail Co East", Screen);
         }
 
         [Fact]
