@@ -122,19 +122,17 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
                 // DeviceHasReset and MagnetIsPresent both end the workflow by popping two pages.
                 if (ViewModel.State == ResetDeviceWorkflowState.DeviceHasReset)
                 {
-                    await Task.Run(() =>
-                    {
-                        Navigation.PopAsync();
-                        Navigation.PopAsync();
-                    });
+                    // Both pops go through the shell's navigation on this thread: once this page is popped its
+                    // own Navigation no longer reaches the stack, so a second pop through it did nothing.
+                    var navigation = DependencyService.Resolve<INavigation>();
+                    await navigation.PopAsync();
+                    await navigation.PopAsync();
                 }
                 else if (ViewModel.State == ResetDeviceWorkflowState.MagnetIsPresent)
                 {
-                    await Task.Run(() =>
-                    {
-                        Navigation.PopAsync();
-                        Navigation.PopAsync();
-                    });
+                    var navigation = DependencyService.Resolve<INavigation>();
+                    await navigation.PopAsync();
+                    await navigation.PopAsync();
                 }
             }
         }

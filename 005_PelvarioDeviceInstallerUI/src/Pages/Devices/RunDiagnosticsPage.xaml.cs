@@ -120,11 +120,11 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
                 if (ViewModel.State == RunDiagnosticsDeviceWorkflowStep.DiagnosticsCheckComplete
                     || ViewModel.State == RunDiagnosticsDeviceWorkflowStep.DiagnosticsCheckCompleteWithError)
                 {
-                    await Task.Run(() =>
-                    {
-                        Navigation.PopAsync();
-                        Navigation.PopAsync();
-                    });
+                    // Both pops go through the shell's navigation on this thread: once this page is popped its
+                    // own Navigation no longer reaches the stack, so a second pop through it did nothing.
+                    var navigation = DependencyService.Resolve<INavigation>();
+                    await navigation.PopAsync();
+                    await navigation.PopAsync();
                 }
             }
         }

@@ -171,7 +171,10 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                 ShowProgress = true;
                 CurrentStepProgress = 0;
                 StatusText = LocalizationService.GetString("Sensors_Status_SearchingForDevice");
-                var eSeries = _eSeriesNfcDeviceFactory(await _nfcAdapter.FindAndConnect(cancellationToken));
+                var nfcDevice = await _nfcAdapter.FindAndConnect(cancellationToken);
+                // Batteries are replaced in E4/E5 units only, which speak V1.
+                ESeriesParserFactory.SetVersion(1);
+                var eSeries = _eSeriesNfcDeviceFactory(nfcDevice);
 
                 CurrentStepProgress = 0.5;
                 StatusText = LocalizationService.GetString("Sensors_Status_ReadingDeviceInfo");

@@ -403,6 +403,8 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                 CurrentStepStatus = LocalizationService.GetString("Sensors_Status_SearchingForDevice");
 
                 var device = await _nfcAdapter.FindAndConnect(_cancellationToken);
+                // The unit's messaging version (BogieIQ/WagonIQ V2, others V1) before its device is made.
+                ESeriesParserFactory.SetVersion(UnitInfo.Models.GetMessagingVersion(_model));
                 var eSeries = _eSeriesNfcDeviceFactory(device);
 
                 CurrentStepProgress = _progress++ / _numSteps;

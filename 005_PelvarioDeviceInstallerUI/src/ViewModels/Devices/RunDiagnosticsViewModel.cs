@@ -437,6 +437,8 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                 CurrentStepStatus = LocalizationService.GetString("Sensors_Status_SearchingForDevice");
                 var tag = await _nfcAdapter.FindAndConnect(_cancellationToken);
 
+                // The unit's messaging version (BogieIQ/WagonIQ V2, others V1) before its device is made.
+                ESeriesParserFactory.SetVersion(UnitInfo.Models.GetMessagingVersion(_model));
                 _eSeries = _eSeriesNfcDeviceFactory(tag);
 
                 // STEP 2 - Wake device

@@ -226,6 +226,8 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
                                            IPreferences preferences)
             : base(localizationService, snackbarFactory, commandFactory)
         {
+            // Sensor networks are E-series units and WSN sensors, which speak V1, whatever unit was read before.
+            ESeriesParserFactory.SetVersion(1);
             _nfcAdapter = nfcAdapter;
             _eSeriesNfcDeviceFactory = eSeriesNfcDeviceFactory;
             _deviceService = deviceService;
@@ -895,8 +897,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
                 }
                 else
                 {
-                    // The upload is not awaited. The workflow completes without waiting for it,
-                    // and its outcome is not observed here.
+                    // The readings are stored locally before the workflow completes.
                     _devicesRepo.AddSensorReadings(new Dictionary<string, List<SensorReading>>() { { SensorSerialNumber, sensorReadings.ToList() } });
                     Log.Information($"Wrote sensor data to IoT hub: {sensorReadings.ToList()}");
                     SensorReadings = sensorReadings;

@@ -131,6 +131,8 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
             ConfirmPopupPage.Factory confirmPopupPageFactory)
             : base(localizationService, snackbarFactory, commandFactory)
         {
+            // Sensor networks are E-series units and WSN sensors, which speak V1, whatever unit was read before.
+            ESeriesParserFactory.SetVersion(1);
             _nfcAdapter = nfcAdapter;
             _eSeriesNfcDeviceFactory = eSeriesNfcDeviceFactory;
             _deviceService = deviceService;

@@ -105,6 +105,8 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
         public SetUpNetworkViewModel(ILocalizationService localizationService, ISnackbar.Factory snackbarFactory, ICommandFactory commandFactory, INfcAdapter nfcAdapter, IESeriesNfcDevice.Factory eSeriesNfcDeviceFactory, IESeriesNfcDeviceService deviceService, IESeriesNfcSensorService sensorService, IDevicesRepository deviceRepo, IToast.Factory toastFactory, IPreferences preferences, string deviceSerialNumber)
             : base(localizationService, snackbarFactory, commandFactory)
         {
+            // Sensor networks are E-series units and WSN sensors, which speak V1, whatever unit was read before.
+            ESeriesParserFactory.SetVersion(1);
             DeviceSerialNumber = deviceSerialNumber;
 
             _nfcAdapter = nfcAdapter;
