@@ -19,6 +19,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using XFPopup = Rg.Plugins.Popup.Popup;
 using XFNavPopup = Rg.Plugins.Popup.Pages.PopupPage;
+using Pelvario.DeviceInstaller.Core.Constants;
+using Pelvario.DeviceInstaller.Core.Enumerators;
 
 namespace Pelvario.DeviceInstaller.UI
 {

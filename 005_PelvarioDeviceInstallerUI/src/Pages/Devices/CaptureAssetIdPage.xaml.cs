@@ -7,6 +7,7 @@ using Pelvario.DeviceInstaller.UI.Models;
 using Pelvario.DeviceInstaller.UI.ViewModels.Devices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Pelvario.DeviceInstaller.UI.Pages.Base;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 {

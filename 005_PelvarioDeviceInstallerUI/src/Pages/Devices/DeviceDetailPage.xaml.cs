@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Device = Xamarin.Forms.Device;
+using Pelvario.DeviceInstaller.Core.Extensions;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 {

@@ -20,6 +20,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 	using Xamarin.Forms.Xaml;
 	using Device = Pelvario.DeviceInstaller.Core.Entities.Device;
 	using ICommand = Pelvario.DeviceInstaller.UI.Commands.ICommand;
+	using Pelvario.DeviceInstaller.UI.Analytics;
 
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DeviceListPage : BasePage

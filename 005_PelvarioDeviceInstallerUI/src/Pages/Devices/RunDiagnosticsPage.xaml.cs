@@ -13,6 +13,8 @@ using Pelvario.DeviceInstaller.UI.ViewModels.Devices;
 using Rg.Plugins.Popup.Contracts;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Pelvario.DeviceInstaller.UI.Models.Operations;
+using Pelvario.DeviceInstaller.UI.Models.Sensors;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Devices
 {

@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using UnitInfo = Pelvario.DeviceInstaller.Core.NFC.Models.UnitInfo;
+using Pelvario.DeviceInstaller.UI.Pages.Workflows;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 {

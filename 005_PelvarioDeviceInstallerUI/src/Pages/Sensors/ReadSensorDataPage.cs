@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Pelvario.DeviceInstaller.Core.Resources;
+using Pelvario.DeviceInstaller.UI.Pages.Base;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 {

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Xamarin.Forms;
+using Pelvario.DeviceInstaller.UI.Pages.Base;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 {

@@ -5,6 +5,8 @@ using Pelvario.DeviceInstaller.UI.Pages.Sensors;
 using Pelvario.DeviceInstaller.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Pelvario.DeviceInstaller.UI.Models.Menus;
+using Pelvario.DeviceInstaller.UI.Pages.Helppages;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 {

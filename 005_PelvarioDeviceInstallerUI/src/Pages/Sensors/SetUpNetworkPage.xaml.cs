@@ -14,6 +14,10 @@ using System.ComponentModel;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Pelvario.DeviceInstaller.Core.Enumerations;
+using Pelvario.DeviceInstaller.UI.Models.Configuration;
+using Pelvario.DeviceInstaller.UI.Pages.Helppages;
+using Pelvario.DeviceInstaller.UI.ViewModels.Network;
 
 namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 {
