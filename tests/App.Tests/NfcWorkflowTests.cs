@@ -226,6 +226,14 @@ namespace App.Tests
             OpenReset();
             Run("place E4AB20001", "tap Reset", "wait Found E4AB20001, but expected E5AB10001.");
             Assert.False(Requested("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset"));
+
+            // Another sensor than the one being added.
+            Run("tap close", "wait Replace battery", "back", "wait === E5AB10001");
+            TapUntil("Add sensor", "Activate the device");
+            Run("tap OK", "wait Sensor serial number", "type 1 W413AB000003", "tap Select sensor", "wait [button] Prepare device",
+                "place E5AB10001", "tap Prepare device", "wait [button] Configure sensor",
+                "place W415AB000004", "tap Configure sensor", "wait Found W415AB000004, but expected W413AB000003.");
+            Assert.Equal(0, Program.Nfc.World.Find("W415AB000004").NetworkId);
         }
 
         [Fact]
