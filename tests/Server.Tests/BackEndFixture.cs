@@ -4,15 +4,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using AutoMapper;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.DependencyInjection;
-using Pelvario.DeviceInstaller.IoC.Modules;
 using Pelvario.DeviceInstaller.Services.Auth;
 using Pelvario.DeviceInstaller.Services.Data.Local;
 using Pelvario.DeviceInstaller.Services.Data.Remote;
-using Pelvario.DeviceInstaller.Services.Data.Repositories;
-using SQLite;
 using Stubs.Server;
 
 namespace Server.Tests
@@ -51,19 +46,6 @@ namespace Server.Tests
             Auth.LogIn(code + "@" + company + ".industries", Convert.ToBase64String(Encoding.UTF8.GetBytes(code)), default);
 
         public HttpClient Http() => new HttpClient(Auth.CreateHandler());
-
-        /// <summary>
-        /// The repositories as the app's container joins them: the app's mapper, an in-memory database.
-        /// </summary>
-        public (AccountsRepository Accounts, DevicesRepository Devices) Repositories()
-        {
-            var mapper = new ServiceCollection().ConfigureAutomapper().BuildServiceProvider().GetRequiredService<IMapper>();
-            var db = new SQLiteConnection(":memory:");
-            new DbProfile().CreateSchema(db);
-            return (new AccountsRepository(new AccountsDao(db, mapper), new AccountsApiClient(Address, Http()), mapper),
-                new DevicesRepository(new DevicesDao(db, mapper), new SensorsReadingsDao(db, mapper),
-                    new DevicesApiClient(Address, Http()), new AssetsApiClient(Address, Http()), mapper));
-        }
 
         public async ValueTask DisposeAsync() => await _server.DisposeAsync();
     }
