@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Nfc.Stub;
@@ -11,6 +13,17 @@ using Phone.Stub;
 
 namespace App.Tests
 {
+    internal static class ThreadPoolSetUp
+    {
+        /// <summary>
+        /// Every test starts a fresh app, whose NFC job consumer keeps a pool thread blocked for the
+        /// rest of the process. Enough threads stand ready that the apps' continuations still run at
+        /// once: a cached tag's connect is given up after 500 ms.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void KeepThreadsReady() => ThreadPool.SetMinThreads(64, 64);
+    }
+
     /// <summary>
     /// Issue 6's jobs (A2-A4, A20-A22) on the phone stand-in, through the app's own container and
     /// screens, against the back end's stand-in: a fresh server and phone (home folder) per test.
