@@ -106,7 +106,11 @@ namespace App.Tests
             }
         }
 
-        private bool Requested(string request) => Requests.Contains(request);
+        /// <summary>
+        /// Waits a while for the request: the app sends some (the new label, the diagnostics log)
+        /// after the screen has moved on.
+        /// </summary>
+        private bool Requested(string request) => SpinWait.SpinUntil(() => Requests.Contains(request), 10000);
 
         private static T ViewModel<T>() => Program.MainThread.Invoke(() =>
             (T)Application.Current.MainPage.Navigation.NavigationStack.Concat(Application.Current.MainPage.Navigation.ModalStack)
@@ -217,7 +221,7 @@ namespace App.Tests
         {
             Run("tap W401AB000001", "wait === Sensor", "tap Hatch 1", "wait [button] SET", "type 1 Hatch 2 rear", "tap SET",
                 "wait Hatch 2 rear | Location", "tap refresh", "wait Hatch 2 rear | Location");
-            Assert.Contains(Requests, r => r == "PATCH /accounts/1001/Workspaces/all/Sensors/W401AB000001");
+            Assert.True(Requested("PATCH /accounts/1001/Workspaces/all/Sensors/W401AB000001"));
         }
 
         [Fact]
@@ -225,7 +229,7 @@ namespace App.Tests
         {
             OpenReset();
             Run("place E4AB20001", "tap Reset", "wait Found E4AB20001, but expected E5AB10001.");
-            Assert.False(Requested("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset"));
+            Assert.DoesNotContain("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset", Requests);
 
             // Another sensor than the one being added.
             Run("tap close", "wait Replace battery", "back", "wait === E5AB10001");
@@ -247,7 +251,7 @@ namespace App.Tests
                     Program.Nfc.TakeAway();
             };
             Run("place E5AB10001", "tap Reset", "wait (snackbar) Something went wrong with NFC. Try again.");
-            Assert.False(Requested("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset"));
+            Assert.DoesNotContain("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset", Requests);
         }
     }
 }
