@@ -82,6 +82,15 @@ namespace App.Tests
 
         private static string Screen => Program.MainThread.Invoke(() => Program.Screen.Capture().Text);
 
+        private List<string> Requests
+        {
+            get
+            {
+                lock (_requests)
+                    return _requests.ToList();
+            }
+        }
+
         private static void Until(Func<string, bool> condition, string what)
         {
             var until = DateTime.UtcNow.AddSeconds(30);
@@ -185,10 +194,10 @@ namespace App.Tests
         {
             TypeAssetId("E5AB10001", "HELLO");
             Run("wait Unusual rail car ID", "tap Cancel", "wait [entry 1] Rail car ID: HELLO");
-            Assert.DoesNotContain(_requests, r => r.StartsWith("PATCH"));
+            Assert.DoesNotContain(Requests, r => r.StartsWith("PATCH"));
 
             Run("enter 1", "wait Unusual rail car ID", "tap Save", "wait HELLO | Rail car ID");
-            Assert.Contains(_requests, r => r.StartsWith("PATCH /accounts/1001/Workspaces/all/Assets/501") && r.Contains("HELLO"));
+            Assert.Contains(Requests, r => r.StartsWith("PATCH /accounts/1001/Workspaces/all/Assets/501") && r.Contains("HELLO"));
         }
 
         [Fact]
@@ -198,7 +207,7 @@ namespace App.Tests
             Run("wait Replace device?", "tap Yes", "wait ABCX 123456 | Rail car ID", "back");
             // The device that had the asset shows cleared without a new search.
             Run("wait ABCX 123456 | E5AB10002", "wait No rail car ID set | E5AB10001");
-            Assert.Contains(_requests, r => r.StartsWith("PUT /accounts/1001/Workspaces/all/Assets/501/ReplaceDevice"));
+            Assert.Contains(Requests, r => r.StartsWith("PUT /accounts/1001/Workspaces/all/Assets/501/ReplaceDevice"));
         }
 
         [Fact]
@@ -206,7 +215,7 @@ namespace App.Tests
         {
             TypeAssetId("E5AB10001", "");
             Run("wait No rail car ID set | Rail car ID");
-            Assert.Contains(_requests, r => r.StartsWith("POST /accounts/1001/Workspaces/all/Assets/501/Uninstall"));
+            Assert.Contains(Requests, r => r.StartsWith("POST /accounts/1001/Workspaces/all/Assets/501/Uninstall"));
         }
 
         [Fact]
@@ -230,9 +239,9 @@ namespace App.Tests
             Assert.Equal(ConfidenceLevel.High, Program.MainThread.Invoke(() => OnScreen<CaptureAssetIdConfidenceGauge>().ConfidenceLevel));
 
             Run("tap camera_dark.png", "wait [entry 1] Rail car ID: ABCX 765432", "tap Save", "wait ABCX 765432 | Rail car ID");
-            Until(_ => _requests.Any(r => r.StartsWith("POST /ocr/results")), "the OCR result");
-            var photo = _requests.Single(r => r.StartsWith("PUT /photos/")).Split(' ')[1];
-            Assert.Contains(_requests, r => r.StartsWith("POST /ocr/results") && r.Contains(photo) && r.Contains("\"railCarMark\":\"ABCX 765432\""));
+            Until(_ => Requests.Any(r => r.StartsWith("POST /ocr/results")), "the OCR result");
+            var photo = Requests.Single(r => r.StartsWith("PUT /photos/")).Split(' ')[1];
+            Assert.Contains(Requests, r => r.StartsWith("POST /ocr/results") && r.Contains(photo) && r.Contains("\"railCarMark\":\"ABCX 765432\""));
             Assert.True(new HttpClient().GetAsync(_address + photo).Result.IsSuccessStatusCode);
         }
 

@@ -80,9 +80,16 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             Refresh = commandFactory.Create(OnRefresh);
 
             _devicesRepo.SensorReadingsUpdated += (s, e) => LoadSensors();
-            _devicesRepo.SensorLabelUpdated += (s, sensor) => AddUpdateSensor(sensor);
+            // A label set on another device's sensor is not this device's to list.
+            _devicesRepo.SensorLabelUpdated += (s, sensor) =>
+            {
+                if (Sensors?.Any(x => x.SerialNumber == sensor.SerialNumber) == true)
+                    AddUpdateSensor(sensor);
+            };
 
-            _device.SetResource(_devicesRepo.GetDevice(_accountId, _workspace, _serialNumber));
+            // Fetched, not only read from the list's copy: a search carries no report time, and
+            // the activation state rests on it.
+            _device.SetResource(_devicesRepo.GetDevice(_accountId, _workspace, _serialNumber, true));
             LoadSensors();
         }
 
