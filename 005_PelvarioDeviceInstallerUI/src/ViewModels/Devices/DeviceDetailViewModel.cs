@@ -79,8 +79,12 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
 
             Refresh = commandFactory.Create(OnRefresh);
 
-            _devicesRepo.SensorReadingsUpdated += (s, e) => LoadSensors();
-            // A label set on another device's sensor is not this device's to list.
+            // Readings or a label of another device's sensors are not this device's to list.
+            _devicesRepo.SensorReadingsUpdated += (s, readings) =>
+            {
+                if (Sensors?.Any(x => readings.ContainsKey(x.SerialNumber)) != false)
+                    LoadSensors();
+            };
             _devicesRepo.SensorLabelUpdated += (s, sensor) =>
             {
                 if (Sensors?.Any(x => x.SerialNumber == sensor.SerialNumber) == true)
