@@ -91,16 +91,15 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                     AddUpdateSensor(sensor);
             };
 
-            // Fetched, not only read from the list's copy: a search carries no report time, and
-            // the activation state rests on it.
-            _device.SetResource(_devicesRepo.GetDevice(_accountId, _workspace, _serialNumber, true));
-            LoadSensors();
+            OnRefresh();
         }
 
         private void OnRefresh()
         {
             try
             {
+                // Fetched, not only read from the list's copy: a search carries no report time,
+                // and the activation state rests on it.
                 _device.SetResource(_devicesRepo.GetDevice(_accountId, _workspace, _serialNumber, true));
                 LoadSensors();
             }
