@@ -180,7 +180,8 @@ namespace Nfc.Stub
             }
             else if (map.KeyIs(MessageMapKey.ManagerJoinKey) || map.KeyIs(MessageMapKey.MoteJoinKey))
             {
-                Reply(node, Map(map.Key, Bytes((node.JoinKey ?? string.Empty).ToByteArray())));
+                // A join key is always 16 bytes; a node without one answers zeros.
+                Reply(node, Map(map.Key, Bytes((node.JoinKey ?? new string('0', 32)).ToByteArray())));
             }
             else if (map.KeyIs(MessageMapKey.NodeMacAddress))
             {

@@ -83,11 +83,16 @@ namespace Phone.Stub
 
         /// <summary>
         /// Tells the pages that one went away and another came, as the platform does when it shows
-        /// a page.
+        /// a page. The main page and the shown one are platform-enabled, as their renderers make
+        /// them: Forms holds a page's alerts back until then.
         /// </summary>
         public void UpdateShownPage()
         {
             var page = ShownPage();
+            if (Application.Current?.MainPage is Page main)
+                main.IsPlatformEnabled = true;
+            if (page != null)
+                page.IsPlatformEnabled = true;
             if (page == _shown)
                 return;
             _shown?.SendDisappearing();

@@ -365,8 +365,11 @@ namespace Stubs.Server
                         return Results.NotFound();
                     if (!TryReplace(body, "assetName", out var name) || string.IsNullOrWhiteSpace(name))
                         return Results.BadRequest("Only /assetName can be replaced, with a name");
-                    if (store.Assets.Any(a => a != asset && a.AccountId == accountId && Store.Same(a.AssetName, name)))
+                    var named = store.Assets.Where(a => a != asset && a.AccountId == accountId && Store.Same(a.AssetName, name)).ToList();
+                    if (named.Any(a => a.Installs.Count > 0))
                         return Results.Conflict($"Another asset is named {name.Trim()}");
+                    // An asset with no device installed no longer holds its name: the renamed one takes its place.
+                    store.Assets.RemoveAll(named.Contains);
                     asset.AssetName = name.Trim();
                     return Results.Json(Asset(asset, null));
                 }));

@@ -97,7 +97,7 @@ namespace App.Tests
 
             Run("type 2 wrong1", "tap Activate", "wait The company code or the activation code is not valid");
             Run("type 2 old300", "tap Activate", "wait This account has expired");
-            Run("network off", "type 2 act100", "tap Activate", "wait No internet connection");
+            Run("network off", "type 2 act100", "tap Activate", "wait No internet connection", "wait === alert: Network unavailable", "tap Cancel");
             Run("network on", "tap Activate", "wait its licence agreement", "tap Accept", "wait Rail Co East");
         }
 

@@ -125,4 +125,19 @@ namespace App.Tests
             public void DisplayAlert(string title, string message) => Title = title;
         }
     }
+
+    /// <summary>
+    /// The start page's device configuration on a phone of its own (no back end is called).
+    /// </summary>
+    public class DeviceConfigurationTests
+    {
+        [Fact]
+        public void DeviceConfiguration_ReadsTheUnitsNetwork_AFactoryDefaultOneWhenItHasNone()
+        {
+            Program.UseDataFolder(Path.Combine(Path.GetTempPath(), "configuration-tests-" + Guid.NewGuid().ToString("N")));
+            Program.Start(SimulatedWorld.Load(), Program.Settings("http://127.0.0.1:9"));
+            foreach (var line in new[] { "place E4AB20001", "wait Unit E4AB20001 (E4) read", "tap Device configuration", "wait === Device configuration", "wait Factory default" })
+                Program.Run(line);
+        }
+    }
 }

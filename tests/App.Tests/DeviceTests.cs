@@ -211,6 +211,17 @@ namespace App.Tests
         }
 
         [Fact]
+        public void A7_AnIdOnAnotherDevice_IsTakenByRenamingThisDevicesAsset()
+        {
+            TypeAssetId("E5AB10002", "ABCX 654321");
+            Run("wait ABCX 654321 | Rail car ID", "back", "wait ABCX 654321 | E5AB10002");
+            TypeAssetId("E5AB10001", "ABCX 654321");
+            Run("wait Replace device?", "tap Yes", "wait ABCX 654321 | Rail car ID", "back");
+            Run("wait ABCX 654321 | E5AB10001", "wait No rail car ID set | E5AB10002");
+            Assert.Contains(Requests, r => r.StartsWith("POST /accounts/1001/Workspaces/all/Assets/502/Uninstall"));
+        }
+
+        [Fact]
         public void A7_ClearingTheId_UninstallsTheDevice()
         {
             TypeAssetId("E5AB10001", "");

@@ -178,6 +178,23 @@ namespace App.Tests
         }
 
         [Fact]
+        public void A15_AddSensor_ToAUnitWithoutANetwork_JoinsItWithNewCredentialsFromTheServer()
+        {
+            Run("back", "wait [menu] Devices", "tap E5AB10002", "wait === E5AB10002");
+            TapUntil("Add sensor", "Activate the device");
+            Run("tap OK", "wait Sensor serial number",
+                "type 1 W413AB000003", "tap Select sensor", "wait [button] Prepare device",
+                "place E5AB10002", "tap Prepare device", "wait [button] Configure sensor",
+                "place W413AB000003", "tap Configure sensor", "wait [button] Configure device",
+                "place E5AB10002", "tap Configure device", "wait W413AB000003 | Load sensor | Loaded");
+
+            var unit = Program.Nfc.World.Find("E5AB10002");
+            Assert.NotEqual(0, unit.NetworkId);
+            Assert.Equal(unit.NetworkId, Program.Nfc.World.Find("W413AB000003").NetworkId);
+            Assert.Contains(Requests, r => r.StartsWith("POST /accounts/1001/Workspaces/all/Devices/E5AB10002/NetworkCredentials"));
+        }
+
+        [Fact]
         public void A16_A19_RemoveSensor_FromItsDetail_TakesItOffTheUnitAndTheServer()
         {
             Run("tap W401AB000001", "wait === Sensor", "tap Remove sensor", "wait [button] Find sensor",
@@ -194,7 +211,7 @@ namespace App.Tests
         public void A17_ComposeNetwork_SetsUpTheUnitThenEachSensor_AndValidates()
         {
             TapUntil("Set up network", "Configure Network");
-            Run("type 1 E5 E5AB10001 01 00 18 00\n413 W413AB000003 03 00 04 00", "tap Configure Network",
+            Run("type 1 E5 E5AB10001 01 00 18 00\\n413 W413AB000003 03 00 04 00", "tap Configure Network",
                 "wait [button] Configure device", "place E5AB10001", "tap Configure device",
                 "wait [button] Configure sensor", "place W413AB000003", "tap Configure sensor",
                 "wait [button] Check network", "place E5AB10001", "tap Check network",
