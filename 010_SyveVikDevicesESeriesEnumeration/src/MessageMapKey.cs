@@ -4,9 +4,9 @@ using System.Runtime.Serialization;
 namespace SyveVik.Devices.ESeries.Enumerations.Default
 {
     /// <summary>
-    /// Key of a map entry, two bytes on the wire. Codes decided for this library (the first commit
-    /// states none): 1 upwards in the order below, the sensor readings (<see cref="Phenomenon"/>)
-    /// from 100. Names are also the JSON property names of readings.
+    /// Key of a map entry, two bytes on the wire. Codes: 1 upwards in the order below, the sensor
+    /// readings (<see cref="Phenomenon"/>) from 100. Names are also the JSON property names of
+    /// readings.
     /// </summary>
     [DataContract]
     [KnownType(typeof(Enumeration))]

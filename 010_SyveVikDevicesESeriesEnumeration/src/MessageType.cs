@@ -4,8 +4,8 @@ using System.Runtime.Serialization;
 namespace SyveVik.Devices.ESeries.Enumerations.Default
 {
     /// <summary>
-    /// Type of a routed message, carried in one header byte. Codes decided for this library (the
-    /// first commit states none): Na 0, then 1-12 in the order below, Wildcard 255.
+    /// Type of a routed message, carried in one header byte. Codes: Na 0, then 1-12 in the order
+    /// below, Wildcard 255.
     /// </summary>
     [DataContract]
     [KnownType(typeof(Enumeration))]

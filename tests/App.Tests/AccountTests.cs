@@ -25,8 +25,9 @@ namespace App.Tests
     }
 
     /// <summary>
-    /// Issue 6's jobs (A2-A4, A20-A22) on the phone stand-in, through the app's own container and
-    /// screens, against the back end's stand-in: a fresh server and phone (home folder) per test.
+    /// The account, terms, help and session jobs on the phone stand-in, through the app's own
+    /// container and screens, against the back end's stand-in: a fresh server and phone (home
+    /// folder) per test.
     /// </summary>
     public sealed class AccountTests : IAsyncLifetime
     {

@@ -18,7 +18,7 @@ using Xamarin.Forms;
 namespace App.Tests
 {
     /// <summary>
-    /// Issue 7's jobs (A5-A11) on the phone stand-in, through the app's own container and screens,
+    /// The device jobs on the phone stand-in, through the app's own container and screens,
     /// against the back end's stand-in: a fresh server (seed plus 55 devices, so the list has a
     /// second page) and phone per test, signed in to account 1001.
     /// </summary>
@@ -234,9 +234,13 @@ namespace App.Tests
         {
             TypeAssetId("BQAB30001", "ABCX 222222");
             Run("wait === Install device", "tap Yes", "tap Continue", "wait === Install side", "tap Left", "tap Continue",
-                "wait === Bogie position", "pick 1 C", "tap Save", "wait ABCX 222222 | Rail car ID", "back", "wait ABCX 222222 | BQAB30001");
+                "wait === Bogie position", "tap Save", "wait No position", "tap OK",
+                "pick 1 C", "tap Save", "wait ABCX 222222 | Rail car ID", "back", "wait ABCX 222222 | BQAB30001");
             Search("BQAB30001");
             Run("wait ABCX 222222 | Side Left, position C | BQAB30001");
+            // The device page's fetch brings no side or position; the page and the list keep them.
+            Open("BQAB30001");
+            Run("wait Side Left, position C", "back", "sleep 1", "wait ABCX 222222 | Side Left, position C | BQAB30001");
         }
 
         [Fact]

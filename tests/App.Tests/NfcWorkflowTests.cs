@@ -14,7 +14,7 @@ using Xamarin.Forms;
 namespace App.Tests
 {
     /// <summary>
-    /// Issue 8's NFC jobs (A12-A19) on the phone stand-in, through the app's own container, screens
+    /// The NFC jobs on the phone stand-in, through the app's own container, screens
     /// and view models, with the phone laid on the simulated units and sensors: a fresh server and
     /// phone per test, signed in to account 1001, on the device E5AB10001.
     /// </summary>
@@ -131,6 +131,8 @@ namespace App.Tests
             OpenReset();
             Run("place E5AB10001", "tap Reset", "wait Device E5AB10001 has been reset", "tap OK", "wait === E5AB10001");
             Assert.True(Requested("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset"));
+            TapUntil("Advanced options", "Reset device");
+            Assert.Contains("Last reset " + DateTime.Now.ToString("MM/dd/yyyy"), Screen);
         }
 
         [Fact]
@@ -212,7 +214,8 @@ namespace App.Tests
         {
             TapUntil("Set up network", "Configure Network");
             Run("type 1 E5 E5AB10001 01 00 18 00\\n413 W413AB000003 03 00 04 00", "tap Configure Network",
-                "wait [button] Configure device", "place E5AB10001", "tap Configure device",
+                "wait [button] Configure device", "place E5AB10002", "tap Configure device", "wait Found E5AB10002, but expected E5AB10001.",
+                "place E5AB10001", "tap Configure device",
                 "wait [button] Configure sensor", "place W413AB000003", "tap Configure sensor",
                 "wait [button] Check network", "place E5AB10001", "tap Check network",
                 "wait The network is set up", "tap Done", "wait === E5AB10001");
@@ -236,7 +239,10 @@ namespace App.Tests
         [Fact]
         public void A19_SensorDetail_SetsTheLabelInAPopup_AndRefreshes()
         {
-            Run("tap W401AB000001", "wait === Sensor", "tap Hatch 1", "wait [button] SET", "type 1 Hatch 2 rear", "tap SET",
+            Run("tap W401AB000001", "wait === Sensor");
+            // The readings the sensor came with show at once.
+            Assert.DoesNotContain("No readings", Screen);
+            Run("tap Hatch 1", "wait [button] SET", "type 1 Hatch 2 rear", "tap SET",
                 "wait Hatch 2 rear | Location", "tap refresh", "wait Hatch 2 rear | Location");
             Assert.True(Requested("PATCH /accounts/1001/Workspaces/all/Sensors/W401AB000001"));
         }

@@ -4,7 +4,7 @@ using Pelvario.DeviceInstaller.Services.OCR;
 
 namespace Services.Tests
 {
-    // JOBS L10: the asset-ID parsers on recognised text (full-image level, no blocks).
+    // The asset-ID parsers on recognised text (full-image level, no blocks).
     public class AssetIdParserTests
     {
         private static AssetIdParseResult[] Parse(IAssetIdParser parser, string text) =>

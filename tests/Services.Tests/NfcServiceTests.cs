@@ -225,6 +225,21 @@ namespace Services.Tests
             using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(2));
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => _devices.GetUnitInfo(eSeries, cts.Token));
         }
+
+        [Fact]
+        public async Task AnEarlierSearchsEndDoesNotCancelTheNextSearch()
+        {
+            using var first = new CancellationTokenSource();
+            _adapter.Place("E5AB10001");
+            Assert.NotNull(await _adapter.FindAndConnect(first.Token));
+
+            _adapter.TakeAway();
+            _adapter.Reset();
+            var next = _adapter.FindAndConnect(_ct);
+            first.Cancel();
+            _adapter.Place("W401AB000001");
+            Assert.NotNull(await next);
+        }
     }
 
 }

@@ -30,9 +30,9 @@ namespace Pelvario.DeviceInstaller.Services.NFC
 
             // Cancels an earlier caller's pending wait so the next discovery goes to this caller.
             _findDeviceTcs?.TrySetCanceled();
-            _findDeviceTcs = new TaskCompletionSource<INfcDevice>();
-            // On timeout the await below throws rather than returning null.
-            hardTimeoutCts.Token.Register(() => { _findDeviceTcs.TrySetCanceled(); });
+            var findDeviceTcs = _findDeviceTcs = new TaskCompletionSource<INfcDevice>();
+            // On timeout the await below throws rather than returning null; a later search keeps its own wait.
+            hardTimeoutCts.Token.Register(() => { findDeviceTcs.TrySetCanceled(); });
 
             INfcDevice discoveredDevice;
             lock (_discoveredDeviceLock)

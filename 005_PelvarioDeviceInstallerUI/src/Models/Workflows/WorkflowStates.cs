@@ -16,7 +16,8 @@ namespace Pelvario.DeviceInstaller.UI.Models.Workflows
         ConfiguringSensor,
         ConfiguredSensor,
         ConfiguringDevice,
-        ResetingSensor
+        ResetingSensor,
+        ResetSensor
     }
 
     /// <summary>

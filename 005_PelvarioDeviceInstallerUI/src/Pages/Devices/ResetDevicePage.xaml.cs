@@ -122,8 +122,8 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
                 // DeviceHasReset and MagnetIsPresent both end the workflow by popping two pages.
                 if (ViewModel.State == ResetDeviceWorkflowState.DeviceHasReset)
                 {
-                    // Both pops go through the shell's navigation on this thread: once this page is popped its
-                    // own Navigation no longer reaches the stack, so a second pop through it did nothing.
+                    // Both pops go through the shell's navigation on this thread, which still reaches the
+                    // stack once this page is popped.
                     var navigation = DependencyService.Resolve<INavigation>();
                     await navigation.PopAsync();
                     await navigation.PopAsync();

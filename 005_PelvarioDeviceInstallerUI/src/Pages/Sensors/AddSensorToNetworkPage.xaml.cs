@@ -272,9 +272,9 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 			addStep_ConfigureDevice.SetBinding(AnimationWorkflowStep.StatusProperty,     nameof(ViewModel.CurrentStepStatus));
 			addStep_ConfigureDevice.SetBinding(AnimationWorkflowStep.ProgressProperty,   nameof(ViewModel.CurrentStepProgress));
 
-			// A reset sensor returns to ConfiguredSensor, so the device is configured the same way
-			// whether the sensor was configured or reset. ResetingSensor is the only state that
-			// shows the reset step.
+			// ConfiguredSensor and ResetSensor both map to the same configure-device step, so the
+			// device is configured the same way whether the sensor was configured or reset.
+			// ResetingSensor is the only state that shows the reset step.
 			return new Dictionary<AddSensorWorkflowState, BaseWorkflowStep>
 			{
 				{ AddSensorWorkflowState.ActivatingDevice,  addStep_Activate          },
@@ -282,6 +282,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 				{ AddSensorWorkflowState.SelectedSensor,    addStep_PrepareDevice     },
 				{ AddSensorWorkflowState.PreparedDevice,    addStep_ConfigureSensor   },
 				{ AddSensorWorkflowState.ConfiguredSensor,  addStep_ConfigureDevice   },
+				{ AddSensorWorkflowState.ResetSensor,  addStep_ConfigureDevice   },
 				{ AddSensorWorkflowState.ResetingSensor,  addStep_ResetSensor   },
 			};
 		}

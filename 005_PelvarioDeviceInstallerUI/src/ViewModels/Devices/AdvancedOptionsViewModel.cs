@@ -54,8 +54,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             NavigateToBatteryReplacementCommand = _commandFactory.Create(NavigateToBatteryReplacement);
             ShowBatteryReplacement = UnitInfo.Models.IsE4(model) || UnitInfo.Models.IsE5(model);
             ShowDiagnosticsOption();
-            // Runs before OnRefresh, so HasBeenReset reflects the date passed in. A date fetched
-            // by OnRefresh updates only LastResetDate.
+            // HasBeenReset reflects the date passed in, then the one OnRefresh reads.
             CheckLastResetDate();
             // Construction waits until the repository returns the device.
             OnRefresh();
@@ -136,6 +135,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             if(deviceResource.Data.LastResetDate != null)
             {
                 LastResetDate = (DateTime)deviceResource.Data.LastResetDate;
+                CheckLastResetDate();
             }
         }
 

@@ -52,11 +52,12 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
       _toastFactory = toastFactory;
 
       Sensor = sensor;
+      // The "Sensor" notification fills SensorReadings with the readings the sensor came with.
+      OnPropertyChanged("Sensor");
       AccountId = preferences.SelectedAccountId;
       Workspace = preferences.Workspace;
       // The wrapper starts with no data. Each data change copies it into Sensor and raises
-      // "Sensor" and "IsLabelSet". That "Sensor" notification is what first fills SensorReadings,
-      // because the constructor's own assignment raises nothing.
+      // "Sensor" and "IsLabelSet".
       _sensor = new ResourceWrapper<Core.Entities.Sensor>(
         null,
         dataChanged: () =>

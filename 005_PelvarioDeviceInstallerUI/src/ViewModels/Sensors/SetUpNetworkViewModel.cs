@@ -182,7 +182,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
 
                 if (unitInfo.SerialNumber != device.SerialNumber)
                 {
-                    ShowNotification(LocalizationService.FormatString("Sensors_Snackbar_UnexpectedConnection_UnexpectedSerialNumber_Format", device.SerialNumber));
+                    ShowNotification(LocalizationService.FormatString("Sensors_Snackbar_UnexpectedConnection_UnexpectedSerialNumber_Format", unitInfo.SerialNumber, device.SerialNumber));
                     throw new UnexpectedNfcConnectionException($"Connected to unexpected device ({unitInfo.SerialNumber})");
                 }
 
@@ -358,7 +358,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
 
                 if (unitInfo.SerialNumber != sensor.SerialNumber)
                 {
-                    ShowNotification(LocalizationService.FormatString("Sensors_Snackbar_UnexpectedConnection_UnexpectedSerialNumber_Format", sensor.SerialNumber));
+                    ShowNotification(LocalizationService.FormatString("Sensors_Snackbar_UnexpectedConnection_UnexpectedSerialNumber_Format", unitInfo.SerialNumber, sensor.SerialNumber));
                     throw new UnexpectedNfcConnectionException($"Connected to unexpected device ({unitInfo.SerialNumber})");
                 }
 
@@ -492,7 +492,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
 
                 if (unitInfo.SerialNumber != device.SerialNumber)
                 {
-                    ShowNotification(LocalizationService.FormatString("Sensors_Snackbar_UnexpectedConnection_UnexpectedSerialNumber_Format", device.SerialNumber));
+                    ShowNotification(LocalizationService.FormatString("Sensors_Snackbar_UnexpectedConnection_UnexpectedSerialNumber_Format", unitInfo.SerialNumber, device.SerialNumber));
                     throw new UnexpectedNfcConnectionException($"Connected to unexpected device ({unitInfo.SerialNumber})");
                 }
 

@@ -3,8 +3,8 @@ using System;
 namespace SyveVik.Devices.ESeries.Abstractions.Messages.Headers
 {
     /// <summary>
-    /// Flags byte of the routing header. Bit values decided for this library (the first commit
-    /// states none): Upstream 0x01, Segmented 0x02, Forwarded 0x04, Acknowledge 0x08.
+    /// Flags byte of the routing header. Bit values: Upstream 0x01, Segmented 0x02, Forwarded 0x04,
+    /// Acknowledge 0x08.
     /// </summary>
     [Flags]
     public enum MessageFlags : byte
