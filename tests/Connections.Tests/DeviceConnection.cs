@@ -46,7 +46,7 @@ namespace Connections.Tests
     internal sealed class DeviceConnection
     {
         public const string DeviceId = "E4AC00042";
-        public const string Stranger = "X4AC00042";
+        public const string Stranger = "E4A|00042";
         public static readonly byte[] Key = Convert.FromHexString("000102030405060708090a0b0c0d0e0f");
 
         private sealed class Connection : TransportConnection { }

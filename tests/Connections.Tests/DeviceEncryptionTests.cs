@@ -29,6 +29,8 @@ namespace Connections.Tests
             var keys = new Dictionary<string, string> { ["E4AC00042"] = Convert.ToBase64String(Hex(NistKey)) };
             var factory = new DeviceEncryptorFactory(ConfiguredTransformFactory.CreateFromKeyProvider(new DictionaryEncodedKeyProvider(keys)));
             using var encryptor = await factory.CreateDeviceEncryptorAsync("E4AC00042");
+            // A device it holds no key for gets none.
+            Assert.Null(await new DictionaryEncodedKeyProvider(keys).GetPrivateKeyByDeviceIdAsync("E4AD00043"));
 
             // 61 bytes: three whole blocks and a partial one
             var plain = Hex(NistPlain).AsSpan(0, 61).ToArray();

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using SyveVik.Devices.Serialization;
+using SyveVik.Devices.Serialization.JsonConverters;
 using SyveVik.Devices.TSeries;
 using SyveVik.Devices.Utility.Extensions;
 using SyveVik.Devices.Utility.Helpers;
@@ -122,6 +123,7 @@ namespace Utility.Tests
         {
             var bytes = BinaryHelpers.HexStringToByteArray("0A-FF-10-01");
             Assert.Equal(new byte[] { 0x0A, 0xFF, 0x10, 0x01 }, bytes);
+            Assert.Equal(new byte[] { 0x0A, 0xFF }, BinaryHelpers.HexStringToByteArray("0A.FF"));
             Assert.Equal((uint)0x0110FF0A, Endianness.Reverse(BitConverter.ToUInt32(bytes.Reverse().ToArray())));
 
             var kept = bytes.Mask(new BitArray(new[] { true, false, true })).ToArray();
@@ -162,6 +164,10 @@ namespace Utility.Tests
             Assert.Equal("gps1", target.Label);
             Assert.Equal((short)-2, target.Where.Y);
             Assert.Equal("Satellite", TSeriesDeviceModuleUtil.GetFriendlyName(target.Module));
+
+            var ipJson = new Newtonsoft.Json.JsonSerializerSettings { Converters = { new IPAddressJsonConverter() } };
+            Assert.Equal("\"127.0.0.1\"", Newtonsoft.Json.JsonConvert.SerializeObject(IPAddress.Loopback, ipJson));
+            Assert.Equal(IPAddress.Parse("10.0.0.5"), Newtonsoft.Json.JsonConvert.DeserializeObject<IPAddress>("\"10.0.0.5\"", ipJson));
         }
     }
 }

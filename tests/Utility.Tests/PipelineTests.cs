@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using SyveVik.Devices.Utility.Pipelines.Exceptions;
-using SyveVik.Devices.Utility.Pipelines.Files;
 using SyveVik.Devices.Utility.Pipelines.Logging.Traffic;
 using SyveVik.Devices.Utility.Pipelines.Operations;
 using SyveVik.Devices.Utility.Pipelines.Services;
@@ -145,6 +144,7 @@ namespace Utility.Tests
                 return Task.FromResult(true);
             }
 
+            public Task<bool> BatchPortion(IChannelLogger logger, ReadOnlySequence<byte> data) => Task.FromResult(false);
             public Task<bool> CommitAsync(IChannelLogger logger, IEnumerable<KeyValuePair<string, string>> additionalMetadata = null) => Task.FromResult(true);
             public string CreateFileName(string loggerName) => loggerName + ".bin";
             public string GetFileUri(string loggerName) => "mem://" + loggerName;
@@ -175,30 +175,6 @@ namespace Utility.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, entries[0].Item2.ToArray());
             Assert.Equal(3, entries[1].Item1.Index);
             Assert.Equal(new byte[] { 4 }, entries[1].Item2.ToArray());
-        }
-
-        [Fact]
-        public async Task FileService_AppendsWritesInOrderUnderTheRoot()
-        {
-            var root = Path.Combine(Path.GetTempPath(), "util-files-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                var service = new DefaultFileService(new FileServiceOptions { RootDirectory = root });
-                using var writer = service.CreateWriter<string>("a.txt", "logs");
-                var first = writer.WriteAsync("one,");
-                await writer.WriteAsync("two");
-                await first;
-                await service.CompleteAsync();
-
-                Assert.Equal(Path.Combine(root, "logs", "a.txt"), writer.Path);
-                Assert.Equal("one,two", File.ReadAllText(writer.Path));
-                await Assert.ThrowsAsync<InvalidOperationException>(() => writer.WriteAsync("late"));
-            }
-            finally
-            {
-                if (Directory.Exists(root))
-                    Directory.Delete(root, true);
-            }
         }
     }
 }

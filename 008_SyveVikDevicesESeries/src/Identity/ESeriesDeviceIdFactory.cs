@@ -208,7 +208,7 @@ namespace SyveVik.Devices.ESeries.Identity
 
     public static class ESeriesDeviceIdDefaultAlgorithms
     {
-        private const string _validationExpression = @"^E(?<model>\d)(?<hardware>\w)(?<chksum>[A|B|C|D|F|G|H|J|K|M|N|P|R|S|T|V|W|X|Y|Z])(?<seqnum>\d{5})";
+        private const string _validationExpression = @"^E(?<model>\d)(?<hardware>\w)(?<chksum>[ABCDFGHJKMNPRSTVWXYZ])(?<seqnum>\d{5})";
         /// <summary>
         /// Twenty checksum letters, leaving out E, I, L, O, Q and U. Example: 42 % 20 = 2 gives
         /// 'C'. A negative sequence number gives a negative index and throws.
@@ -217,7 +217,7 @@ namespace SyveVik.Devices.ESeries.Identity
         /// <summary>
         /// Only the start is anchored, so any characters after the five digits still match.
         /// </summary>
-        private static readonly Regex _eseriesValidation = new Regex(@"^E(?<model>\d)(?<hardware>\w)(?<chksum>[A|B|C|D|F|G|H|J|K|M|N|P|R|S|T|V|W|X|Y|Z])(?<seqnum>\d{5})");
+        private static readonly Regex _eseriesValidation = new Regex(@"^E(?<model>\d)(?<hardware>\w)(?<chksum>[ABCDFGHJKMNPRSTVWXYZ])(?<seqnum>\d{5})");
 
         public static char CalculateChecksumFromSequenceNumber(int sequenceNumber)
         {

@@ -19,7 +19,7 @@ namespace SyveVik.Devices.Utility.Helpers
 
             if (splitter != default)
             {
-                splitted = Regex.Split(hexString, splitter.ToString());
+                splitted = Regex.Split(hexString, Regex.Escape(splitter.ToString()));
             }
             else
             {

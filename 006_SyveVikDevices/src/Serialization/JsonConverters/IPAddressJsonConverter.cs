@@ -9,7 +9,7 @@ namespace SyveVik.Devices.Serialization.JsonConverters
 
         public override bool CanConvert(Type objectType)
         {
-            return objectType == typeof(IPAddress);
+            return typeof(IPAddress).IsAssignableFrom(objectType);
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace SyveVik.Devices.Serialization.JsonConverters
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            if (value == null || value.GetType() != typeof(IPAddress))
+            if (!(value is IPAddress))
             {
                 writer.WriteNull();
             }

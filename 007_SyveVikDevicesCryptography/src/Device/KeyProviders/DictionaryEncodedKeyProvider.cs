@@ -18,9 +18,8 @@ namespace SyveVik.Devices.Cryptography.Device.KeyProviders
 
         public Task<string> GetPrivateKeyByDeviceIdAsync(string deviceId)
         {
-            // An unknown device id throws from the indexer when the call is made, not when the
-            // task is awaited.
-            return Task.FromResult(_lookup[deviceId]);
+            // An unknown device id has no key: null.
+            return Task.FromResult(_lookup.TryGetValue(deviceId, out var key) ? key : null);
         }
     }
 }

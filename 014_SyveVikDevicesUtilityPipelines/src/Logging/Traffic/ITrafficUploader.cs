@@ -15,6 +15,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
 
         bool FlagTransportAsBad { get; }
 
+        Task<bool> BatchPortion(IChannelLogger logger, ReadOnlySequence<byte> data);
+
         /// <summary>
         /// Uploads batch <paramref name="batchCount"/> of the logger's traffic; <paramref name="offset"/>
         /// is where the batch starts in the logger's current read.
