@@ -47,9 +47,24 @@ namespace Pelvario.DeviceInstaller.Services.Data.Repositories
 			// when forceFetch is set; a fetched device is mapped and saved.
 			return new RemoteResource<Device, AdsDeviceDto>(load: () => _dao.LoadDevice(serialNumber),
 				fetch: (ct) => _devicesApi.RetrieveDevice(accountId, workspace, serialNumber, ct),
-				save: (remote) => _dao.SaveDevice(Map(remote)),
+				save: (remote) => _dao.SaveDevice(KeepInstallPlace(Map(remote))),
 				shouldFetch: (local) => forceFetch)
 				.AsResource(cancellationToken);
+		}
+
+		/// <summary>
+		/// A fetched device carries no side or location: while it stays on the same asset, it keeps
+		/// the stored ones.
+		/// </summary>
+		private Device KeepInstallPlace(Device fetched)
+		{
+			var stored = _dao.LoadDevice(fetched.SerialNumber);
+			if (stored != null && stored.AssetId == fetched.AssetId && fetched.Location == null && fetched.Side == null)
+			{
+				fetched.Location = stored.Location;
+				fetched.Side = stored.Side;
+			}
+			return fetched;
 		}
 
 		/// <summary>

@@ -29,8 +29,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
         private readonly ResourceWrapper<Device> _device;
         private readonly ResourceWrapper<IEnumerable<Sensor>> _sensors;
         private List<Sensor> _localSensors;
-        private string _location;
-        private string _side;
 
         public event EventHandler<ResourceErrorEventArgs> Error;
 
@@ -61,13 +59,10 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             _devicesRepo = devicesRepo;
             _accountId = preferences.SelectedAccountId;
             _workspace = preferences.Workspace;
-            _location = location;
-            _side = side;
 
             _device = new ResourceWrapper<Device>(
                 dataChanged: () =>
                 {
-                    KeepInstallPlace();
                     OnPropertyChanged(nameof(Device));
                     OnPropertyChanged(nameof(IsActivated));
                 },
@@ -111,28 +106,6 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             catch (Exception e)
             {
                 Log.Error(e, "Unable to refresh device {SerialNumber}", _serialNumber);
-            }
-        }
-
-        /// <summary>
-        /// A fetched device carries no side or location: while it is on an asset, it keeps the last
-        /// ones known (at first those the page was opened with), here and in the local copy.
-        /// </summary>
-        private void KeepInstallPlace()
-        {
-            var device = Device;
-            if (device == null)
-                return;
-            if (!string.IsNullOrEmpty(device.Location) || !string.IsNullOrEmpty(device.Side))
-            {
-                _location = device.Location;
-                _side = device.Side;
-            }
-            else if (device.AssetId != 0 && (!string.IsNullOrEmpty(_location) || !string.IsNullOrEmpty(_side)))
-            {
-                device.Location = _location;
-                device.Side = _side;
-                _devicesRepo.UpdateDeviceLocally(device);
             }
         }
 

@@ -105,13 +105,13 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
         }
 
         /// <summary>
-        /// Shows the stored copy of one device, as its page last fetched and kept it.
+        /// Fetches one device again from the server and shows the fresh copy in the list.
         /// </summary>
         private async Task OnRefreshDevice(Device device)
         {
             try
             {
-                var refreshed = await _devicesRepo.GetDevice(_accountId, _workspace, device.SerialNumber).AsTask();
+                var refreshed = await _devicesRepo.GetDevice(_accountId, _workspace, device.SerialNumber, true).AsTask();
                 if (refreshed != null)
                 {
                     _updatedDevices[refreshed.SerialNumber] = refreshed;
