@@ -123,6 +123,19 @@ namespace App.Tests
             Run("tap Reset device", "wait [button] Reset");
         }
 
+        /// <summary>
+        /// From the unit's page, adds the load sensor to the unit through the add-sensor steps.
+        /// </summary>
+        private static void AddSensor(string unit, string sensor)
+        {
+            TapUntil("Add sensor", "Activate the device");
+            Run("tap OK", "wait Sensor serial number",
+                "type 1 " + sensor, "tap Select sensor", "wait [button] Prepare device",
+                "place " + unit, "tap Prepare device", "wait [button] Configure sensor",
+                "place " + sensor, "tap Configure sensor", "wait [button] Configure device",
+                "place " + unit, "tap Configure device", $"wait {sensor} | Load sensor | Loaded");
+        }
+
         private static void OpenDiagnostics() => Run("tap Run diagnostics", "wait [button] Continue", "tap Continue", "wait [button] Start");
 
         [Fact]
@@ -167,11 +180,7 @@ namespace App.Tests
         [Fact]
         public void A15_AddSensor_JoinsTheSensorToTheUnitsNetwork_AndStoresItsReading()
         {
-            Run("tap Add sensor", "wait Activate the device", "tap OK", "wait Sensor serial number",
-                "type 1 W413AB000003", "tap Select sensor", "wait [button] Prepare device",
-                "place E5AB10001", "tap Prepare device", "wait [button] Configure sensor",
-                "place W413AB000003", "tap Configure sensor", "wait [button] Configure device",
-                "place E5AB10001", "tap Configure device", "wait W413AB000003 | Load sensor | Loaded");
+            AddSensor("E5AB10001", "W413AB000003");
 
             var unit = Program.Nfc.World.Find("E5AB10001");
             var sensor = Program.Nfc.World.Find("W413AB000003");
@@ -183,12 +192,7 @@ namespace App.Tests
         public void A15_AddSensor_ToAUnitWithoutANetwork_JoinsItWithNewCredentialsFromTheServer()
         {
             Run("back", "wait [menu] Devices", "tap E5AB10002", "wait === E5AB10002");
-            TapUntil("Add sensor", "Activate the device");
-            Run("tap OK", "wait Sensor serial number",
-                "type 1 W413AB000003", "tap Select sensor", "wait [button] Prepare device",
-                "place E5AB10002", "tap Prepare device", "wait [button] Configure sensor",
-                "place W413AB000003", "tap Configure sensor", "wait [button] Configure device",
-                "place E5AB10002", "tap Configure device", "wait W413AB000003 | Load sensor | Loaded");
+            AddSensor("E5AB10002", "W413AB000003");
 
             var unit = Program.Nfc.World.Find("E5AB10002");
             Assert.NotEqual(0, unit.NetworkId);

@@ -217,7 +217,7 @@ namespace SyveVik.Devices.ESeries.Identity
         /// <summary>
         /// Only the start is anchored, so any characters after the five digits still match.
         /// </summary>
-        private static readonly Regex _eseriesValidation = new Regex(@"^E(?<model>\d)(?<hardware>\w)(?<chksum>[ABCDFGHJKMNPRSTVWXYZ])(?<seqnum>\d{5})");
+        private static readonly Regex _eseriesValidation = new Regex(_validationExpression);
 
         public static char CalculateChecksumFromSequenceNumber(int sequenceNumber)
         {

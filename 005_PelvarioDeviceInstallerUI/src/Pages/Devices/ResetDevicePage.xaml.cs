@@ -120,16 +120,11 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Devices
                 }
 
                 // DeviceHasReset and MagnetIsPresent both end the workflow by popping two pages.
-                if (ViewModel.State == ResetDeviceWorkflowState.DeviceHasReset)
+                if (ViewModel.State == ResetDeviceWorkflowState.DeviceHasReset
+                    || ViewModel.State == ResetDeviceWorkflowState.MagnetIsPresent)
                 {
                     // Both pops go through the shell's navigation on this thread, which still reaches the
                     // stack once this page is popped.
-                    var navigation = DependencyService.Resolve<INavigation>();
-                    await navigation.PopAsync();
-                    await navigation.PopAsync();
-                }
-                else if (ViewModel.State == ResetDeviceWorkflowState.MagnetIsPresent)
-                {
                     var navigation = DependencyService.Resolve<INavigation>();
                     await navigation.PopAsync();
                     await navigation.PopAsync();
