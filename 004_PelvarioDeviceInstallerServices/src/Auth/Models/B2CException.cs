@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 
@@ -76,6 +77,7 @@ namespace Pelvario.DeviceInstaller.Services.Auth.Models
             error = body.Error;
 
             // Regex.Match throws on a null Description.
+            if (body.Description is null) return false;
             var match = ErrorDescriptionRegex.Match(body.Description);
             if (!match.Success) return false;
 
@@ -84,7 +86,7 @@ namespace Pelvario.DeviceInstaller.Services.Auth.Models
 
             // A false result here leaves error, errorCode and message already filled.
             if (!Guid.TryParse(match.Groups["correlationId"].Value, out correlationId)) return false;
-            if (!DateTime.TryParse(match.Groups["timestamp"].Value, out timestamp)) return false;
+            if (!DateTime.TryParse(match.Groups["timestamp"].Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out timestamp)) return false;
 
             return true;
         }
