@@ -14,7 +14,7 @@ namespace Pelvario.DeviceInstaller.Services.Data.Local
         /// </summary>
         private const string LAST_UPDATED_HEADER = "x-ms-meta-lastupdatedutc";
         /// <summary>
-        /// The header value must match this pattern exactly. It is parsed with the current culture
+        /// The header value must match this pattern exactly. It is parsed with the invariant culture
         /// and read as UTC.
         /// </summary>
         private const string DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
@@ -114,7 +114,7 @@ namespace Pelvario.DeviceInstaller.Services.Data.Local
                         if (!String.IsNullOrEmpty(lastUpdatedHeader) &&
                                 DateTime.TryParseExact(lastUpdatedHeader, 
                                                        DATE_FORMAT,
-                                                       CultureInfo.CurrentCulture,
+                                                       CultureInfo.InvariantCulture,
                                                        DateTimeStyles.None,
                                                        out var parsedDateTime))
                         {
