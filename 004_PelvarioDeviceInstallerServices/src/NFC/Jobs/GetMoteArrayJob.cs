@@ -179,7 +179,7 @@ namespace Pelvario.DeviceInstaller.Services.NFC.Jobs
 
         private bool IsCorrespondingResponse(IESeriesRoutedMessage message, out ESeriesMap eMap)
         {
-            return message.BodyIs(out eMap) && eMap.KeyIs(MessageMapKey.SmipGetMoteArray);
+            return message.BodyIs(out eMap) && (eMap.KeyIs(MessageMapKey.SmipGetMoteArray) || eMap.KeyIs(MessageMapKey.SmipAdvertising));
         }
     }
 }
