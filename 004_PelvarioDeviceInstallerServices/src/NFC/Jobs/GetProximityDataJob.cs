@@ -127,6 +127,7 @@ namespace Pelvario.DeviceInstaller.Services.NFC.Jobs
                     {
                         new SensorReading.OpenClose
                         {
+                            DateUpdated = dateUpdated,
                             Value = value3.Value
                         }
                     };
