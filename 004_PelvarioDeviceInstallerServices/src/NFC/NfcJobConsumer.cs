@@ -1,5 +1,6 @@
 namespace Pelvario.DeviceInstaller.Services.NFC;
 
+using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
@@ -26,7 +27,8 @@ public class NfcJobConsumer
             // so only one loop drains the queue.
             _cts?.Cancel(); // Cancel any existing consumer task
             _cts = new CancellationTokenSource();
-            Task.Factory.StartNew(() => ConsumeJobs(_cts.Token));
+            var token = _cts.Token;
+            Task.Factory.StartNew(() => ConsumeJobs(token));
         }
     }
 
@@ -45,9 +47,16 @@ public class NfcJobConsumer
             var job = _jobs.Take(cancellationToken);
 
             // A false result is only logged. The job is not retried and the loop moves on.
-            if (!job.Execute(cancellationToken))
+            try
             {
-                Log.Warning("Failed to execute job {JobName}", job.GetType().Name);
+                if (!job.Execute(cancellationToken))
+                {
+                    Log.Warning("Failed to execute job {JobName}", job.GetType().Name);
+                }
+            }
+            catch (Exception ex) when (!cancellationToken.IsCancellationRequested)
+            {
+                Log.Error(ex, "Job {JobName} threw an exception", job.GetType().Name);
             }
         }
     }
