@@ -76,7 +76,7 @@ namespace Pelvario.DeviceInstaller.Services.OCR
 
             var boundingBox = default(Rectangle);
 
-            var fullTextResults = ParseAssetId(textResult.Text, ImageBaselineConfidence);
+            var fullTextResults = ParseAssetId(textResult.Text, ImageBaselineConfidence)?.ToList();
             // The union box is only built when the full text parsed. Otherwise it stays default
             // and the reranking below is skipped.
             if (fullTextResults != null && fullTextResults.Any())
