@@ -87,12 +87,13 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Accounts
 			// Save the timestamp of the selection event.
 			// When the user clicks the Delete swipe view, this event will also be triggered.
 			// By checking this later with the value from the SelectAccount command, we can ignore irrelevant calls.
-			_selectionChangedTimestamp = DateTime.UtcNow;
-
 			// Selecting the account that is already active does nothing here. Only the tap command
 			// reopens it.
 			if (account.Id != _preferences.SelectedAccountId)
+			{
+				_selectionChangedTimestamp = DateTime.UtcNow;
 				await InitializeAndNavigateToAccount(account);
+			}
 		}
 
 		private void AddAccount_Clicked(object sender, EventArgs e)
