@@ -217,6 +217,8 @@ namespace App.Tests
         public void A17_ComposeNetwork_SetsUpTheUnitThenEachSensor_AndValidates()
         {
             TapUntil("Set up network", "Configure Network");
+            // A field that is not hex leaves the page as it is.
+            Run("type 1 E5 E5AB10001 0G 00 18 00", "tap Configure Network", "wait [button] Configure Network");
             Run("type 1 E5 E5AB10001 01 00 18 00\\n413 W413AB000003 03 00 04 00", "tap Configure Network",
                 "wait [button] Configure device", "place E5AB10002", "tap Configure device", "wait Found E5AB10002, but expected E5AB10001.",
                 "place E5AB10001", "tap Configure device",

@@ -67,7 +67,24 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 		/// <param name="e">Event data.</param>
 		private void Configure_Tapped(object sender,EventArgs e)
 		{
-			var networkComposition = ParseNetworkComposition(_editor.Text);
+			NetworkComposition networkComposition;
+
+			try
+			{
+				networkComposition = ParseNetworkComposition(_editor.Text);
+			}
+			catch(FormatException)
+			{
+				return;
+			}
+			catch(OverflowException)
+			{
+				return;
+			}
+			catch(ArgumentException)
+			{
+				return;
+			}
 
 			// With no usable layout the page stays open unchanged and shows no message.
 			if(networkComposition == null)
@@ -76,7 +93,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 			// This page is removed after the push completes, so going back from the setup screen
 			// skips it.
 			Navigation.PushAsync(_setUpNetworkPageFactory(DeviceSerialNumber,networkComposition))
-				.ContinueWith(t => Navigation.RemovePage(this))
+				.ContinueWith(t => Device.BeginInvokeOnMainThread(() => Navigation.RemovePage(this)))
 				.ConfigureAwait(false);
 		}
 
@@ -131,7 +148,7 @@ namespace Pelvario.DeviceInstaller.UI.Pages.Sensors
 
 						// Fields three to six are hexadecimal bytes from 00 to FF, so "18" becomes
 						// 24. A non-hex field, or one above FF, makes Convert.ToByte throw, and
-						// nothing here catches it.
+						// Configure_Tapped then leaves the page as it is.
 						if(parameters.Length >= 3)
 							networkElement.DeviceIdentifier.LocationPrefix = Convert.ToByte(parameters[2],16);
 
