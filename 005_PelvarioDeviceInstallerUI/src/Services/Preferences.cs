@@ -48,7 +48,7 @@ namespace Pelvario.DeviceInstaller.UI.Services
                  CultureInfo.InvariantCulture, DateTimeStyles.None, out var lastAcceptedTerms)
                  ? lastAcceptedTerms
                  : (DateTime?)null;
-            set => Xamarin.Essentials.Preferences.Set(HasAcceptedTermsKey, value?.ToString(DateFormat));
+            set => Xamarin.Essentials.Preferences.Set(HasAcceptedTermsKey, value?.ToString(DateFormat, CultureInfo.InvariantCulture));
         }
 
         public void SetHasAcceptedAccountEULA(int account, bool value)
