@@ -162,53 +162,60 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                 }
                 catch (DeviceAlreadyInstalledException)
                 {
-                    var currentlyInstalledDevice = "";
-                    var assetId = 0;
+                    try
+                    {
+                        var currentlyInstalledDevice = "";
+                        var assetId = 0;
 
-                    // A null asset name is searched as an empty string rather than passed as null.
-                    var existingAssets = await _assetsApiClient.AssetsAsync(AccountId, Workspace, _assetName ?? "");
-                    if (existingAssets != null && existingAssets.Items.Count > 0)
-                    {
-                        // Only the first matching asset is used, both for the serial shown and for
-                        // the asset id passed to ReplaceAsset.
-                        var existingAsset = existingAssets.Items.First();
-                        var deviceSerial = existingAsset.DeviceSerial;
-                        assetId = (int)existingAsset.AssetId;
-                        var parts = deviceSerial?.Split(',');
-                        // Split always returns at least one element for a non-null string, so the
-                        // last comma-separated serial is shown: "A,B" gives "B". A null
-                        // DeviceSerial makes the condition false, and the null passes through
-                        // unchanged.
-                        currentlyInstalledDevice = parts?.Count() > 0 ? parts.Last() : deviceSerial;
-                    }
-                    else
-                    {
-                        // The method ends here with only a log entry: no popup is shown and no
-                        // event is raised.
-                        Log.Error("Unable to find matching asset");
-                        return;
-                    }
-
-                    Log.Information("Show confirm replacement dialog");
-                    if (await ConfirmAssetReplacement(currentlyInstalledDevice))
-                    {
-                        if (await _deviceInstallerHelper.ReplaceAsset(
-                            AccountId,
-                            Workspace,
-                            _serialNumber,
-                            assetId,
-                            _assetName,
-                            LocationConstant,
-                            LocationConstant
-                            ))
+                        // A null asset name is searched as an empty string rather than passed as null.
+                        var existingAssets = await _assetsApiClient.AssetsAsync(AccountId, Workspace, _assetName ?? "");
+                        if (existingAssets != null && existingAssets.Items.Count > 0)
                         {
-                            Saved?.Invoke(this, AssetNameUpdatedEventArgs.WithAssetName(_assetName));
+                            // Only the first matching asset is used, both for the serial shown and for
+                            // the asset id passed to ReplaceAsset.
+                            var existingAsset = existingAssets.Items.First();
+                            var deviceSerial = existingAsset.DeviceSerial;
+                            assetId = (int)existingAsset.AssetId;
+                            var parts = deviceSerial?.Split(',');
+                            // Split always returns at least one element for a non-null string, so the
+                            // last comma-separated serial is shown: "A,B" gives "B". A null
+                            // DeviceSerial makes the condition false, and the null passes through
+                            // unchanged.
+                            currentlyInstalledDevice = parts?.Count() > 0 ? parts.Last() : deviceSerial;
+                        }
+                        else
+                        {
+                            // The method ends here with only a log entry: no popup is shown and no
+                            // event is raised.
+                            Log.Error("Unable to find matching asset");
+                            return;
+                        }
+
+                        Log.Information("Show confirm replacement dialog");
+                        if (await ConfirmAssetReplacement(currentlyInstalledDevice))
+                        {
+                            if (await _deviceInstallerHelper.ReplaceAsset(
+                                AccountId,
+                                Workspace,
+                                _serialNumber,
+                                assetId,
+                                _assetName,
+                                LocationConstant,
+                                LocationConstant
+                                ))
+                            {
+                                Saved?.Invoke(this, AssetNameUpdatedEventArgs.WithAssetName(_assetName));
+                            }
+                        }
+                        else
+                        {
+                            // Declining the replacement raises BackEvent, and nothing is installed.
+                            BackEvent?.Invoke(this, new EventArgs());
                         }
                     }
-                    else
+                    catch (Exception x)
                     {
-                        // Declining the replacement raises BackEvent, and nothing is installed.
-                        BackEvent?.Invoke(this, new EventArgs());
+                        Log.Error(x, "Unable to replace installed device");
                     }
                 }
                 catch (UnexpectedInstallException)
