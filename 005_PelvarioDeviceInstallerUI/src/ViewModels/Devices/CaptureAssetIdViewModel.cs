@@ -167,16 +167,18 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
 
         private async Task OnUploadPhoto(CaptureAssetIdResult result, CancellationToken cancellationToken)
         {
+            TaskCompletionSource<string> imageUrlTcs = null;
+
             try
             {
                 _captureAssetIdResult = result;
                 // A fresh completion source for each upload. SaveOcrResult awaits it, so a save or
                 // discard waits until this upload succeeds, fails or is cancelled.
-                _imageUrlTcs = new TaskCompletionSource<string>();
+                _imageUrlTcs = imageUrlTcs = new TaskCompletionSource<string>();
 
                 cancellationToken.Register(() =>
                 {
-                    _imageUrlTcs.TrySetCanceled();
+                    imageUrlTcs.TrySetCanceled();
                 });
 
                 var token = await _ocrApiClient.TokenAsync(cancellationToken);
@@ -190,14 +192,14 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
 
                 var imageUrl = await _ocrApiClient.UploadPhoto(token, result.Image.Path, cancellationToken);
 
-                _imageUrlTcs.TrySetResult(imageUrl);
+                imageUrlTcs.TrySetResult(imageUrl);
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Unable to upload image");
 
                 // TrySet because the source may already be cancelled by the token.
-                _imageUrlTcs.TrySetException(ex);
+                imageUrlTcs.TrySetException(ex);
             }
         }
 
