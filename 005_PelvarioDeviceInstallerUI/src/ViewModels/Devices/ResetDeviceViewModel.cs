@@ -640,9 +640,10 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                 IsBusy = false;
                 ShowProgress = false;
                 // Runs on every exit, including the early returns and the success path. State is
-                // therefore always back to its value from before the try when this method returns,
-                // which also replaces the DeviceHasReset set above.
-                State = previousState;
+                // back to its value from before the try when this method returns, unless the
+                // reset succeeded and State is DeviceHasReset.
+                if (State != ResetDeviceWorkflowState.DeviceHasReset)
+                    State = previousState;
             }
         }
     }
