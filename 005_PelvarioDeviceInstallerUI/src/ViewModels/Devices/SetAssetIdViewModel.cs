@@ -251,7 +251,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
             catch (ApiException ex)
             {
                 // A 409 from the rename or patch calls goes to the replacement flow. Any other
-                // ApiException status sets no ErrorMessage and only clears IsBusy at the end.
+                // ApiException status shows the generic localized error.
                 if (ex.StatusCode == 409)
                 {
                     Log.Information(ex.Message);
@@ -390,6 +390,11 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                         ErrorMessage = _localizationService.GetString("SetAssetId_Error");
                         Log.Error(replaceError, "An error occurred saving asset");
                     }
+                }
+                else
+                {
+                    ErrorMessage = _localizationService.GetString("SetAssetId_Error");
+                    Log.Error(ex, "Unable to save asset name");
                 }
             }
             catch (Exception e)
