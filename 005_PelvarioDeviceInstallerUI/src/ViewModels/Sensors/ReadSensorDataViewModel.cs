@@ -88,14 +88,14 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors {
             // it starts at 4 (the three fixed steps plus one) and grows once discovery returns.
             double numSteps = Sensors != null && Sensors.Any() ? 2 + Sensors.Count() : 4;
             int progress = 0;
+            bool succeeded = false;
 
             CurrentStepProgress = 0.0;
             CurrentStepStatus = null;
 
             DismissNotification();
 
-            // Every failure path restores this value, and the final check compares against it to
-            // tell failure from success.
+            // Every failure path restores this value.
             var previousState = State;
             State = ReadSensorDataWorkflowState.QueryingDevice;
 
@@ -115,6 +115,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors {
                 if (!_nfcAdapter.IsAvailable()) {
                     Log.Error("NFC is not availble or enabled");
                     await _notificationHelper.ShowNFCUnavailableError();
+                    State = previousState;
                     return;
                 }
 
@@ -198,6 +199,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors {
                 CurrentStepProgress = 1.0;
                 State = ReadSensorDataWorkflowState.QueriedDevice;
                 Complete.Execute(this);
+                succeeded = true;
             } catch(TaskCanceledException e) {
                 Log.Error(e, "Timed out trying to configure device");
                 State = previousState;
@@ -227,9 +229,9 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors {
                 IsBusy = false;
             }
 
-            // A rolled-back state marks failure; the generic message appears only if nothing more
+            // A run that did not succeed is a failure; the generic message appears only if nothing more
             // specific was shown, e.g. after a timeout, which sets no message itself.
-            if(State == previousState && Notification == null) {
+            if(!succeeded && Notification == null) {
                 ShowNotification(LocalizationService.GetString("Sensors_Snackbar_GenericError"));
             }
         }
