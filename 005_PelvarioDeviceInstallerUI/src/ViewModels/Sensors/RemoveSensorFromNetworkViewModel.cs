@@ -248,6 +248,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Sensors
                 if (!_nfcAdapter.IsAvailable())
                 {
                     Serilog.Log.Error("NFC is not availble or enabled");
+                    State = previousState;
                     await _notificationHelper.ShowNFCUnavailableError();
                     return;
                 }
