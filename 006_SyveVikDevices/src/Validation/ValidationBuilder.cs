@@ -98,7 +98,7 @@ namespace SyveVik.Devices.Validation
                 // message, for example a byte property compared with an int. Other predicates
                 // still update Result silently. The right side is checked first, and if it
                 // matches, the left is not examined.
-                if (bExp.Right is UnaryExpression uRightExp)
+                if (bExp.Right is UnaryExpression uRightExp && uRightExp.Operand is MemberExpression rOperand && rOperand.Expression is ParameterExpression)
                 {
                     if (uRightExp.Operand is MemberExpression uRightOperand)
                     {
@@ -144,7 +144,11 @@ namespace SyveVik.Devices.Validation
             {
                 TTarget val = default;
 
-                if (memberExp.Member is FieldInfo field)
+                if (memberExp.Expression is MemberExpression)
+                {
+                    val = selectorExp.Compile()(Source);
+                }
+                else if (memberExp.Member is FieldInfo field)
                 {
                     val = (TTarget)field.GetValue(Source);
                 }
@@ -170,7 +174,11 @@ namespace SyveVik.Devices.Validation
             {
                 TTarget val = default;
 
-                if (memberExp.Member is FieldInfo field)
+                if (memberExp.Expression is MemberExpression)
+                {
+                    val = selectorExp.Compile()(Source);
+                }
+                else if (memberExp.Member is FieldInfo field)
                 {
                     val = (TTarget)field.GetValue(Source);
                 }
