@@ -46,7 +46,7 @@ namespace SyveVik.Devices.Cryptography
 
         public void Dispose()
         {
-            _dispose(this);
+            _dispose?.Invoke(this);
         }
     }
 }
