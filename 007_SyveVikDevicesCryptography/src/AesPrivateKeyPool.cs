@@ -24,9 +24,8 @@ namespace SyveVik.Devices.Cryptography
 
         public AesPrivateKey Rent() => _pool.Get();
         /// <summary>
-        /// Returning goes through the key's own dispose callback, the same path as disposing it
-        /// directly.
+        /// Returning hands the key back to the object pool so a later rent can reuse it.
         /// </summary>
-        public void Return(AesPrivateKey key) => key.Dispose();
+        public void Return(AesPrivateKey key) => _pool.Return(key);
     }
 }
