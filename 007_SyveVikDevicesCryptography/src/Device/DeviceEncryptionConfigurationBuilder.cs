@@ -34,9 +34,9 @@ namespace SyveVik.Devices.Cryptography.Device
 
         public DeviceEncryptionConfigurationBuilder SetCryptoTransformConfigurationFactory<TCryptoTransformFactory>(TCryptoTransformFactory factory) where TCryptoTransformFactory : class, IConfiguredTransformFactory
         {
-            // Registered under TCryptoTransformFactory itself, not under
-            // IConfiguredTransformFactory.
-            _services.AddSingleton(factory);
+            // Registered under IConfiguredTransformFactory, not under
+            // TCryptoTransformFactory itself.
+            _services.AddSingleton<IConfiguredTransformFactory>(factory);
             return this;
         }
 
