@@ -54,16 +54,16 @@ namespace SyveVik.Devices.Cryptography
                 throw new ArgumentException(nameof(inputCount));
 
             int blocks = inputCount / InputBlockSize;
-            _lastBlock = inputOffset / InputBlockSize;
+            int firstBlock = _lastBlock;
 
             // Each block is written as two 64-bit XORs, so one block is exactly 16 bytes.
             Span<byte> keyStream = stackalloc byte[16];
 
             for (int i = 0; i < blocks; i++)
             {
-                // Counter indexes start at 0 for each call. After 3 blocks, counters 0, 1 and 2
-                // are used and _lastBlock ends at 3, ready for TransformFinalBlock.
-                _lastBlock = i;
+                // Counter indexes continue from the previous call. On a fresh transform, 3 blocks use
+                // counters 0, 1 and 2 and _lastBlock ends at 3, ready for TransformFinalBlock.
+                _lastBlock = firstBlock + i;
                 int o = i * InputBlockSize;
                 _blockProvider.FillWithBlock(_lastBlock++, keyStream);
                 var keystreamBytes = MemoryMarshal.Cast<byte, ulong>(keyStream);
@@ -95,8 +95,8 @@ namespace SyveVik.Devices.Cryptography
             if (inputBuffer.Length - inputCount < inputOffset)
                 throw new ArgumentException("Count exceeds available space");
 
-            // Only one 16-byte keystream block is produced, so inputCount above 16 runs past b.
-            // Zero bytes return an empty array but still advance _lastBlock.
+            // A new 16-byte keystream block is produced for every 16 bytes of input.
+            // Zero bytes return an empty array.
             Span<byte> b = stackalloc byte[16];
             // Continues from the counter index left by the last TransformBlock call.
             _blockProvider.FillWithBlock(_lastBlock++, b);
@@ -104,8 +104,11 @@ namespace SyveVik.Devices.Cryptography
             byte[] result = new byte[inputCount];
             for (int i = 0; i < inputCount; i++)
             {
-                result[i] = (byte)(b[i] ^ inputBuffer[inputOffset + i]);
+                if (i > 0 && i % 16 == 0)
+                    _blockProvider.FillWithBlock(_lastBlock++, b);
+                result[i] = (byte)(b[i % 16] ^ inputBuffer[inputOffset + i]);
             }
+            _lastBlock = 0;
             return result;
         }
     }

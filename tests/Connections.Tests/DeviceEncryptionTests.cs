@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using SyveVik.Devices.Cryptography;
 using SyveVik.Devices.Cryptography.AlgProviders;
+using SyveVik.Devices.Cryptography.Blocks;
 using SyveVik.Devices.Cryptography.Device.Encryption;
 using SyveVik.Devices.Cryptography.Device.KeyProviders;
 using SyveVik.Devices.Cryptography.Device.Transform;
@@ -42,6 +43,25 @@ namespace Connections.Tests
             encryptor.Decrypt(Hex(NistCounter), cipher, back);
             Assert.Equal(plain, back);
             Assert.Equal("E4AC00042", encryptor.DeviceId);
+        }
+
+        [Fact]
+        public void Counter_mode_transform_counts_on_across_calls_and_starts_again_after_the_final_block()
+        {
+            using var aes = System.Security.Cryptography.Aes.Create();
+            aes.Key = Hex(NistKey);
+            aes.Mode = System.Security.Cryptography.CipherMode.ECB;
+            aes.Padding = System.Security.Cryptography.PaddingMode.None;
+            var transform = new ESeriesCryptoTransform(new AesEncryptingCounterBlock(aes.CreateEncryptor(), new SeededAesCounterBlock(Hex(NistCounter))));
+            var plain = Hex(NistPlain).AsSpan(0, 61).ToArray();
+            var expected = Hex(NistCipher).AsSpan(0, 61).ToArray();
+
+            var cipher = new byte[61];
+            transform.TransformBlock(plain, 0, 32, cipher, 0);
+            transform.TransformBlock(plain, 32, 16, cipher, 32);
+            transform.TransformFinalBlock(plain, 48, 13).CopyTo(cipher, 48);
+            Assert.Equal(expected, cipher);
+            Assert.Equal(expected, transform.TransformFinalBlock(plain, 0, 61));
         }
 
         [Fact]
