@@ -71,6 +71,7 @@ namespace SyveVik.Devices.ESeries.Application
                     using (transport.MiddlewareTrace($"Parallel Application Delegate"))
                     {
                         var tasks = new List<Task>();
+                        var handlerTasks = new List<Task>();
 
                         try
                         {
@@ -89,7 +90,11 @@ namespace SyveVik.Devices.ESeries.Application
                                         {
                                             if (predicate(msg))
                                             {
-                                                handler(msg);
+                                                var handlerTask = handler(msg);
+                                                lock (handlerTasks)
+                                                {
+                                                    handlerTasks.Add(handlerTask);
+                                                }
                                             }
                                         }
                                     }
@@ -116,6 +121,15 @@ namespace SyveVik.Devices.ESeries.Application
 
                         // Awaited only after release, so middleware exceptions surface here.
                         await Task.WhenAll(tasks);
+
+                        // Handler tasks started by received messages are awaited too, so their
+                        // exceptions surface here and they do not outlive the stage.
+                        Task[] pendingHandlers;
+                        lock (handlerTasks)
+                        {
+                            pendingHandlers = handlerTasks.ToArray();
+                        }
+                        await Task.WhenAll(pendingHandlers);
                     }
                 };
             }
