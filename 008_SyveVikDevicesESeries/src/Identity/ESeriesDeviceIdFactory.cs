@@ -47,7 +47,8 @@ namespace SyveVik.Devices.ESeries.Identity
             if (!ValidateId(deviceId))
                 throw new ArgumentException("Failed to parse ESeriesDeviceId", nameof(deviceId));
 
-            return new ESeriesDeviceId(Encoding.ASCII.GetBytes(deviceId));
+            var idBytes = Encoding.ASCII.GetBytes(deviceId);
+            return new ESeriesDeviceId(idBytes, idBytes.Length);
         }
 
         public bool TryParseDeviceId(string id, out ESeriesDeviceId deviceId)
