@@ -81,6 +81,9 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing.Packet
             {
                 ex = null;
                 var idLength = _options.DeviceIdLength;
+                consumed = 0;
+
+                if (buffer.Length < idLength) return false;
 
                 if(!_hasId)
                 {
@@ -114,6 +117,10 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing.Packet
                 out int consumed, out Exception ex)
             {
                 ex = null;
+                consumed = 0;
+
+                if (buffer.Length < 4) return false;
+
                 consumed = 4;
 
                 // Read little-endian here; PopulateCounterSpan writes the same value back
