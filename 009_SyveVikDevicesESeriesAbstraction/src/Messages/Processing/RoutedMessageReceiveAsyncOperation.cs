@@ -75,11 +75,16 @@ namespace SyveVik.Devices.ESeries.Abstractions.Messages.Processing
                 }
 
                 var readableLength = (int)readableBuffer.Length;
-                if (readableLength < _headerFactory.HeaderLength)
+                if (readableLength < _headerSize)
                 {
                     // Marks everything examined but nothing consumed. The next ReadAsync then
                     // waits for more data instead of returning the same bytes again.
                     reader.AdvanceTo(readableBuffer.Start, readableBuffer.End);
+                    if (result.IsCompleted)
+                    {
+                        reader.Complete();
+                        return null;
+                    }
                     continue;
                 }
 
