@@ -133,8 +133,9 @@ namespace SyveVik.Devices.ESeries.Abstractions.Processing
                 memOwner?.Dispose();
             }
 
-            var arrangedPosition = 0;
+            var arrangedPosition = _headerLength;
             _result.Examined = _result.Consumed = readableBuffer.GetPosition(arrangedPosition, readableBuffer.Start);
+            _result.FrameComplete = true;
             _frameOperation.TrySetResult(_result);
             return _frameOperation.ValueTaskOfT;
         }
