@@ -266,7 +266,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Extensions
                 // of the same type.
                 var typedMessage = resolver.CreateTyped(new Action<TMessageType>(_ => { }));
                 array.ElementType = typedMessage.Type;
-                values[0] = typedMessage.Message;
+                if (length > 0) values[0] = typedMessage.Message;
                 for (int i = 1; i < length; i++)
                 {
                     values[i] = new TMessageType();
@@ -293,7 +293,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Extensions
                 var values = new ESeriesMessage[length];
                 var typedMessage = resolver.CreateTyped(new Action<TMessageType>(_ => { }));
                 array.ElementType = typedMessage.Type;
-                values[0] = typedMessage.Message;
+                if (length > 0) values[0] = typedMessage.Message;
                 for (int i = 1; i < length; i++)
                 {
                     values[i] = new TMessageType();
@@ -325,8 +325,11 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Extensions
                 array.ElementType = typedMessage.Type;
                // Element 0 came from the resolver, so it is configured apart from the loop;
                // configure still sees every index from 0 to length - 1 in order.
-               configure(0,(TMessageType) typedMessage.Message);
-                values[0] = typedMessage.Message;
+               if (length > 0)
+               {
+                   configure(0,(TMessageType) typedMessage.Message);
+                   values[0] = typedMessage.Message;
+               }
                 for (int i = 1; i < length; i++)
                 {
                     var instance = new TMessageType();
@@ -361,7 +364,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Extensions
                 var values = new ESeriesMessage[length];
                 var typedMessage = resolver.CreateTyped(new Action<TMessageType>(_ => { }));
                 array.ElementType = typedMessage.Type;
-                values[0] = typedMessage.Message;
+                if (length > 0) values[0] = typedMessage.Message;
                 for (int i = 1; i < length; i++)
                 {
                     values[i] = new TMessageType();
@@ -382,7 +385,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Extensions
                 var values = new ESeriesMessage[length];
                 var typedMessage = resolver.CreateTyped(new Action<TMessageType>(_ => { }));
                 array.ElementType = typedMessage.Type;
-                values[0] = typedMessage.Message;
+                if (length > 0) values[0] = typedMessage.Message;
                 for (int i = 1; i < length; i++)
                 {
                     values[i] = new TMessageType();
@@ -409,8 +412,11 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Extensions
                 array.ElementType = typedMessage.Type;
                 // As with the indexed array overload, element 0 is configured here and the loop
                 // covers indexes 1 to length - 1, each call getting the same frequency.
-                configure(frequency,0,(TMessageType)typedMessage.Message);
-                values[0] = typedMessage.Message;
+                if (length > 0)
+                {
+                    configure(frequency,0,(TMessageType)typedMessage.Message);
+                    values[0] = typedMessage.Message;
+                }
                 for (int i = 1; i < length; i++)
                 {
                     var instance = new TMessageType();
@@ -492,8 +498,8 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Extensions
             }
             else if (json is byte[] bin)
             {
-                // The bytes are read as ASCII, so any byte above 0x7F becomes '?' before parsing.
-                jobj = JsonConvert.DeserializeObject(Encoding.ASCII.GetString(bin));
+                // The bytes are read as UTF-8 text before parsing.
+                jobj = JsonConvert.DeserializeObject(Encoding.UTF8.GetString(bin));
             }
             else if (!(json is JContainer))
             {
