@@ -26,7 +26,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Json
         /// </summary>
         public void Visit(ESeriesMessage message, object context = null)
         {
-            var reader = default(Utf8JsonReader);
+            var reader = new Utf8JsonReader(_sequence);
             VisitInternal(message, ref reader, context);
         }
 
