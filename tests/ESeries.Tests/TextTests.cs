@@ -36,6 +36,16 @@ namespace ESeries.Tests
         }
 
         [Fact]
+        public void Json_body_is_written_as_a_named_string()
+        {
+            var json = Frames.Command(1, Frames.Map(MessageMapKey.Imei, MessageValueType.Json, new ESeriesJson { Json = new { a = 1 } })).ToJson();
+
+            using var document = System.Text.Json.JsonDocument.Parse(json);
+            var body = document.RootElement.GetProperty("content").GetProperty("Imei").GetString();
+            Assert.Equal(1, System.Text.Json.JsonDocument.Parse(body).RootElement.GetProperty("a").GetInt32());
+        }
+
+        [Fact]
         public void CMsg_text_reads_into_a_routed_message()
         {
             ESeriesRoutedMessageFactory.SetVersion(1);

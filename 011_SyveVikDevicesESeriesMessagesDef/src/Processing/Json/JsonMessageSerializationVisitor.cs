@@ -142,30 +142,22 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Json
                 case ESeriesJson jsonMessage:
                     if (string.IsNullOrWhiteSpace(key))
                     {
-                        _writer.WriteStartObject();
                         _writer.WriteStringValue(jsonMessage.Json.ToString());
-                        _writer.WriteEndObject();
                     }
                     else
                     {
-                        _writer.WriteStartObject(key);
-                        _writer.WriteStringValue(jsonMessage.Json.ToString());
-                        _writer.WriteEndObject();
+                        _writer.WriteString(key, jsonMessage.Json.ToString());
                     }
                     break;
 
                 case ESeriesXml xmlMessage:
                     if (string.IsNullOrWhiteSpace(key))
                     {
-                        _writer.WriteStartObject();
                         _writer.WriteStringValue(xmlMessage.Element.ToString());
-                        _writer.WriteEndObject();
                     }
                     else
                     {
-                        _writer.WriteStartObject(key);
-                        _writer.WriteStringValue(xmlMessage.Element.ToString());
-                        _writer.WriteEndObject();
+                        _writer.WriteString(key, xmlMessage.Element.ToString());
                     }
                     break;
 
@@ -277,10 +269,12 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Json
                 _writer.WriteStartObject();
                 _writer.WriteNumber("frequency", timeArray.Frequency);
                 _writer.WriteStartArray("elements");
+                _tokenStack.Push(_inArrayToken);
                 foreach(var item in timeArray.Value)
                 {
                     VisitInternal(null, item);
                 }
+                _tokenStack.Pop();
                 _writer.WriteEndArray();
                 _writer.WriteEndObject();
             }
@@ -289,10 +283,12 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Json
                 _writer.WriteStartObject(key);
                 _writer.WriteNumber("frequency", timeArray.Frequency);
                 _writer.WriteStartArray("elements");
+                _tokenStack.Push(_inArrayToken);
                 foreach (var item in timeArray.Value)
                 {
                     VisitInternal(null, item);
                 }
+                _tokenStack.Pop();
                 _writer.WriteEndArray();
                 _writer.WriteEndObject();
             }
