@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.Json;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.Utility.Enumerations;
@@ -19,7 +20,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Json
             writer.WriteNumber("utcMs", utcMs);
             // FromUnixTimeMilliseconds throws ArgumentOutOfRangeException outside the range
             // DateTimeOffset supports.
-            writer.WriteString("iso8601", DateTimeOffset.FromUnixTimeMilliseconds(utcMs).ToString(Iso8601DateTimeFormat));
+            writer.WriteString("iso8601", DateTimeOffset.FromUnixTimeMilliseconds(utcMs).ToString(Iso8601DateTimeFormat, CultureInfo.InvariantCulture));
             writer.WriteEndObject();
         }
 
@@ -29,7 +30,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Json
             // ToUnixTimeMilliseconds drops sub-millisecond ticks, while the text keeps
             // microseconds, so the two fields can differ below one millisecond.
             writer.WriteNumber("utcMs", datetime.ToUnixTimeMilliseconds());
-            writer.WriteString("iso8601", datetime.ToString(Iso8601DateTimeFormat));
+            writer.WriteString("iso8601", datetime.ToUniversalTime().ToString(Iso8601DateTimeFormat, CultureInfo.InvariantCulture));
             writer.WriteEndObject();
         }
 
