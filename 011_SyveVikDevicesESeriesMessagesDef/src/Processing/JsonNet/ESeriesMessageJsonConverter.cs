@@ -24,14 +24,22 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.JsonNet
                     writer.WriteNull();
                     return;
                 // The key is written as a property name, so the caller must already be inside a
-                // JSON object. The inner message goes inside a new object.
+                // JSON object. An inner message that writes properties goes inside a new object;
+                // any other inner message is written as the property value.
                 case ESeriesMap map:
                     writer.WritePropertyName(map.Key.Name);
-                    writer.WriteStartObject();
+                    var needsObject = NeedsEnclosingObject(map.Message);
+                    if (needsObject)
+                    {
+                        writer.WriteStartObject();
+                    }
                     // Recursing directly keeps nested messages on this converter whatever the
                     // serializer has registered.
                     WriteJson(writer, map.Message, serializer);
-                    writer.WriteEndObject();
+                    if (needsObject)
+                    {
+                        writer.WriteEndObject();
+                    }
                     return;
                 case ESeriesTypedMessage typedMessage:
                     WriteJson(writer, typedMessage.Message, serializer);
@@ -115,6 +123,23 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.JsonNet
                     writer.WriteValue(uInt8.Value);
                     return;
             }
+        }
+
+        private static bool NeedsEnclosingObject(object message)
+        {
+            while (!(message is ESeriesInvalidMessage) && !(message is ESeriesMap)
+                   && message is ESeriesTypedMessage typedMessage)
+            {
+                message = typedMessage.Message;
+            }
+
+            if (message is ESeriesInvalidMessage)
+            {
+                return false;
+            }
+
+            return !(message is ESeriesMessage) || message is ESeriesMap || message is ESeriesTimeArray
+                   || message is ESeriesJson || message is ESeriesXml;
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
