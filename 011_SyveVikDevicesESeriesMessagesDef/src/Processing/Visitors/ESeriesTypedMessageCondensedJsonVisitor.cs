@@ -103,7 +103,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Visitors
                 case ESeriesJson json:
                     // The text is inserted verbatim, with no escaping or validation, so it must
                     // already be valid JSON.
-                    _writer.WriteRaw(json.Json.ToString());
+                    _writer.WriteRawValue(json.Json.ToString());
                     return;
                 case ESeriesXml _:
                     return;
