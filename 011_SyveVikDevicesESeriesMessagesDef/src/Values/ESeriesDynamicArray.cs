@@ -51,8 +51,10 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Values
 
         public void Remove(ESeriesTypedMessage message)
         {
-            ((List<ESeriesTypedMessage>)_value).Remove(message);
-            Length--;
+            if (((List<ESeriesTypedMessage>)_value).Remove(message))
+            {
+                Length--;
+            }
         }
 
         public override object Clone()
