@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.Json;
 
 namespace SyveVik.Devices.ESeries.Util.CommonMessages.Json
@@ -7,8 +8,8 @@ namespace SyveVik.Devices.ESeries.Util.CommonMessages.Json
     public class JsonLocationVisitor : LocationVisitor
     {
         /// <summary>
-        /// Six fractional digits give microseconds; "Z" is literal text, the value is not converted
-        /// to UTC.
+        /// Six fractional digits give microseconds; "Z" is literal text, so the value is converted
+        /// to UTC before it is written.
         /// </summary>
         private const string Iso8601DateTimeFormat = "yyyy-MM-ddTHH:mm:ss.ffffffZ";
         
@@ -48,7 +49,7 @@ namespace SyveVik.Devices.ESeries.Util.CommonMessages.Json
             // The same instant is written twice: Unix milliseconds, dropping sub-millisecond
             // digits, and as text.
             _writer.WriteNumber("fixTimeUtcMs", time.ToUnixTimeMilliseconds());
-            _writer.WriteString("fixTimeUtc", time.ToString(Iso8601DateTimeFormat));
+            _writer.WriteString("fixTimeUtc", time.ToUniversalTime().ToString(Iso8601DateTimeFormat, CultureInfo.InvariantCulture));
         }
 
         public override void OnLatLon(in double latitude, in double longitude)
