@@ -155,16 +155,23 @@ namespace SyveVik.Devices.ESeries.Util.CommonMessages
 
             // UtcSecond carries milliseconds within the minute: 12345 gives second 12 and
             // millisecond 345. A value of 60000 or more, or an impossible date, makes this
-            // constructor throw ArgumentOutOfRangeException, which is not caught here.
-            datetime = new DateTimeOffset(
-                year.Value,
-                month.Value,
-                day.Value,
-                hour.Value,
-                minute.Value,
-                alteredSecond.Value / 1000,
-                alteredSecond.Value % 1000,
-                offset: TimeSpan.Zero);
+            // constructor throw ArgumentOutOfRangeException, and the result is then false.
+            try
+            {
+                datetime = new DateTimeOffset(
+                    year.Value,
+                    month.Value,
+                    day.Value,
+                    hour.Value,
+                    minute.Value,
+                    alteredSecond.Value / 1000,
+                    alteredSecond.Value % 1000,
+                    offset: TimeSpan.Zero);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                return false;
+            }
 
             return true;
         }
