@@ -28,7 +28,7 @@ namespace SyveVik.Devices.Utility.Helpers
 
             // Reading stops at the first piece without two hex digits, so "0A:Z:10" yields one
             // byte.
-            var res = splitted.TakeWhile(a => Regex.IsMatch(a, rgxHexCharacterPair))
+            var res = splitted.TakeWhile(a => Regex.IsMatch(a, @"\A" + rgxHexCharacterPair + @"\z"))
                 .Select(a => Convert.ToByte(a, 16))
                 .ToList();
 
