@@ -96,6 +96,14 @@ namespace Utility.Tests
             connection.Abort();
             await connectionRun.WaitAsync(TimeSpan.FromSeconds(5));
             connection.Dispose();
+
+            // Waiting on an input that has ended gives up instead of spinning.
+            var input = System.Threading.Channels.Channel.CreateUnbounded<byte[]>();
+            var waiting = new ChannelSubscriber<byte[]>(new SyveVik.Devices.Utility.Pipelines.DataFlow.RentedChannel<byte[]>(
+                System.Threading.Channels.Channel.CreateUnbounded<byte[]>().Writer, input, 1));
+            input.Writer.Complete();
+            await Assert.ThrowsAsync<TaskCanceledException>(() =>
+                Task.Run(() => waiting.WaitFor(_ => false, CancellationToken.None).AsTask()).WaitAsync(TimeSpan.FromSeconds(5)));
         }
 
         private sealed class Unit

@@ -129,8 +129,14 @@ namespace SyveVik.Devices.Utility.Pipelines.Channels
         {
             T msg;
             // Messages that fail the predicate are dropped, not kept for later reads.
-            do msg = await ReceiveAsync(token);
-            while (!predicate(msg));
+            msg = await ReceiveAsync(token);
+            while (!predicate(msg))
+            {
+                // A completed and drained channel yields nothing more, so stop waiting.
+                if (Input.Completion.IsCompleted)
+                    throw new TaskCanceledException();
+                msg = await ReceiveAsync(token);
+            }
             return msg;
         }
 
@@ -140,8 +146,14 @@ namespace SyveVik.Devices.Utility.Pipelines.Channels
             T msg;
             // Messages the delegate rejects are discarded. The returned result comes only from the
             // message it accepted.
-            do msg = await ReceiveAsync(token);
-            while (!parseDelegate(msg, out result));
+            msg = await ReceiveAsync(token);
+            while (!parseDelegate(msg, out result))
+            {
+                // A completed and drained channel yields nothing more, so stop waiting.
+                if (Input.Completion.IsCompleted)
+                    throw new TaskCanceledException();
+                msg = await ReceiveAsync(token);
+            }
             return result;
         }
 
