@@ -87,6 +87,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Channels
                                      , bool deepCopy = false) : base(defaultConfigurations, deepCopy)
         {
             _factory = factory;
+            Reset();
         }
     }
 }
