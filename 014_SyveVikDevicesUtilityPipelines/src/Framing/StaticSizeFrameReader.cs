@@ -48,8 +48,10 @@ namespace SyveVik.Devices.Utility.Pipelines.Framing
             }
             catch (Exception ex)
             {
-                // Exceptions are swallowed here, so e stays null and nothing is consumed.
+                // Exceptions are reported through e and the failing frame is consumed.
                 HandleError(ex);
+                e = ex;
+                consumed = examined = readableBuffer.GetPosition(FrameLength);
             }
 
             return false;
