@@ -33,10 +33,11 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
         /// </summary>
         static NullChannelLogger()
         {
-            PipeReader nullPipeReader = PipeReader.Create(new MemoryStream(Array.Empty<byte>()), null);
-            // The one shared reader reads an empty stream and is completed at once, so it never
+            Pipe nullPipe = new Pipe();
+            PipeReader nullPipeReader = nullPipe.Reader;
+            // The one shared reader has its writer completed at once, so it never
             // carries data.
-            nullPipeReader.Complete();
+            nullPipe.Writer.Complete();
             _nullPipeReader = nullPipeReader;
             Instance = new NullChannelLogger();
         }
