@@ -29,6 +29,13 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
                 var b = new byte[tel];
                 TrafficEntry entry = new TrafficEntry();
                 var read = await stream.ReadAsync(b, 0, b.Length);
+                while (read > 0 && read < tel)
+                {
+                    var more = await stream.ReadAsync(b, read, tel - read);
+                    if (more == 0)
+                        break;
+                    read += more;
+                }
                 if (read == 0)
                     yield break;
                 if (read == tel)
@@ -40,7 +47,14 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
                 // huge or negative array.
                 ValidateLength(stream, entry.Length);
                 var trafficBuffer = new byte[entry.Length];
-                await stream.ReadAsync(trafficBuffer, 0, trafficBuffer.Length);
+                int got = 0;
+                while (got < trafficBuffer.Length)
+                {
+                    var n = await stream.ReadAsync(trafficBuffer, got, trafficBuffer.Length - got);
+                    if (n == 0)
+                        break;
+                    got += n;
+                }
 
 
                 yield return (entry, trafficBuffer);
@@ -59,6 +73,13 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
                 var b = new byte[tel];
                 TrafficEntry entry = new TrafficEntry();
                 var read = stream.Read(b, 0, b.Length);
+                while (read > 0 && read < tel)
+                {
+                    var more = stream.Read(b, read, tel - read);
+                    if (more == 0)
+                        break;
+                    read += more;
+                }
                 if (read == 0)
                     yield break;
                 if (read == tel)
@@ -68,7 +89,14 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
 
                 ValidateLength(stream, entry.Length);
                 var trafficBuffer = new byte[entry.Length];
-                stream.Read(trafficBuffer, 0, trafficBuffer.Length);
+                int got = 0;
+                while (got < trafficBuffer.Length)
+                {
+                    var n = stream.Read(trafficBuffer, got, trafficBuffer.Length - got);
+                    if (n == 0)
+                        break;
+                    got += n;
+                }
 
 
                 yield return (entry, trafficBuffer);
