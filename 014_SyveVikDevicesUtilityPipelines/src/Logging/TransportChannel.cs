@@ -35,7 +35,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging
         public TransportChannel(TransportLogger logger, string name)
         {
             _logger = logger;
-            _pipe = new Pipe(PipeOptions.Default);
+            _pipe = new Pipe(new PipeOptions(pauseWriterThreshold: 0, resumeWriterThreshold: 0));
             Name = name;
         }
 
