@@ -28,8 +28,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging
         {
             var logger = new TransportLogger(id);
             // A later logger with an id already present is not stored.
-            _loggers.TryAdd(id, logger);
-            logger.Completion.Task.ContinueWith(HandleCompletion, id);
+            if (_loggers.TryAdd(id, logger))
+                logger.Completion.Task.ContinueWith(HandleCompletion, id);
             return logger;
         }
 
