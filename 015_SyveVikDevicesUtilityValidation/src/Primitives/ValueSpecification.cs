@@ -20,7 +20,8 @@ namespace SyveVik.Devices.Utility.Validation.Primitives
         public unsafe override bool Matches(T item)
         {
             int size = Unsafe.SizeOf<T>();
-            byte* source = (byte*)Unsafe.AsPointer(ref _value);
+            T value = _value;
+            byte* source = (byte*)Unsafe.AsPointer(ref value);
             byte* target = (byte*)Unsafe.AsPointer(ref item);
 
             bool match = true;
