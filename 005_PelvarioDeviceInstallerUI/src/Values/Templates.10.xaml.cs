@@ -6,7 +6,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
     
     
     public partial class Templates : Xamarin.Forms.ResourceDictionary {
-        private sealed partial class eg {
+        private sealed partial class ResultStepTemplate {
             /// <summary>
             /// Builds a new view tree on each call. Every text, value and command comes from
             /// bindings resolved against the inherited BindingContext, and any missing style key

@@ -11,7 +11,7 @@ namespace Pelvario.DeviceInstaller.UI.Values {
     /// </summary>
 	public partial class Templates : ResourceDictionary {
 		
-		private sealed partial class ek {
+		private sealed partial class SetLabelStepTemplate {
 
 			internal object LoadDataTemplate() {
 				var scrollView = new ScrollView();

@@ -6,7 +6,7 @@ namespace Pelvario.DeviceInstaller.UI.Values
 {
     public partial class Templates : global::Xamarin.Forms.ResourceDictionary
     {
-        private sealed partial class el
+        private sealed partial class SensorReadingsStepTemplate
         {
             /// <summary>
             /// Children are added top to bottom in display order. All bindings resolve against the

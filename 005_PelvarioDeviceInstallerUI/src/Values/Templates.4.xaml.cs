@@ -2,7 +2,7 @@
 namespace Pelvario.DeviceInstaller.UI.Values {
     public partial class Templates : global::Xamarin.Forms.ResourceDictionary {
 
-        private sealed partial class ed {
+        private sealed partial class ImageWithEntryStepTemplate {
 
             internal object LoadDataTemplate() {
                 global::Xamarin.Forms.ScrollView scrollView = new global::Xamarin.Forms.ScrollView();

@@ -9,25 +9,25 @@ namespace Pelvario.DeviceInstaller.UI.Values
     /// </summary>
     public partial class Templates
     {
-        private sealed partial class ed { internal object[] parentValues; }
+        private sealed partial class ImageWithEntryStepTemplate { internal object[] parentValues; }
 
         private sealed partial class StepPageTemplate { internal object[] parentValues; }
 
-        private sealed partial class eg { internal object[] parentValues; }
+        private sealed partial class ResultStepTemplate { internal object[] parentValues; }
 
         private sealed partial class SerialNumberTemplate { internal object[] parentValues; }
 
-        private sealed partial class el { internal object[] parentValues; }
+        private sealed partial class SensorReadingsStepTemplate { internal object[] parentValues; }
 
         private object LoadImageStepTemplate() => new PageTemplate().LoadDataTemplate();
 
-        private object LoadImageWithEntryStepTemplate() => new ed { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object LoadImageWithEntryStepTemplate() => new ImageWithEntryStepTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
         private object LoadMultiImageStepTemplate() => new StepPageTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
         private object LoadAnimationStepTemplate() => new AnimationStepTemplate().LoadDataTemplate();
 
-        private object LoadResultStepTemplate() => new eg { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object LoadResultStepTemplate() => new ResultStepTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
         private object LoadResultAndImageStepTemplate() => CreatePageLayout();
 
@@ -35,9 +35,9 @@ namespace Pelvario.DeviceInstaller.UI.Values
 
         private object LoadSelectSensorStepTemplate() => new SerialNumberTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
-        private object LoadSetLabelStepTemplate() => new ek().LoadDataTemplate();
+        private object LoadSetLabelStepTemplate() => new SetLabelStepTemplate().LoadDataTemplate();
 
-        private object LoadSensorReadingsStepTemplate() => new el { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object LoadSensorReadingsStepTemplate() => new SensorReadingsStepTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
         /// <summary>
         /// One sensor reading: its value and, on the right, when it was read.
