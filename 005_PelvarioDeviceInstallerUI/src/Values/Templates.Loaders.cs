@@ -4,7 +4,7 @@ namespace Pelvario.DeviceInstaller.UI.Values
 {
     /// <summary>
     /// The loaders <see cref="Templates"/> registers its data templates with, one per workflow step
-    /// type, each building the view tree of its piece (Templates.2 to .18). The step templates look
+    /// type, each building the view tree of its piece (Templates.ImageStep, .ResultStep, ...). The step templates look
     /// their resources up in this dictionary first (parentValues), then in the application's.
     /// </summary>
     public partial class Templates
