@@ -80,7 +80,7 @@ namespace App.Tests
                 "type 1 railco", "type 2 " + code, "tap Activate", "wait its licence agreement", "tap Accept", "wait [menu] Devices");
 
         [Fact]
-        public void A2_Terms_AreShownOnce_AndDecliningAnAccountsAgreementRemovesTheAccount()
+        public void Terms_AreShownOnce_AndDecliningAnAccountsAgreementRemovesTheAccount()
         {
             Run("tap Continue", "wait Last updated", "tap Accept", "wait Activation code");
 
@@ -92,7 +92,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A3_Activation_RefusesAWrongCodeAnExpiredAccountAndNoNetwork_ThenSignsIn()
+        public void Activation_RefusesAWrongCodeAnExpiredAccountAndNoNetwork_ThenSignsIn()
         {
             Run("tap Continue", "wait Last updated", "tap Accept", "wait Activation code", "type 1 railco");
 
@@ -103,7 +103,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A4_Accounts_AreAddedPickedAndRemovedAfterAConfirm()
+        public void Accounts_AreAddedPickedAndRemovedAfterAConfirm()
         {
             AcceptTermsAndActivate("ACT100");
             Run("tap Manage accounts", "wait fab_add", "tap fab_add", "wait Activation code",
@@ -116,7 +116,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public async Task A4_AnAccountThatHasExpired_IsMarkedAndOfferedForRemovalWhenSelectedAgain()
+        public async Task AnAccountThatHasExpired_IsMarkedAndOfferedForRemovalWhenSelectedAgain()
         {
             AcceptTermsAndActivate("ACT100");
             Run("tap Manage accounts", "wait fab_add", "tap fab_add", "wait Activation code",
@@ -136,7 +136,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A20_About_ShowsTheVersionAndSupport_AndOpensTheLegalDocuments()
+        public void About_ShowsTheVersionAndSupport_AndOpensTheLegalDocuments()
         {
             string mailedTo = null;
             EventHandler<Xamarin.Essentials.EmailMessage> onMail = (sender, mail) => mailedTo = mail.To.Single();
@@ -158,7 +158,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A21_LosingAndRegainingTheNetwork_ShowToasts()
+        public void LosingAndRegainingTheNetwork_ShowToasts()
         {
             AcceptTermsAndActivate("ACT100");
             // The alerts are switched on when the page has appeared.
@@ -170,7 +170,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A22_TheSessionSurvivesARestart_AndARefusedTokenIsRefreshed()
+        public void TheSessionSurvivesARestart_AndARefusedTokenIsRefreshed()
         {
             AcceptTermsAndActivate("ACT100");
             const string key = "AuthService.1001.AccessToken";

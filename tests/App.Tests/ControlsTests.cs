@@ -15,7 +15,7 @@ namespace App.Tests
         public ControlsTests(PhoneFixture phone) => _phone = phone;
 
         [Fact]
-        public void A19_SetLabelPopup_KeepsAtMost256Characters()
+        public void SetLabelPopup_KeepsAtMost256Characters()
         {
             var text = _phone.OnMain(() => new SetLabelPopupPage(PopupNavigation.Instance, new string('a', 300)).FindByName<Entry>("entry").Text);
 

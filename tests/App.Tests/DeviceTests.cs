@@ -133,7 +133,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A5_DeviceList_PagesOnScroll_Searches_AndFindsAScannedSerial()
+        public void DeviceList_PagesOnScroll_Searches_AndFindsAScannedSerial()
         {
             Until(s => s.Contains("[item] 50:") && !s.Contains("[item] 51:"), "first page of 50");
             // A page asked for while one loads is not loaded: scroll again once the list is idle.
@@ -150,7 +150,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public async Task A5_ARevokedSession_SendsTheUserBackToTheAccounts_WithTheExpiredToast()
+        public async Task ARevokedSession_SendsTheUserBackToTheAccounts_WithTheExpiredToast()
         {
             // The same server address with another signing key: the stored tokens no longer pass
             // and the refresh is refused.
@@ -164,7 +164,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A6_DeviceDetail_ShowsInfoSensorsAndActivation_AndOpensItsPages()
+        public void DeviceDetail_ShowsInfoSensorsAndActivation_AndOpensItsPages()
         {
             Open("E5AB10001");
             Assert.Contains("ABCX 123456 | Rail car ID", Screen);
@@ -180,7 +180,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A7_TypedUsEuAndIsoIds_AreSavedWithoutAsking()
+        public void TypedUsEuAndIsoIds_AreSavedWithoutAsking()
         {
             foreach (var assetId in new[] { "ABCX 123457", "31 80 4550 123-2", "CSQU 305438 3" })
             {
@@ -190,7 +190,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A7_ANonStandardId_AsksToConfirm()
+        public void ANonStandardId_AsksToConfirm()
         {
             TypeAssetId("E5AB10001", "HELLO");
             Run("wait Unusual rail car ID", "tap Cancel", "wait [entry 1] Rail car ID: HELLO");
@@ -201,7 +201,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A7_AnIdInstalledOnAnotherDevice_OffersItsReplacement()
+        public void AnIdInstalledOnAnotherDevice_OffersItsReplacement()
         {
             TypeAssetId("E5AB10002", "ABCX 123456");
             Run("wait Replace device?", "tap Yes", "wait ABCX 123456 | Rail car ID", "back");
@@ -211,7 +211,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A7_AnIdOnAnotherDevice_IsTakenByRenamingThisDevicesAsset()
+        public void AnIdOnAnotherDevice_IsTakenByRenamingThisDevicesAsset()
         {
             TypeAssetId("E5AB10002", "ABCX 654321");
             Run("wait ABCX 654321 | Rail car ID", "back", "wait ABCX 654321 | E5AB10002");
@@ -222,7 +222,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A7_ClearingTheId_UninstallsTheDevice()
+        public void ClearingTheId_UninstallsTheDevice()
         {
             TypeAssetId("E5AB10001", "");
             Run("wait No rail car ID set | Rail car ID");
@@ -230,7 +230,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A7_ABogieIQ_AsksConfirmationSideAndPosition()
+        public void ABogieIQ_AsksConfirmationSideAndPosition()
         {
             TypeAssetId("BQAB30001", "ABCX 222222");
             Run("wait === Install device", "tap Yes", "tap Continue", "wait === Install side", "tap Left", "tap Continue",
@@ -244,7 +244,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A8_CameraText_FeedsTheGauge_AndSavingUploadsThePhotoAndTheOcrResult()
+        public void CameraText_FeedsTheGauge_AndSavingUploadsThePhotoAndTheOcrResult()
         {
             Open("E5AB10002");
             Run("tap Rail car ID", "wait === Rail car ID", "tap camera_light", "wait === Capture rail car ID");
@@ -261,7 +261,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A9_ScanBarcode_ReturnsTheFirstValidSerial_AfterToastsThenASnackbar()
+        public void ScanBarcode_ReturnsTheFirstValidSerial_AfterToastsThenASnackbar()
         {
             Run("tap searchbarcode", "wait close_circle", "barcode E5AB", "wait (toast) This barcode is not a valid serial number");
             for (var i = 0; i < 10; i++)
@@ -292,7 +292,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A10_ReplaceDevice_IsReachedFromDiagnostics_AndLinksTheAsset()
+        public void ReplaceDevice_IsReachedFromDiagnostics_AndLinksTheAsset()
         {
             Open("E4AB20001");
             Run("tap Advanced options", "tap Run diagnostics", "wait Go outside", "tap Continue", "place E4AB20001", "wait [button] Start", "tap Start",
@@ -303,7 +303,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A11_AdvancedOptions_ShowDiagnosticsOnlyWhenTheFlagIsOn()
+        public void AdvancedOptions_ShowDiagnosticsOnlyWhenTheFlagIsOn()
         {
             Open("E5AB10001");
             Run("tap Advanced options", "wait Reset device");

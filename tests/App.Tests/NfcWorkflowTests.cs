@@ -139,7 +139,7 @@ namespace App.Tests
         private static void OpenDiagnostics() => Run("tap Run diagnostics", "wait [button] Continue", "tap Continue", "wait [button] Start");
 
         [Fact]
-        public void A12_ResetDevice_ResetsThePlacedUnit_RecordsIt_AndGoesBackToTheDevice()
+        public void ResetDevice_ResetsThePlacedUnit_RecordsIt_AndGoesBackToTheDevice()
         {
             OpenReset();
             Run("place E5AB10001", "tap Reset", "wait Device E5AB10001 has been reset", "tap OK", "wait === E5AB10001");
@@ -149,7 +149,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A13_RunDiagnostics_PassesAndIsLogged_ThenIsRefusedASecondTimeTooSoon()
+        public void RunDiagnostics_PassesAndIsLogged_ThenIsRefusedASecondTimeTooSoon()
         {
             TapUntil("Advanced options", "Run diagnostics");
             OpenDiagnostics();
@@ -164,7 +164,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A14_BatteryReplacement_TakesTheSevenSteps_RecordsTheBattery_ThenOpensDiagnostics()
+        public void BatteryReplacement_TakesTheSevenSteps_RecordsTheBattery_ThenOpensDiagnostics()
         {
             TapUntil("Advanced options", "Replace battery");
             Run("tap Replace battery", "wait I have read the manual",
@@ -178,7 +178,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A15_AddSensor_JoinsTheSensorToTheUnitsNetwork_AndStoresItsReading()
+        public void AddSensor_JoinsTheSensorToTheUnitsNetwork_AndStoresItsReading()
         {
             AddSensor("E5AB10001", "W413AB000003");
 
@@ -189,7 +189,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A15_AddSensor_ToAUnitWithoutANetwork_JoinsItWithNewCredentialsFromTheServer()
+        public void AddSensor_ToAUnitWithoutANetwork_JoinsItWithNewCredentialsFromTheServer()
         {
             Run("back", "wait [menu] Devices", "tap E5AB10002", "wait === E5AB10002");
             AddSensor("E5AB10002", "W413AB000003");
@@ -201,7 +201,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A16_A19_RemoveSensor_FromItsDetail_TakesItOffTheUnitAndTheServer()
+        public void RemoveSensor_FromItsDetail_TakesItOffTheUnitAndTheServer()
         {
             Run("tap W401AB000001", "wait === Sensor", "tap Remove sensor", "wait [button] Find sensor",
                 "place W401AB000001", "tap Find sensor", "wait [button] Configure device",
@@ -214,7 +214,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A17_ComposeNetwork_SetsUpTheUnitThenEachSensor_AndValidates()
+        public void ComposeNetwork_SetsUpTheUnitThenEachSensor_AndValidates()
         {
             TapUntil("Set up network", "Configure Network");
             // A field that is not hex leaves the page as it is.
@@ -234,7 +234,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A18_ReadSensorData_ReadsTheUnitsSensors_AndStoresTheReadings()
+        public void ReadSensorData_ReadsTheUnitsSensors_AndStoresTheReadings()
         {
             Run("tap Read sensor data", "wait [button] Read sensors", "place E5AB10001", "tap Read sensors", "wait === E5AB10001");
             var today = DateTime.Now.ToString("MM/dd/yyyy");
@@ -243,7 +243,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void A19_SensorDetail_SetsTheLabelInAPopup_AndRefreshes()
+        public void SensorDetail_SetsTheLabelInAPopup_AndRefreshes()
         {
             Run("tap W401AB000001", "wait === Sensor");
             // The readings the sensor came with show at once.

@@ -15,7 +15,7 @@ using SyveVik.Devices.ESeries.Messages.Default.Values;
 namespace Connections.Tests
 {
     /// <summary>
-    /// L3: a device application built with DeviceApplicationBuilder and the connection middlewares,
+    /// A device application built with DeviceApplicationBuilder and the connection middlewares,
     /// over an in-memory duplex pipe.
     /// </summary>
     public class DeviceApplicationTests

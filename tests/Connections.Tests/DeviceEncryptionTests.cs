@@ -12,7 +12,7 @@ using SyveVik.Devices.Cryptography.Device.Transform;
 namespace Connections.Tests
 {
     /// <summary>
-    /// L4: the device encryptor, its key providers, counter blocks, key stream and pools.
+    /// The device encryptor, its key providers, counter blocks, key stream and pools.
     /// </summary>
     public class DeviceEncryptionTests
     {

@@ -5,7 +5,7 @@ using Pelvario.DeviceInstaller.Services.Data.Remote;
 namespace Server.Tests
 {
     /// <summary>
-    /// The API clients and AuthService against the server stand-in (A22: the handler's one retry after a 401; the jobs themselves are tested through the app in App.Tests).
+    /// The API clients and AuthService against the server stand-in (the session handler's one retry after a 401; the app's jobs themselves are tested through the app in App.Tests).
     /// </summary>
     public class BackEndTests
     {

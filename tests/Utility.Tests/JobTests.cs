@@ -24,7 +24,7 @@ using SyveVik.Devices.Utility.Validation.Primitives;
 namespace Utility.Tests
 {
     /// <summary>
-    /// One test per library job (L6-L9), through the libraries' public calls.
+    /// One test per library job (pipelines, validation, utilities, T-series), through the libraries' public calls.
     /// </summary>
     public class JobTests
     {
@@ -56,7 +56,7 @@ namespace Utility.Tests
         }
 
         [Fact]
-        public async Task L6_Pipelines_RequestResponseOverStreamTransport()
+        public async Task Pipelines_RequestResponseOverStreamTransport()
         {
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -113,7 +113,7 @@ namespace Utility.Tests
         }
 
         [Fact]
-        public void L7_Validation_ComposedSpecifications()
+        public void Validation_ComposedSpecifications()
         {
             var local = new IPAddressSpecification(IPAddress.Loopback);
             var named = new PropertyMemberSpecification<Unit, string>(u => u.Name, StringSpecification.NotNullOrWhiteSpace);
@@ -127,7 +127,7 @@ namespace Utility.Tests
         }
 
         [Fact]
-        public void L8_Utilities_HexEndiannessAndMask()
+        public void Utilities_HexEndiannessAndMask()
         {
             var bytes = BinaryHelpers.HexStringToByteArray("0A-FF-10-01");
             Assert.Equal(new byte[] { 0x0A, 0xFF, 0x10, 0x01 }, bytes);
@@ -154,7 +154,7 @@ namespace Utility.Tests
         }
 
         [Fact]
-        public void L9_TSeries_PackUnpackAndModuleNames()
+        public void TSeries_PackUnpackAndModuleNames()
         {
             var source = new Reading { Module = TSeriesDeviceModule.MOD_SAT, Value = -5, Label = "gps1", Where = new Position { X = 1, Y = -2 } };
             byte[] packed;
