@@ -142,20 +142,8 @@ namespace SyveVik.Devices.Validation
             // leaves Result unchanged.
             if (selectorExp.Body is MemberExpression memberExp)
             {
-                TTarget val = default;
-
-                if (memberExp.Expression is MemberExpression)
-                {
-                    val = selectorExp.Compile()(Source);
-                }
-                else if (memberExp.Member is FieldInfo field)
-                {
-                    val = (TTarget)field.GetValue(Source);
-                }
-                else if (memberExp.Member is PropertyInfo propt)
-                {
-                    val = (TTarget)propt.GetValue(Source);
-                }
+                // The selector itself reads the member, however deep it lies below Source.
+                TTarget val = selectorExp.Compile()(Source);
 
                 result = predicateExp.Compile()(val);
                 // Logged on both pass and fail, whatever logOnSuccess says.
@@ -172,20 +160,8 @@ namespace SyveVik.Devices.Validation
 
             if (selectorExp.Body is MemberExpression memberExp)
             {
-                TTarget val = default;
-
-                if (memberExp.Expression is MemberExpression)
-                {
-                    val = selectorExp.Compile()(Source);
-                }
-                else if (memberExp.Member is FieldInfo field)
-                {
-                    val = (TTarget)field.GetValue(Source);
-                }
-                else if (memberExp.Member is PropertyInfo propt)
-                {
-                    val = (TTarget)propt.GetValue(Source);
-                }
+                // The selector itself reads the member, however deep it lies below Source.
+                TTarget val = selectorExp.Compile()(Source);
 
                 result = predicateExp.Compile()(val);
                 // The custom message takes the place of the member's value in the log line.
