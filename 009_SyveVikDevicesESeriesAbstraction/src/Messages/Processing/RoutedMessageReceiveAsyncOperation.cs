@@ -18,7 +18,6 @@ namespace SyveVik.Devices.ESeries.Abstractions.Messages.Processing
     /// </summary>
     public class RoutedMessageReceiveAsyncOperation
     {
-        private readonly IESeriesPacketHeaderFactory _headerFactory;
         private readonly IDeviceEncryptorFactory _encryptorFactory;
         private AsyncOperation<IESeriesRoutedMessage> _readOperation;
         private ushort _valueTaskToken;
