@@ -281,6 +281,16 @@ namespace App.Tests
             };
             Run("place E5AB10001", "tap Reset", "wait (snackbar) Something went wrong with NFC. Try again.");
             Assert.DoesNotContain("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset", Requests);
+
+            // Taken away while diagnostics read the file list, the run ends as a possible problem.
+            Run("tap close", "wait Replace battery", "tap Run diagnostics", "wait [button] Continue", "tap Continue", "wait [button] Start");
+            var diagnostics = ViewModel<RunDiagnosticsViewModel>();
+            diagnostics.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(diagnostics.CurrentStepStatus) && diagnostics.CurrentStepStatus == "Reading the file list")
+                    Program.Nfc.TakeAway();
+            };
+            Run("place E5AB10001", "tap Start", "wait Possible problem found");
         }
     }
 }

@@ -426,6 +426,7 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
                 if (!_nfcAdapter.IsAvailable())
                 {
                     Log.Error("NFC is not availble or enabled");
+                    ResetToStart();
                     await _notificationHelper.ShowNFCUnavailableError();
                     return;
                 }
@@ -963,30 +964,39 @@ namespace Pelvario.DeviceInstaller.UI.ViewModels.Devices
         }
 
         /// <summary>
-        /// An empty list is logged but not treated as an error, and the step always completes. Two
-        /// files "a.bin" and "b.cfg" log as "File names on device: [a.bin], [b.cfg], ".
+        /// An empty list is logged but not treated as an error; a failed read ends the run as a
+        /// possible problem. Two files "a.bin" and "b.cfg" log as "File names on device: [a.bin], [b.cfg], ".
         /// </summary>
         private async Task TestActiveFileList(IESeriesNfcDevice eSeriesNfcDevice, CancellationToken cancellationToken)
         {
             CurrentStepProgress = _progress++ / _numSteps;
             CurrentStepStatus = LocalizationService.GetString("RunDiagnostics_Reading_File_List");
-            var fileNames = await _deviceService.RequestActiveFileList(eSeriesNfcDevice, cancellationToken);
-            Log.Information($"Received {fileNames.Count} files");
+            try
+            {
+                var fileNames = await _deviceService.RequestActiveFileList(eSeriesNfcDevice, cancellationToken);
+                Log.Information($"Received {fileNames.Count} files");
 
-            if (fileNames.Count > 0)
-            {
-                var loggedString = "File names on device: ";
-                foreach (var name in fileNames)
+                if (fileNames.Count > 0)
                 {
-                    loggedString = $"{loggedString}[{name}], ";
+                    var loggedString = "File names on device: ";
+                    foreach (var name in fileNames)
+                    {
+                        loggedString = $"{loggedString}[{name}], ";
+                    }
+                    _diagnosticsLogger.Log(loggedString);
                 }
-                _diagnosticsLogger.Log(loggedString);
+                else
+                {
+                    _diagnosticsLogger.Log("Received no files back from file list request.");
+                }
+                StepCompleted();
             }
-            else
+            catch (Exception ex)
             {
-                _diagnosticsLogger.Log("Received no files back from file list request.");
+                _diagnosticsLogger.Log("An error occurred reading the file list");
+                Log.Error(ex, "An error occurred reading the file list");
+                await ErrorOccurred();
             }
-            StepCompleted();
         }
 
 
