@@ -70,6 +70,19 @@ namespace Utility.Tests
         }
 
         [Fact]
+        public void TakeWithFixedCount_FillsStringAndArrayMembers()
+        {
+            var bytes = new byte[] { (byte)'h', (byte)'i', 0x34, 0x12, 0x01, 0x00 };
+            var frame = new Frame();
+
+            using (var unpacker = new Unpacker<Frame>(frame, bytes))
+                unpacker.Take(f => f.Text, 2).Take(f => f.Samples, 2);
+
+            Assert.Equal("hi", frame.Text);
+            Assert.Equal(new ushort[] { 0x1234, 1 }, frame.Samples);
+        }
+
+        [Fact]
         public void SkipMember_ConsumesItsBytesAndLeavesItUnchanged()
         {
             var frame = new Frame { Text = "abcd", Samples = new ushort[1] };

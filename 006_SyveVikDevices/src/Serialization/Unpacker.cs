@@ -230,16 +230,16 @@ namespace SyveVik.Devices.Serialization
                 }
             }
 
-            if (typeof(T) == typeof(string))
+            if (resultType == typeof(string))
             {
                 byte[] bytes = new byte[count];
                 _stream.Read(bytes, 0, count);
                 resultObj = Encoding.ASCII.GetString(bytes, 0, count);
             }
-            else if (typeof(T).IsArray)
+            else if (resultType != null && resultType.IsArray)
             {
                 // assume primitive types
-                var primTypeInner = typeof(T).GetElementType();
+                var primTypeInner = resultType.GetElementType();
                 // Throws before any bytes are read.
                 if (!primTypeInner.IsPrimitive )
                     throw new ArgumentException("Cannot serialize array of non-primitive types");
