@@ -82,6 +82,23 @@ namespace Utility.Tests
             Assert.Equal(new ushort[] { 0x1234, 1 }, frame.Samples);
         }
 
+        public enum Signed : sbyte { Minus = -1 }
+
+        [Fact]
+        public void NegativeSbyteEnum_PacksAsItsBitPatternAndReadsBack()
+        {
+            byte[] packed;
+            using (var packer = new Packer<Box<Signed>>(new Box<Signed> { V = Signed.Minus }))
+                packed = packer.Add(b => b.V).Pack();
+
+            var target = new Box<Signed>();
+            using (var unpacker = new Unpacker<Box<Signed>>(target, packed))
+                unpacker.Take(b => b.V);
+
+            Assert.Equal(new byte[] { 0xFF }, packed);
+            Assert.Equal(Signed.Minus, target.V);
+        }
+
         [Fact]
         public void SkipMember_ConsumesItsBytesAndLeavesItUnchanged()
         {

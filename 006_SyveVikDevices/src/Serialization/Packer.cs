@@ -237,7 +237,7 @@ namespace SyveVik.Devices.Serialization
             }
             else if (baseType == typeof(sbyte))
             {
-                _stream.WriteByte(Convert.ToByte(o));
+                _stream.WriteByte((byte)(sbyte)o);
             }
             else if (baseType == typeof(short))
             {
