@@ -49,6 +49,14 @@ namespace Utility.Tests
         }
 
         [Fact]
+        public void SerializerMemberThatFails_FailsThePack()
+        {
+            using var packer = new Packer<Frame>(new Frame { Kind = 7, End = new Tail() }, 1);
+
+            Assert.Throws<NotSupportedException>(() => packer.Add(f => f.Kind).Add(f => f.End));
+        }
+
+        [Fact]
         public void LengthPrefixedMembers_TakeWithFactoryThenFill()
         {
             var bytes = new byte[] { 2, (byte)'h', (byte)'i', 2, 0x34, 0x12, 0x01, 0x00 };

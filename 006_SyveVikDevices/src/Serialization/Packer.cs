@@ -140,9 +140,10 @@ namespace SyveVik.Devices.Serialization
                     }
                     catch(Exception ex)
                     {
-                        // The exception is logged and swallowed; any bytes the object wrote before
-                        // failing stay in the stream.
+                        // The exception is logged and rethrown, so a partly written object is not
+                        // packed as if it were whole.
                         System.Diagnostics.Trace.WriteLine("Attempt to serialize ISerializer failed : " + ex.Message);                        
+                        throw;
                     }
                 }
                 else if (o != null)
