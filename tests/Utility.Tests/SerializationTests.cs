@@ -32,6 +32,8 @@ namespace Utility.Tests
         {
             public string Code { get; set; } = new string(' ', 3);
             public int[] Values { get; set; } = new int[2];
+            public int Count => Values.Length;
+            public byte Flags;
         }
 
         [Fact]
@@ -123,7 +125,7 @@ namespace Utility.Tests
         [Fact]
         public void ReadObjectOfClass_SizesStringsAndArraysByTheirInitialValues()
         {
-            var source = new Preset { Code = "E45", Values = new[] { -1, 300 } };
+            var source = new Preset { Code = "E45", Values = new[] { -1, 300 }, Flags = 5 };
             byte[] packed;
             using (var packer = new Packer<Holder>(new Holder { Inner = source }))
                 packed = packer.Add(h => h.Inner).Pack();
@@ -134,6 +136,7 @@ namespace Utility.Tests
 
             Assert.Equal("E45", target.Inner.Code);
             Assert.Equal(new[] { -1, 300 }, target.Inner.Values);
+            Assert.Equal((byte)5, target.Inner.Flags);
         }
 
         public sealed class Holder

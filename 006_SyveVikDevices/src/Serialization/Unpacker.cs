@@ -581,8 +581,11 @@ namespace SyveVik.Devices.Serialization
                 {
                     // Same flags and order as Packer.WriteObject: properties first, then fields,
                     // declared members only.
-                    // The member's initial value sizes a string or array member.
-                    prop.SetValue(resultObj, ReadObject(prop.PropertyType, prop.GetValue(resultObj)));
+                    // The member's initial value sizes a string or array member. A read-only
+                    // property's bytes are consumed but not applied, as in Take<T>.
+                    var value = ReadObject(prop.PropertyType, prop.GetValue(resultObj));
+                    if (prop.CanWrite)
+                        prop.SetValue(resultObj, value);
                 }
                 foreach (var field in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
