@@ -110,6 +110,27 @@ namespace ESeries.Tests
         }
 
         [Fact]
+        public void Segment_frame_with_a_bad_segmentation_header_or_short_bytes_is_refused()
+        {
+            var header = new ESeriesMessageHeaderV2 { Flags = MessageFlags.Segmented, MessageType = MessageType.Response, PayloadLength = 20 };
+            var frame = new byte[ESeriesMessageHeaderV2.Size + 5 + 4];
+            var span = frame.AsSpan();
+            header.Write(ref span);
+            frame[21] = 7;
+            frame[22] = 2; // segment 2 of 2
+            frame[23] = 2;
+            BinaryPrimitives.WriteUInt16LittleEndian(frame.AsSpan(24), 8);
+            IESeriesRoutedMessage message = null;
+
+            Assert.False(Frames.Reader(2).ReadFrame(new ReadOnlySequence<byte>(frame), out _, out _, ref message, out var ex));
+            Assert.IsType<InvalidMessageFormatException>(ex);
+            // Segment 0 of 2 declares 8 bytes; 4 are here.
+            frame[22] = 0;
+            Assert.False(Frames.Reader(2).ReadFrame(new ReadOnlySequence<byte>(frame), out _, out _, ref message, out ex));
+            Assert.IsType<FrameBufferSizeOutOfRangeException>(ex);
+        }
+
+        [Fact]
         public void Serializer_visitor_writes_the_body_as_the_frame_writer_does()
         {
             var body = Body();

@@ -113,7 +113,8 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 					{
 						// A null ex means the segment was stored but the message is not complete
 						// yet. Its bytes are marked consumed and true is returned with element
-						// left null, so callers must look at ex as well as the return value.
+						// left null, so callers must look at ex as well as the return value. Any
+						// other failure returns false with consumed at the start.
 						if( ex is null )
 						{
 							// we're expecting more, return as complete and increment the marker so we don't parse the same data over and over
@@ -121,9 +122,10 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 							// totalLength here is the header plus the segmentation header plus the
 							// segment bytes.
 							examined = consumed = readableBuffer.GetPosition( totalLength, readableBuffer.Start );
+							return true;
 						}
 
-						return true;
+						return false;
 					}
 				}
 				else
