@@ -6,7 +6,9 @@ using SyveVik.Devices.ESeries.Abstractions.Exceptions;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Headers;
+using SyveVik.Devices.ESeries.Abstractions.Messages.Options;
 using SyveVik.Devices.ESeries.Enumerations.Default;
+using SyveVik.Devices.ESeries.Messaging.Processing;
 using SyveVik.Devices.ESeries.Messages.Default.Composite;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;
 using SyveVik.Devices.ESeries.Messages.Default.Processing;
@@ -14,6 +16,8 @@ using SyveVik.Devices.ESeries.Messages.Default.Processing.Visitors;
 using SyveVik.Devices.ESeries.Messages.Default.Values;
 using SyveVik.Devices.ESeries.Util.CommonMessages;
 using SyveVik.Devices.Processing.Validation.CRC;
+using SyveVik.Devices.Utility.Pipelines.Framing;
+using SyveVik.Devices.Utility.Pipelines.Parsing;
 
 namespace ESeries.Tests
 {
@@ -128,6 +132,28 @@ namespace ESeries.Tests
             frame[22] = 0;
             Assert.False(Frames.Reader(2).ReadFrame(new ReadOnlySequence<byte>(frame), out _, out _, ref message, out ex));
             Assert.IsType<FrameBufferSizeOutOfRangeException>(ex);
+        }
+
+        private class RefusingParser : IParser<ESeriesTypedMessage>
+        {
+            public bool TryParse(in ReadOnlySpan<byte> buffer, ref ESeriesTypedMessage element, out int used)
+            {
+                used = 0;
+                return false;
+            }
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void Frame_whose_body_the_parser_refuses_is_refused(int version)
+        {
+            var frame = Frames.Write(Frames.Command(version, Body()), version);
+            var options = new RoutedMessageFrameReaderOptions { MessageParser = new RefusingParser(), MessageResolver = Frames.Resolver };
+            var reader = version == 2 ? (IFrameReader<IESeriesRoutedMessage>)new ESeriesRoutedMessageReaderV2(options) : new ESeriesRoutedMessageReaderV1(options);
+
+            Assert.Null(Frames.Read(reader, frame, out var ex));
+            Assert.IsType<InvalidMessageFormatException>(ex);
         }
 
         [Fact]

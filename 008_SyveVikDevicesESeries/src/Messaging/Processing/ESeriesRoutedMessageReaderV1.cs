@@ -164,9 +164,11 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 				if( base._options.MessageParser.TryParse( in buffer, ref typedMessage, out used ) )
 				{
 					message.TypedMessage = typedMessage;
+					return true;
 				}
 
-				return true;
+				ex = InvalidMessageFormatException.Instance;
+				return false;
 			}
 			catch( Exception e )
 			{

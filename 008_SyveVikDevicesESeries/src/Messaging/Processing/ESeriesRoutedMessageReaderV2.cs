@@ -383,16 +383,18 @@ namespace SyveVik.Devices.ESeries.Messaging.Processing
 			ESeriesTypedMessage typedMessage = default;
 			try
 			{
-				// Only a thrown exception counts as failure. When TryParse returns false, true is
-				// still returned and the message keeps its previous TypedMessage.
+				// A thrown exception is returned in ex. When TryParse returns false, the body is
+				// reported invalid and the message keeps its previous TypedMessage.
 				var state = base._options.MessageParser.TryParse( in buffer, ref typedMessage, out used );
 
 				if( state )
 				{
 					message.TypedMessage = typedMessage;
+					return true;
 				}
 
-				return true;
+				ex = InvalidMessageFormatException.Instance;
+				return false;
 			}
 			catch( Exception e )
 			{
