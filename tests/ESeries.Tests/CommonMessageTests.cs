@@ -119,6 +119,19 @@ namespace ESeries.Tests
         }
 
         [Fact]
+        public void Array_length_follows_added_and_removed_elements()
+        {
+            var element = new ESeriesMap(MessageMapKey.UtcDay, new ESeriesTypedMessage(MessageValueType.Uint8, new ESeriesUInt8(6)));
+            var array = new ESeriesArray(MessageValueType.Map, new ESeriesMap(MessageMapKey.UtcYear, new ESeriesTypedMessage(MessageValueType.Uint16, new ESeriesUInt16(2024))));
+
+            array.Add(element);
+            Assert.Equal(2, array.Length);
+            array.Remove(element);
+            array.Remove(element);
+            Assert.Equal(1, array.Length);
+        }
+
+        [Fact]
         public void Enumerations_resolve_by_id_and_by_name()
         {
             var names = Frames.Enums.NameResolver;

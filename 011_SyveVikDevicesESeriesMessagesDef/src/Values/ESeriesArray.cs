@@ -129,9 +129,19 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Values
             return ElementType == messageFromSpec;
         }
 
-        public void Add(ESeriesTypedMessage message) => ((List<ESeriesMessage>)_value).Add(message);
+        public void Add(ESeriesTypedMessage message)
+        {
+            ((List<ESeriesMessage>)_value).Add(message);
+            Length++;
+        }
 
-        public void Remove(ESeriesTypedMessage message) => ((List<ESeriesMessage>)_value).Remove(message);
+        public void Remove(ESeriesTypedMessage message)
+        {
+            if (((List<ESeriesMessage>)_value).Remove(message))
+            {
+                Length--;
+            }
+        }
 
         public override object Clone()
         {
