@@ -132,6 +132,16 @@ namespace ESeries.Tests
         }
 
         [Fact]
+        public void Json_and_xml_clones_keep_their_type()
+        {
+            var json = (ESeriesJson)new ESeriesJson { Json = new { a = 1 } }.Clone();
+            var xml = (ESeriesXml)new ESeriesXml { Element = new System.Xml.Linq.XElement("a", 1) }.Clone();
+
+            Assert.Equal("{\"a\":1}", Newtonsoft.Json.JsonConvert.SerializeObject(json.Json));
+            Assert.Equal("<a>1</a>", xml.Element.ToString());
+        }
+
+        [Fact]
         public void Enumerations_resolve_by_id_and_by_name()
         {
             var names = Frames.Enums.NameResolver;

@@ -47,5 +47,7 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Values
         public ESeriesJson() { }
         public ESeriesJson(ReadOnlyMemory<byte> memory) : base(memory) { }
         public ESeriesJson(byte[] value) : base(value) { }
+
+        public override object Clone() => new ESeriesJson(Value.ToArray());
     }
 }

@@ -34,5 +34,10 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Values
         /// Creates an XML message over the given bytes.
         /// </summary>
         public ESeriesXml(ReadOnlyMemory<byte> memory) : base(memory) { }
+
+        /// <summary>
+        /// Copies the bytes into a new XML message.
+        /// </summary>
+        public override object Clone() => new ESeriesXml(Value.ToArray());
     }
 }
