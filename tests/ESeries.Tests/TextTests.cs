@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
@@ -7,6 +8,7 @@ using SyveVik.Devices.ESeries.Enumerations.Default;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;
 using SyveVik.Devices.ESeries.Messages.Default.Processing.CMsg;
 using SyveVik.Devices.ESeries.Messages.Default.Processing.Json;
+using SyveVik.Devices.ESeries.Messages.Default.Processing.Visitors;
 using SyveVik.Devices.ESeries.Messages.Default.Values;
 
 namespace ESeries.Tests
@@ -43,6 +45,24 @@ namespace ESeries.Tests
             using var document = System.Text.Json.JsonDocument.Parse(json);
             var body = document.RootElement.GetProperty("content").GetProperty("Imei").GetString();
             Assert.Equal(1, System.Text.Json.JsonDocument.Parse(body).RootElement.GetProperty("a").GetInt32());
+        }
+
+        [Fact]
+        public void Condensed_json_writes_a_dynamic_array_as_an_array()
+        {
+            var text = new StringWriter();
+            using (var writer = new Newtonsoft.Json.JsonTextWriter(text))
+            {
+                writer.WriteStartObject();
+                new ESeriesTypedMessageCondensedJsonVisitor(writer).Visit(new ESeriesDynamicArray(new[]
+                {
+                    new ESeriesTypedMessage(MessageValueType.Uint8, new ESeriesUInt8(1)),
+                    new ESeriesTypedMessage(MessageValueType.Uint8, new ESeriesUInt8(2)),
+                }));
+                writer.WriteEndObject();
+            }
+
+            Assert.Equal("{\"payload\":[1,2]}", text.ToString());
         }
 
         [Fact]

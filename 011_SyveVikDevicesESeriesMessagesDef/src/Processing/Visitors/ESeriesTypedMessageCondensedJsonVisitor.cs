@@ -75,12 +75,12 @@ namespace SyveVik.Devices.ESeries.Messages.Default.Processing.Visitors
                     _writer.WriteValue(boolean.Value);
                     return;
                 case ESeriesDynamicArray dynamicArray:
-                    // No array brackets are written here; each element goes straight into the
-                    // enclosing container.
+                    _writer.WriteStartArray();
                     foreach (var value in dynamicArray.Value)
                     {
                         VisitInternal(value);
                     }
+                    _writer.WriteEndArray();
                     return;
                 case ESeriesFloat32 float32:
                     _writer.WriteValue(float32.Value);
