@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
+using SyveVik.Devices.ESeries.Abstractions.Messages.Body;
 using SyveVik.Devices.ESeries.Abstractions.Messages.Headers;
 using SyveVik.Devices.ESeries.Enumerations.Default;
 using SyveVik.Devices.ESeries.Messages.Default.Extensions;
@@ -45,6 +46,21 @@ namespace ESeries.Tests
             using var document = System.Text.Json.JsonDocument.Parse(json);
             var body = document.RootElement.GetProperty("content").GetProperty("Imei").GetString();
             Assert.Equal(1, System.Text.Json.JsonDocument.Parse(body).RootElement.GetProperty("a").GetInt32());
+        }
+
+        private static ESeriesMessage ReadContent(string value)
+        {
+            var json = "{\"content\": {\"Imei\": " + value + "}}";
+            Assert.True(new ESeriesRoutedMessageJsonReader(Frames.Enums, Frames.Resolver).TryRead(Encoding.UTF8.GetBytes(json), out var read));
+            Assert.True(read.BodyIs(out ESeriesMap map));
+            return map.Message;
+        }
+
+        [Fact]
+        public void Json_numbers_read_back_with_their_value()
+        {
+            Assert.Equal(1E-05f, Assert.IsType<ESeriesFloat32>(ReadContent("1E-05")).Value);
+            Assert.Equal(1E+300, Assert.IsType<ESeriesFloat64>(ReadContent("1E+300")).Value);
         }
 
         [Fact]

@@ -268,10 +268,11 @@ public class ESeriesRoutedMessageJsonReader
                     else
                         byteSpan = reader.ValueSpan;
 
+                    // The e or E of an exponent, as in 1E-05, belongs to the number.
                     var hasChars = false;
                     for (var i = 0; i < byteSpan.Length; i++)
                     {
-                        if (!char.IsLetter((char)byteSpan[i]))
+                        if (!char.IsLetter((char)byteSpan[i]) || byteSpan[i] == 'e' || byteSpan[i] == 'E')
                             continue;
                         hasChars = true;
                         break;
@@ -286,8 +287,8 @@ public class ESeriesRoutedMessageJsonReader
                     {
                         // Positive integers become unsigned, while zero and negatives stay signed.
                         // Integers outside Int32 range, or numbers with a fraction or exponent,
-                        // fall through to Single, e.g. 3000000000 or 1.5. If neither read
-                        // succeeds, subMsg stays default.
+                        // fall through to Single, e.g. 3000000000 or 1.5, and those beyond
+                        // Single's range to Double, e.g. 1E+300.
                         if (reader.TryGetInt32(out var vi32))
                         {
                             if (vi32 > 0)
@@ -295,9 +296,13 @@ public class ESeriesRoutedMessageJsonReader
                             else
                                 subMsg = _messageResolver.TypeMessage(new ESeriesInt32(vi32));
                         }
-                        else if (reader.TryGetSingle(out var vf32))
+                        else if (reader.TryGetSingle(out var vf32) && float.IsFinite(vf32))
                         {
                             subMsg = _messageResolver.TypeMessage(new ESeriesFloat32(vf32));
+                        }
+                        else if (reader.TryGetDouble(out var vf64))
+                        {
+                            subMsg = _messageResolver.TypeMessage(new ESeriesFloat64(vf64));
                         }
                     }
                     break;
