@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -59,6 +60,18 @@ namespace ESeries.Tests
         [Fact]
         public void Json_numbers_read_back_with_their_value()
         {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal((ushort)5, Assert.IsType<ESeriesUInt16>(ReadContent("\"5us\"")).Value);
+                Assert.Equal(1.5f, Assert.IsType<ESeriesFloat32>(ReadContent("\"1.5f\"")).Value);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
             Assert.Equal(1E-05f, Assert.IsType<ESeriesFloat32>(ReadContent("1E-05")).Value);
             Assert.Equal(1E+300, Assert.IsType<ESeriesFloat64>(ReadContent("1E+300")).Value);
         }

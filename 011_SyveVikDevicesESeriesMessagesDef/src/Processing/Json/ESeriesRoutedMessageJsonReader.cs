@@ -1,5 +1,6 @@
 using System;
 using System.Buffers;
+using System.Globalization;
 using System.Text;
 using System.Text.Json;
 using SyveVik.Devices.ESeries.Abstractions.Messages;
@@ -408,7 +409,7 @@ public class ESeriesRoutedMessageJsonReader
 
             pf = _postFixes[i];
             var end = pf.Length;
-            if (!decimal.TryParse(vspan.Slice(0, vspan.Length - end).ToString(), out d))
+            if (!decimal.TryParse(vspan.Slice(0, vspan.Length - end).ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out d))
                 continue;
 
             return true;
