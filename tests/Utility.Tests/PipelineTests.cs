@@ -3,6 +3,7 @@ using System.Buffers;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipelines;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,6 +12,7 @@ using Microsoft.Extensions.Hosting;
 using SyveVik.Devices.Utility.Pipelines.Exceptions;
 using SyveVik.Devices.Utility.Pipelines.Logging.Traffic;
 using SyveVik.Devices.Utility.Pipelines.Operations;
+using SyveVik.Devices.Utility.Pipelines.Processing;
 using SyveVik.Devices.Utility.Pipelines.Services;
 
 namespace Utility.Tests
@@ -175,6 +177,26 @@ namespace Utility.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, entries[0].Item2.ToArray());
             Assert.Equal(3, entries[1].Item1.Index);
             Assert.Equal(new byte[] { 4 }, entries[1].Item2.ToArray());
+        }
+
+        [Fact]
+        public async Task DuplexPipeStream_ReportsFailedAndAbortedLoops()
+        {
+            // An ended, read-only stream fails both the receive and the send loop.
+            using var failing = new DuplexPipeStream(new MemoryStream(new byte[0], writable: false));
+            var run = failing.RunAsync(CancellationToken.None);
+            await ((IDuplexPipe)failing).Output.WriteAsync(new byte[] { 1 });
+            await run.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(PipeTaskStatus.Faulted, failing.Status.ReceiveStatus);
+            Assert.Equal(PipeTaskStatus.Faulted, failing.Status.SendStatus);
+
+            // Abort cancels both loops while they wait.
+            using var idle = new DuplexPipeStream(new Pipe().Reader.AsStream());
+            run = idle.RunAsync(CancellationToken.None);
+            idle.Abort();
+            await run.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(PipeTaskStatus.Cancelled, idle.Status.ReceiveStatus);
+            Assert.Equal(PipeTaskStatus.Cancelled, idle.Status.SendStatus);
         }
     }
 }

@@ -104,8 +104,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Processing
             }
             catch (Exception e)
             {
-                // TaskCanceledException maps to Cancelled and any other exception to Faulted.
-                _status.ReceiveStatus = e is TaskCanceledException ? PipeTaskStatus.Cancelled : PipeTaskStatus.Faulted;
+                // Cancellation maps to Cancelled and any other exception to Faulted.
+                _status.ReceiveStatus = e is OperationCanceledException ? PipeTaskStatus.Cancelled : PipeTaskStatus.Faulted;
             }
             finally
             {
@@ -121,7 +121,7 @@ namespace SyveVik.Devices.Utility.Pipelines.Processing
             }
             catch (Exception e)
             {
-                _status.SendStatus = e is TaskCanceledException ? PipeTaskStatus.Cancelled : PipeTaskStatus.Faulted;
+                _status.SendStatus = e is OperationCanceledException ? PipeTaskStatus.Cancelled : PipeTaskStatus.Faulted;
             }
             finally
             {
@@ -180,6 +180,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Processing
                 System.Diagnostics.Trace.WriteLine(e.Message);
                 
                 ex = e;
+
+                throw;
             }
             finally
             {
@@ -253,6 +255,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Processing
                 System.Diagnostics.Trace.WriteLine(e.Message);
                 
                 ex = e;
+
+                throw;
             }
             finally
             {
