@@ -126,9 +126,10 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
             ChannelId = channelId;
             Direction = direction;
             Token = token;
-            // Cancelling the token aborts this logger; Dispose releases the registration.
-            _ctr = token.Register(c => ((ChannelLogger)c).Abort(), this);
             _pipe = pipe;
+            // Cancelling the token aborts this logger, at once if it is already cancelled; Dispose
+            // releases the registration.
+            _ctr = token.Register(c => ((ChannelLogger)c).Abort(), this);
         }
 
         public async ValueTask WriteAsync(ReadOnlyMemory<byte> data)
