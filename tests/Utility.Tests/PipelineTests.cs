@@ -154,14 +154,16 @@ namespace Utility.Tests
             public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
         }
 
+        private static ServiceProvider TrafficLoggingServices() => new ServiceCollection()
+            .AddSingleton(typeof(Microsoft.Extensions.Logging.ILogger<>), typeof(Microsoft.Extensions.Logging.Abstractions.NullLogger<>))
+            .AddChannelLoggerFactory<MemoryUploader>()
+            .Configure<ChannelLoggerFactoryOptions>(o => o.Enabled = true)
+            .BuildServiceProvider();
+
         [Fact]
         public async Task TrafficLogging_UploadsWritesThatReadBackAsEntries()
         {
-            var services = new ServiceCollection()
-                .AddSingleton(typeof(Microsoft.Extensions.Logging.ILogger<>), typeof(Microsoft.Extensions.Logging.Abstractions.NullLogger<>))
-                .AddChannelLoggerFactory<MemoryUploader>()
-                .Configure<ChannelLoggerFactoryOptions>(o => o.Enabled = true)
-                .BuildServiceProvider();
+            var services = TrafficLoggingServices();
             var factory = services.GetRequiredService<IChannelLoggerFactory>();
             var uploader = services.GetRequiredService<MemoryUploader>();
 
@@ -177,6 +179,27 @@ namespace Utility.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, entries[0].Item2.ToArray());
             Assert.Equal(3, entries[1].Item1.Index);
             Assert.Equal(new byte[] { 4 }, entries[1].Item2.ToArray());
+        }
+
+        [Fact]
+        public async Task TrafficLogging_ScopeListsItsLogsAndEndsOnDispose()
+        {
+            var factory = TrafficLoggingServices().GetRequiredService<IChannelLoggerFactory>();
+            var scope = factory.CreateChannelLoggerScope("conn-2");
+            scope.CreateChannelLogger("rx", ChannelDirection.Upstream);
+
+            // A logger created while the names are being read is listed the next time.
+            foreach (var name in scope.LogNames)
+                scope.CreateChannelLogger("tx", ChannelDirection.Downstream);
+            Assert.Equal(2, scope.LogNames.Count());
+
+            // A logger created on an ended scope is aborted at once.
+            await scope.DisposeAsync();
+            var late = scope.CreateChannelLogger("late", ChannelDirection.Upstream);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => late.WriteAsync(new byte[] { 1 }).AsTask());
+
+            // The scope id, used again, gets a new live scope.
+            Assert.False(factory.CreateChannelLoggerScope("conn-2").Token.IsCancellationRequested);
         }
 
         [Fact]

@@ -16,9 +16,9 @@ using System.Threading.Tasks;
 namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
 {
     /// <summary>
-    /// Hands out one ChannelLoggerScope per scope id and, as a hosted service, waits at stop for
-    /// every scope to finish. When disabled, creating a scope throws, and start and stop do
-    /// nothing.
+    /// Hands out one ChannelLoggerScope per scope id until that scope is disposed and, as a hosted
+    /// service, waits at stop for every scope to finish. When disabled, creating a scope throws,
+    /// and start and stop do nothing.
     /// </summary>
     public class ChannelLoggerFactory : IChannelLoggerFactory, IHostedService
     {
@@ -39,8 +39,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
         public IChannelLoggerScope CreateChannelLoggerScope(string scopeId)
         {
             if (!Enabled) throw new InvalidOperationException("Channel Logging is disabled");
-            // The same scope id yields the same scope. The value factory may run more than once
-            // under contention, but only one scope is kept.
+            // The same scope id yields the same scope until it is disposed. The value factory may run
+            // more than once under contention, but only one scope is kept.
             return _trafficLoggers.GetOrAdd(scopeId, s => new ChannelLoggerScope(this, s, _uploader, Logger, _options));
         }
 
@@ -143,9 +143,9 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
                 {
                     lock (_loggerNames)
                     {
-                        // Select is deferred, so the names are read and the uploader is called
-                        // when the caller enumerates, after this lock is released.
-                        return _loggerNames.Select(l => _storageNameFactory(l));
+                        // The names are copied under the lock; Select is deferred, so the uploader
+                        // is called when the caller enumerates, after this lock is released.
+                        return _loggerNames.ToArray().Select(l => _storageNameFactory(l));
                     }
                 }
             }
@@ -177,7 +177,10 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
                 {
                     throw new Exception("Failed to add ChannelLogger to scope");
                 }
-                _loggerNames.Add(logger.GetFullLogName());
+                lock (_loggerNames)
+                {
+                    _loggerNames.Add(logger.GetFullLogName());
+                }
                 return logger;
             }
 
@@ -188,6 +191,8 @@ namespace SyveVik.Devices.Utility.Pipelines.Logging.Traffic
                 _cts.Cancel();
                 await Task.WhenAll(Loggers.Values);
                 _tcs?.TrySetResult(null);
+                // The factory forgets the ended scope, so its id gets a new scope next time.
+                _factory._trafficLoggers.TryRemove(new KeyValuePair<string, ChannelLoggerScope>(Scope, this));
             }
 
             /// <summary>
