@@ -130,6 +130,45 @@ namespace Utility.Tests
             await batcher.StopAsync(CancellationToken.None);
         }
 
+        private sealed class FlushingService : ChannelProcessingService<int>
+        {
+            public readonly List<int> Handled = new List<int>();
+            public bool FailToStart, FailToStop;
+
+            protected override ValueTask OnChannelItemReceived(int te)
+            {
+                Handled.Add(te);
+                return default;
+            }
+
+            protected override async Task OnServiceStarted()
+            {
+                await Task.Yield();
+                if (FailToStart) throw new InvalidOperationException("starting failed");
+            }
+
+            protected override async Task OnServiceStopping()
+            {
+                await Task.Yield();
+                if (FailToStop) throw new InvalidOperationException("stopping failed");
+                WriteToChannel(9);
+            }
+        }
+
+        [Fact]
+        public async Task ChannelService_AwaitsItsStartedAndStoppingHooks()
+        {
+            var service = new FlushingService();
+            await service.StartAsync(CancellationToken.None);
+            await service.StopAsync(CancellationToken.None);
+            Assert.Equal(new[] { 9 }, service.Handled);
+
+            var failing = new FlushingService { FailToStop = true };
+            await failing.StartAsync(CancellationToken.None);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => failing.StopAsync(CancellationToken.None));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => new FlushingService { FailToStart = true }.StartAsync(CancellationToken.None));
+        }
+
         /// <summary>Collects uploads in memory in place of remote storage.</summary>
         private sealed class MemoryUploader : ITrafficUploader
         {

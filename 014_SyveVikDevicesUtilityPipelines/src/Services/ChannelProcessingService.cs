@@ -74,25 +74,25 @@ namespace SyveVik.Devices.Utility.Pipelines.Services
 
             _readTask = ReadChannel().AsTask();
 
-            OnServiceStarted();
-            
-            return Task.CompletedTask;
+            return OnServiceStarted();
 
         }
 
-        public Task StopAsync(CancellationToken cancellationToken)
+        public async Task StopAsync(CancellationToken cancellationToken)
         {
             //We haven't started, no need to stop
-            if (!_isStarted) return Task.CompletedTask;
+            if (!_isStarted) return;
 
-            OnServiceStopping();
+            // The stopping hook runs to its end, and any exception from it reaches the caller,
+            // before the read loop is cancelled.
+            await OnServiceStopping();
             
             _cts.Cancel();
             _cts.Dispose();
 
             // Awaiting StopAsync waits for the read loop, including any item being handled, to
             // finish.
-            return _readTask;
+            await _readTask;
         }
     }
 }
