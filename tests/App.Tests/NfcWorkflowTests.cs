@@ -283,6 +283,8 @@ namespace App.Tests
             Assert.DoesNotContain("POST /accounts/1001/Workspaces/all/Devices/E5AB10001/Reset", Requests);
 
             // Taken away while diagnostics read the file list, the run ends as a possible problem.
+            // The phone's preferences last for the process, so an earlier run's wait is cleared.
+            Xamarin.Essentials.Preferences.Set("diagnostic_run_times", "");
             Run("tap close", "wait Replace battery", "tap Run diagnostics", "wait [button] Continue", "tap Continue", "wait [button] Start");
             var diagnostics = ViewModel<RunDiagnosticsViewModel>();
             diagnostics.PropertyChanged += (sender, e) =>
