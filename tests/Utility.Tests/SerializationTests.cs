@@ -90,6 +90,21 @@ namespace Utility.Tests
 
             Assert.Equal("hi", frame.Text);
             Assert.Equal(new ushort[] { 0x1234, 1 }, frame.Samples);
+
+            // A caller's stream that hands over one byte per Read, as a network stream may.
+            var trickled = new Frame();
+            using (var unpacker = new Unpacker<Frame>(trickled, new TricklingStream(bytes)))
+                unpacker.Take(f => f.Text, 2).Take(f => f.Samples, 2);
+
+            Assert.Equal("hi", trickled.Text);
+            Assert.Equal(new ushort[] { 0x1234, 1 }, trickled.Samples);
+        }
+
+        private sealed class TricklingStream : MemoryStream
+        {
+            public TricklingStream(byte[] bytes) : base(bytes) { }
+
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
         }
 
         public enum Signed : sbyte { Minus = -1 }

@@ -95,6 +95,18 @@ namespace SyveVik.Devices.Serialization
         }
 
         /// <summary>
+        /// A network or pipe stream may return fewer bytes than asked for, so this reads until count
+        /// bytes are in or the stream ends.
+        /// </summary>
+        private int ReadFully(byte[] buffer, int offset, int count)
+        {
+            int total = 0, read;
+            while (total < count && (read = _stream.Read(buffer, offset + total, count - total)) > 0)
+                total += read;
+            return total;
+        }
+
+        /// <summary>
         /// Reads the member's bytes as Take&lt;T&gt; would, sized by its current value for strings and
         /// arrays, and leaves the member unchanged.
         /// </summary>
@@ -182,7 +194,7 @@ namespace SyveVik.Devices.Serialization
                     byte[] bytes = new byte[count];
                     // Read may return fewer than count bytes at the end of the stream; the missing
                     // bytes stay zero and decode as NUL characters.
-                    _stream.Read(bytes, 0, count);
+                    ReadFully(bytes, 0, count);
                     resultObject = Encoding.ASCII.GetString(bytes);
                 }
                 else if (resultType.IsArray)
@@ -233,7 +245,7 @@ namespace SyveVik.Devices.Serialization
             if (resultType == typeof(string))
             {
                 byte[] bytes = new byte[count];
-                _stream.Read(bytes, 0, count);
+                ReadFully(bytes, 0, count);
                 resultObj = Encoding.ASCII.GetString(bytes, 0, count);
             }
             else if (resultType != null && resultType.IsArray)
@@ -288,49 +300,49 @@ namespace SyveVik.Devices.Serialization
             else if (t == typeof(short))
             {
                 var bytes = new byte[2];
-                _stream.Read(bytes, 0, 2);
+                ReadFully(bytes, 0, 2);
                 return BitConverter.ToInt16(bytes, 0);
             }
             else if (t == typeof(ushort))
             {
                 var bytes = new byte[2];
-                _stream.Read(bytes, 0, 2);
+                ReadFully(bytes, 0, 2);
                 return BitConverter.ToUInt16(bytes, 0);
             }
             else if (t == typeof(int))
             {
                 var bytes = new byte[4];
-                _stream.Read(bytes, 0, 4);
+                ReadFully(bytes, 0, 4);
                 return BitConverter.ToInt32(bytes, 0);
             }
             else if (t == typeof(uint))
             {
                 var bytes = new byte[4];
-                _stream.Read(bytes, 0, 4);
+                ReadFully(bytes, 0, 4);
                 return BitConverter.ToUInt32(bytes, 0);
             }
             else if (t == typeof(long))
             {
                 var bytes = new byte[8];
-                _stream.Read(bytes, 0, 8);
+                ReadFully(bytes, 0, 8);
                 return BitConverter.ToInt64(bytes, 0);
             }
             else if (t == typeof(ulong))
             {
                 var bytes = new byte[8];
-                _stream.Read(bytes, 0, 8);
+                ReadFully(bytes, 0, 8);
                 return BitConverter.ToUInt64(bytes, 0);
             }
             else if (t == typeof(float))
             {
                 var bytes = new byte[4];
-                _stream.Read(bytes, 0, 4);
+                ReadFully(bytes, 0, 4);
                 return BitConverter.ToSingle(bytes, 0);
             }
             else if (t == typeof(double))
             {
                 var bytes = new byte[8];
-                _stream.Read(bytes, 0, 8);
+                ReadFully(bytes, 0, 8);
                 return BitConverter.ToDouble(bytes, 0);
             }
             else if (t == typeof(bool))
@@ -361,49 +373,49 @@ namespace SyveVik.Devices.Serialization
             else if (typeof(T) == typeof(short))
             {
                 var bytes = new byte[2];
-                _stream.Read(bytes, 0, 2);
+                ReadFully(bytes, 0, 2);
                 return (T)(object)(BitConverter.ToInt16(bytes, 0));
             }
             else if (typeof(T) == typeof(ushort))
             {
                 var bytes = new byte[2];
-                _stream.Read(bytes, 0, 2);
+                ReadFully(bytes, 0, 2);
                 return (T)(object)(BitConverter.ToUInt16(bytes, 0));
             }
             else if (typeof(T) == typeof(int))
             {
                 var bytes = new byte[4];
-                _stream.Read(bytes, 0, 4);
+                ReadFully(bytes, 0, 4);
                 return (T)(object)(BitConverter.ToInt32(bytes, 0));
             }
             else if (typeof(T) == typeof(uint))
             {
                 var bytes = new byte[4];
-                _stream.Read(bytes, 0, 4);
+                ReadFully(bytes, 0, 4);
                 return (T)(object)(BitConverter.ToUInt32(bytes, 0));
             }
             else if (typeof(T) == typeof(long))
             {
                 var bytes = new byte[8];
-                _stream.Read(bytes, 0, 8);
+                ReadFully(bytes, 0, 8);
                 return (T)(object)(BitConverter.ToInt64(bytes, 0));
             }
             else if (typeof(T) == typeof(ulong))
             {
                 var bytes = new byte[8];
-                _stream.Read(bytes, 0, 8);
+                ReadFully(bytes, 0, 8);
                 return (T)(object)(BitConverter.ToUInt64(bytes, 0));
             }
             else if (typeof(T) == typeof(float))
             {
                 var bytes = new byte[4];
-                _stream.Read(bytes, 0, 4);
+                ReadFully(bytes, 0, 4);
                 return (T)(object)(BitConverter.ToSingle(bytes, 0));
             }
             else if (typeof(T) == typeof(double))
             {
                 var bytes = new byte[8];
-                _stream.Read(bytes, 0, 8);
+                ReadFully(bytes, 0, 8);
                 return (T)(object)(BitConverter.ToDouble(bytes, 0));
             }
             else if (typeof(T) == typeof(bool))
@@ -437,37 +449,37 @@ namespace SyveVik.Devices.Serialization
                 if (baseType == typeof(short))
                 {
                     var bytes = new byte[2];
-                    _stream.Read(bytes, 0, 2);
+                    ReadFully(bytes, 0, 2);
                     return BitConverter.ToInt16(bytes, 0);
                 }
                 if (baseType == typeof(ushort))
                 {
                     var bytes = new byte[2];
-                    _stream.Read(bytes, 0, 2);
+                    ReadFully(bytes, 0, 2);
                     return BitConverter.ToUInt16(bytes, 0);
                 }
                 if (baseType == typeof(int))
                 {
                     var bytes = new byte[4];
-                    _stream.Read(bytes, 0, 4);
+                    ReadFully(bytes, 0, 4);
                     return BitConverter.ToInt32(bytes, 0);
                 }
                 if (baseType == typeof(uint))
                 {
                     var bytes = new byte[4];
-                    _stream.Read(bytes, 0, 4);
+                    ReadFully(bytes, 0, 4);
                     return BitConverter.ToUInt32(bytes, 0);
                 }
                 if (baseType == typeof(long))
                 {
                     var bytes = new byte[8];
-                    _stream.Read(bytes, 0, 8);
+                    ReadFully(bytes, 0, 8);
                     return BitConverter.ToInt64(bytes, 0);
                 }
                 if (baseType == typeof(ulong))
                 {
                     var bytes = new byte[8];
-                    _stream.Read(bytes, 0, 8);
+                    ReadFully(bytes, 0, 8);
                     return BitConverter.ToUInt64(bytes, 0);
                 }
             }
@@ -492,37 +504,37 @@ namespace SyveVik.Devices.Serialization
                 if (baseType == typeof(short))
                 {
                     var bytes = new byte[2];
-                    _stream.Read(bytes, 0, 2);
+                    ReadFully(bytes, 0, 2);
                     return (T)(object)(BitConverter.ToInt16(bytes, 0));
                 }
                 if (baseType == typeof(ushort))
                 {
                     var bytes = new byte[2];
-                    _stream.Read(bytes, 0, 2);
+                    ReadFully(bytes, 0, 2);
                     return (T)(object)(BitConverter.ToUInt16(bytes, 0));
                 }
                 if (baseType == typeof(int))
                 {
                     var bytes = new byte[4];
-                    _stream.Read(bytes, 0, 4);
+                    ReadFully(bytes, 0, 4);
                     return (T)(object)(BitConverter.ToInt32(bytes, 0));
                 }
                 if (baseType == typeof(uint))
                 {
                     var bytes = new byte[4];
-                    _stream.Read(bytes, 0, 4);
+                    ReadFully(bytes, 0, 4);
                     return (T)(object)(BitConverter.ToUInt32(bytes, 0));
                 }
                 if (baseType == typeof(long))
                 {
                     var bytes = new byte[8];
-                    _stream.Read(bytes, 0, 8);
+                    ReadFully(bytes, 0, 8);
                     return (T)(object)(BitConverter.ToInt64(bytes, 0));
                 }
                 if (baseType == typeof(ulong))
                 {
                     var bytes = new byte[8];
-                    _stream.Read(bytes, 0, 8);
+                    ReadFully(bytes, 0, 8);
                     return (T)(object)(BitConverter.ToUInt64(bytes, 0));
                 }
             }
@@ -599,7 +611,7 @@ namespace SyveVik.Devices.Serialization
         public string ReadString(int length)
         {            
             byte[] buf = new byte[length];
-            _stream.Read(buf, 0, length);
+            ReadFully(buf, 0, length);
             // ASCII decoding turns bytes above 0x7F into '?'. A length of 0 reads nothing and
             // returns an empty string.
             return Encoding.ASCII.GetString(buf, 0, length);
