@@ -98,13 +98,8 @@ namespace SyveVik.Devices.Serialization
         /// A network or pipe stream may return fewer bytes than asked for, so this reads until count
         /// bytes are in or the stream ends.
         /// </summary>
-        private int ReadFully(byte[] buffer, int offset, int count)
-        {
-            int total = 0, read;
-            while (total < count && (read = _stream.Read(buffer, offset + total, count - total)) > 0)
-                total += read;
-            return total;
-        }
+        private int ReadFully(byte[] buffer, int offset, int count) =>
+            _stream.ReadAtLeast(buffer.AsSpan(offset, count), count, throwOnEndOfStream: false);
 
         /// <summary>
         /// Reads the member's bytes as Take&lt;T&gt; would, sized by its current value for strings and
